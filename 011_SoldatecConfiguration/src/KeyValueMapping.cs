@@ -1,0 +1,25 @@
+using System.Xml;
+using System.Collections.Generic;
+namespace Soldatec.Configuration
+{
+	public class KeyValueMapping : Dictionary<string, string>
+	{
+		public static KeyValueMapping CreateFromFile(string fileName)
+		{
+			KeyValueMapping map = new KeyValueMapping();
+			XmlDocument doc = new XmlDocument();
+			doc.Load(fileName);
+			string k;
+			string v;
+			foreach(XmlNode mapping in doc.DocumentElement.ChildNodes)
+			{
+				// Every child node must carry both key and value attributes, and a duplicate key
+				// makes Add throw, so one bad entry aborts the whole load.
+				k = mapping.Attributes["key"].InnerText;
+				v = mapping.Attributes["value"].InnerText;
+				map.Add(k,v);
+			}
+			return map;
+		}
+	}
+}
