@@ -157,6 +157,14 @@ namespace Soldatec.Configuration
             return ForceEndSeparator(SafeConfigString(configSection, configKey, defaultValue));
         }
 
+        public static string SafeRelativeFileName(string configSection, string configKey, string defaultValue)
+        {
+            // The value is taken relative to the folder of this assembly.
+            string retVal = SafeConfigString(configSection, configKey, defaultValue);
+            string applLocation = System.Reflection.Assembly.GetExecutingAssembly().Location;
+            return Path.Combine(Path.GetDirectoryName(applLocation), retVal ?? string.Empty);
+        }
+
         private static string ForceEndSeparator(string path)
         {
             // Only a backslash counts as a separator, so "C:\data" becomes "C:\data\", but a path
