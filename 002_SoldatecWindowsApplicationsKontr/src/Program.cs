@@ -3,7 +3,6 @@ using Microsoft.Extensions.DependencyInjection;
 using Soldatec.BusinessClasses.ElArk.LeveransMetadata.Eard;
 using Soldatec.BusinessClasses.ElArk.LeveransMetadata.Logg;
 using Soldatec.Configuration;
-using Soldatec.Kram.Constants;
 using Soldatec.Kram.DatabaseImport;
 using Soldatec.Kram.Kontroll;
 using Soldatec.Kram.Kontroll.Flatfiler;

@@ -61,7 +61,7 @@ namespace Soldatec.Windows.Applications.Kontrollramverk {
             foreach (var dir in Directory.GetDirectories(Constants.RootPath)) {
                 // Only the last path segment is listed, so "…\Lev01" shows as "Lev01", and that
                 // short name is what SetRotmapp receives.
-                string dirShort = dir.Substring(dir.LastIndexOf('\\') + 1);
+                string dirShort = dir.Substring(dir.LastIndexOfAny(new[] { '\\', '/' }) + 1);
                 cbxLeveransmapp.Items.Add(dirShort);
             }
 

@@ -1,5 +1,3 @@
-using Soldatec.Kram.Kontroll.Rapportering;
-
 namespace Soldatec.Windows.Applications.Kontrollramverk;
 
 public class StegVanligt : StegKontrollMall
