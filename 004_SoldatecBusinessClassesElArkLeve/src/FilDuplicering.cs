@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Soldatec.BusinessClasses.ElArk.AppConfig;
 
 namespace Soldatec.BusinessClasses.ElArk.LeveransMetadata
 {

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using Soldatec.Configuration.Legacy;
 
 namespace Soldatec.BusinessClasses.ElArk.LeveransMetadata;
 

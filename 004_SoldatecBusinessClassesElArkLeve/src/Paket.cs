@@ -1,5 +1,3 @@
-using DeepCloner.Core;
-using Soldatec.configuration;
 
 namespace Soldatec.BusinessClasses.ElArk.LeveransMetadata;
 
