@@ -56,7 +56,7 @@ public class EardMetsParser : XmlParser
         // sections.
         NamespaceManager.AddNamespace("xl", "http://www.w3.org/1999/xlink");
 
-        paket = new Paket(PaketMetadatatyp.EardMets);
+        paket = new Paket(PaketMetadatatyp.MetsEardUtanAddml);
 
         ParsePaket();
 
@@ -68,7 +68,7 @@ public class EardMetsParser : XmlParser
         ParseMetadata();
 
         // Files are only parsed once the delivery type maps to a known package type.
-        if (paket.Typ == Pakettyp.Okand)
+        if (paket.Typ == Pakettyp.Unknown)
         {
             XmlErrors.Add("Leveranstypen '" + paket.Leveranstyp + "' är okänd.");
             return;
@@ -174,7 +174,7 @@ public class EardMetsParser : XmlParser
             if (amdNod.LocalName == "techMD" && mdType == "OTHER" && othermdType == "ADDML")
             {
                 paket.AddmlFil = metadataFil;
-                paket.Metadatatyp = PaketMetadatatyp.Addml;
+                paket.Metadatatyp = PaketMetadatatyp.MetsEardMedAddml;
             }
 
             else if (amdNod.LocalName == "digiprovMD" && mdType == "PREMIS")
@@ -208,16 +208,16 @@ public class EardMetsParser : XmlParser
 
                 // Flat files get a different class for the old 91 package type than for all other
                 // types.
-                if (fileFormatType == FileFormatType.Flat || fileFormatType == FileFormatType.FlatArende)
+                if (fileFormatType == FileFormatType.Fixed || fileFormatType == FileFormatType.Separated)
                 {
-                    if (paket.Typ == Pakettyp.Gamla91)
+                    if (paket.Typ == Pakettyp.AdbProjekt47)
                         fil = new GammalFlatfil();
                     else
                         fil = new NyFlatfil();
                 }
-                else if (fileFormatType == FileFormatType.Xml || fileFormatType == FileFormatType.Xml2021)
+                else if (fileFormatType == FileFormatType.Xml || fileFormatType == FileFormatType.XmlRegister)
                     fil = new XmlFil();
-                else if (fileFormatType == FileFormatType.AvInformation)
+                else if (fileFormatType == FileFormatType.AudioVideo)
                     fil = new AudioVisuellFil();
                 else
                     fil = new Fil();

@@ -159,16 +159,16 @@ public class EardMetsWriter : IEardMetsWriter
         {
             string leveransspecifikation = "";
 
-            if (paket.Typ == Pakettyp.Gamla88)
+            if (paket.Typ == Pakettyp.Adb2012)
                 leveransspecifikation = "Leveransspecifikation databaser RADAR 2012";
 
-            else if (paket.Typ == Pakettyp.Gamla89)
+            else if (paket.Typ == Pakettyp.Xml2012)
                 leveransspecifikation = "Leveransspecifikation XML RADAR 2012";
 
-            else if (paket.Typ == Pakettyp.Gamla90)
+            else if (paket.Typ == Pakettyp.Webb2012)
                 leveransspecifikation = "Leveransspecifikation Webb RADAR 2012";
 
-            else if (paket.Typ == Pakettyp.Gamla91)
+            else if (paket.Typ == Pakettyp.AdbProjekt47)
                 leveransspecifikation = "Leveransspecifikation Projekt47 RADAR 2012";
 
             else if (paket.Typ == Pakettyp.Scb)
@@ -299,7 +299,7 @@ public class EardMetsWriter : IEardMetsWriter
         file.AddAttribute("USE", use);
         
         // ADMID points at the AddML techMD, whose ID is always "techMD001" in MakeAmdSec.
-        if (paket.Metadatatyp != PaketMetadatatyp.EardMets)
+        if (paket.Metadatatyp != PaketMetadatatyp.MetsEardUtanAddml)
             file.AddAttribute("ADMID", "techMD001");
     
         file.AddAttribute("CHECKSUM", fil.Checksumma);

@@ -35,7 +35,7 @@ namespace Soldatec.BusinessClasses.ElArk.LeveransMetadata.Eard
         {
             if (fil.FilFormatInfo != null)
             {
-                if (fil.FilFormatInfo.Type == FileFormatType.XML || fil.FilFormatInfo.Type == FileFormatType.Textfil)
+                if (fil.FilFormatInfo.Type == FileFormatType.Xml || fil.FilFormatInfo.Type == FileFormatType.Text)
                 {
                     return "text/plain";
                 }
