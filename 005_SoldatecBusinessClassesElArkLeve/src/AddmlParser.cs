@@ -18,13 +18,13 @@ namespace Soldatec.BusinessClasses.ElArk.LeveransMetadata.Addml
 		private Pakettyp pakettyp;
 		private bool PaketSkaKompletteras { get; set; }
 
-		public Paket ParseAddml(Stream addmlStream, Paket paket = null , Pakettyp pakettyp = Pakettyp.Okand)
+		public Paket ParseAddml(Stream addmlStream, Paket paket = null , Pakettyp pakettyp = Pakettyp.Unknown)
 		{
 			this.pakettyp = pakettyp;
 			//LORVIRA=BestallningBeskrivning:
 			if (paket != null
-				&& paket.Typ == Pakettyp.BestallningBeskrivning
-				&& paket.Metadatatyp == PaketMetadatatyp.NormalLORVIRA)
+				&& paket.Typ == Pakettyp.Scb
+				&& paket.Metadatatyp == PaketMetadatatyp.GammelMets)
 			{
 				IsLORVIRA = true;
                 this.pakettyp = paket.Typ;
@@ -44,7 +44,7 @@ namespace Soldatec.BusinessClasses.ElArk.LeveransMetadata.Addml
 			// package passed in is completed in place, and that is the only path that sets
 			// PaketSkaKompletteras.
 			if (paket == null || IsLORVIRA)  //LORVIRA=BestallningBeskrivning
-				this.paketet = IsLORVIRA ? new Paket(PaketMetadatatyp.NormalLORVIRA) : new Paket(PaketMetadatatyp.Ej);
+				this.paketet = IsLORVIRA ? new Paket(PaketMetadatatyp.GammelMets) : new Paket(PaketMetadatatyp.Unknown);
             else
 			{
 				this.paketet = paket;
@@ -133,7 +133,7 @@ namespace Soldatec.BusinessClasses.ElArk.LeveransMetadata.Addml
 			paket.Kommentar = GetString(contentNode, "a:description", false);
 
 			// Only for this package type does the original batch ID start as the current one.
-			if (paket.Typ == Pakettyp.Turlista)
+			if (paket.Typ == Pakettyp.AdbProjekt47)
 				paket.BatchIDOriginal = paket.BatchIDAktuell;
 
 		}
@@ -169,7 +169,7 @@ namespace Soldatec.BusinessClasses.ElArk.LeveransMetadata.Addml
 						// consistent.
 						if (sokvag != null)
 							sokvag = sokvag.Replace("/", @"\");
-						if (paket.Typ == Pakettyp.Turlista)
+						if (paket.Typ == Pakettyp.AdbProjekt47)
 							flatfil = HittaEllerSkapaFil<GammalFlatfil>(paket, sokvag, filnamn);
 						else
 							flatfil = HittaEllerSkapaFil<NyFlatfil>(paket, sokvag, filnamn);
@@ -213,9 +213,9 @@ namespace Soldatec.BusinessClasses.ElArk.LeveransMetadata.Addml
 							// The format type decides which file class is created: XML schema and
 							// DTD, audio-visual media, or plain file.
 							sammaFiltyp = FileFormat.GetType(paket, filtyp);
-							if (sammaFiltyp == FileFormatType.XmlDTD || sammaFiltyp == FileFormatType.XmlSchema)
+							if (sammaFiltyp == FileFormatType.XmlRegister || sammaFiltyp == FileFormatType.Xml)
 								fil = HittaEllerSkapaFil<XmlFil>(paket, sokvag, filnamn);
-							else if (sammaFiltyp == FileFormatType.AVMedia)
+							else if (sammaFiltyp == FileFormatType.AudioVideo)
 								fil = HittaEllerSkapaFil<AudioVisuellFil>(paket, sokvag, filnamn);
 							else
 								fil = HittaEllerSkapaFil<Fil>(paket, sokvag, filnamn);
@@ -320,7 +320,7 @@ namespace Soldatec.BusinessClasses.ElArk.LeveransMetadata.Addml
 			
 			// For the old style, a definition is attached only to an already known file with the
 			// same name. Definitions without such a file are skipped without an error.
-			if (paket.Typ == Pakettyp.Turlista)
+			if (paket.Typ == Pakettyp.AdbProjekt47)
 			{
 				string filnamn = GetString(flatFileDefinition, "@name");
 				GammalFlatfil gammalFlatfil = paket.GamlaFlatfiler.FirstOrDefault(f => f.Filnamn == filnamn);
@@ -404,7 +404,7 @@ namespace Soldatec.BusinessClasses.ElArk.LeveransMetadata.Addml
 						Falt matchandeFalt = null;
 						// Field lookup must follow the package type, because old and new record
 						// types keep fields in different lists.
-						if (paketet.Typ == Pakettyp.Turlista)
+						if (paketet.Typ == Pakettyp.AdbProjekt47)
 							matchandeFalt = (posttyp as GammalPosttyp).GamlaFalt.FirstOrDefault(f => f.Namn == faltNamn);
 						else
 							matchandeFalt = (posttyp as NyPosttyp).NyaFalt.FirstOrDefault(f => f.Namn == faltNamn);
@@ -423,7 +423,7 @@ namespace Soldatec.BusinessClasses.ElArk.LeveransMetadata.Addml
 
 					Falt matchandeFalt = null;
 					string namn = null;
-					if (paketet.Typ == Pakettyp.Turlista)
+					if (paketet.Typ == Pakettyp.AdbProjekt47)
 					{
 						string namnPaRelateradFilen2 = namnPaRelateradFilen;
 						namnPaRelateradFilen = GetString(keyNode, "a:foreignKey/a:flatFileDefinitionReference/a:recordDefinitionReferences/a:recordDefinitionReference/@name", false);
@@ -456,7 +456,7 @@ namespace Soldatec.BusinessClasses.ElArk.LeveransMetadata.Addml
 			foreach (XmlNode fieldNode in fieldNodeList)
 			{
 				Falt falt;
-				if (paketet.Typ == Pakettyp.Turlista)
+				if (paketet.Typ == Pakettyp.AdbProjekt47)
 				{
 					falt = new GammaltFalt();
 					(falt as GammaltFalt).Niva = niva;
@@ -492,7 +492,7 @@ namespace Soldatec.BusinessClasses.ElArk.LeveransMetadata.Addml
 				faltidentitet = faltidentitet + 1;
 				falt.FaltID = faltidentitet;
 
-				if (paketet.Typ == Pakettyp.Turlista)
+				if (paketet.Typ == Pakettyp.AdbProjekt47)
 					(posttyp as GammalPosttyp).GamlaFalt.Add((GammaltFalt)falt);
 				//Kan inte hålla reda på om det kommer en primärnyckel från recordDefnitionToXsd förrän recordDefinition-noden
 				//har parsats klart, så denna information lastas in senare i metoden ParseFaltinformation.

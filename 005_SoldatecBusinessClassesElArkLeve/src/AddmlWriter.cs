@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Xml;
-using Soldatec.Definitions.ElArk;
 using Soldatec.Xml;
 using Soldatec.Text;
 
@@ -206,7 +205,7 @@ namespace Soldatec.BusinessClasses.ElArk.LeveransMetadata.Addml
             // P47 packages describe one definition and one type per physical flat file, named by
             // file name. Other packages instead get one definition and one type per record type,
             // named by the record type name.
-            if (paket.Typ == Pakettyp.P47)
+            if (paket.Typ == Pakettyp.AdbProjekt47)
             {
                 foreach (var flatfil in paket.AllaFlatfiler)
                 {
@@ -329,7 +328,7 @@ namespace Soldatec.BusinessClasses.ElArk.LeveransMetadata.Addml
 
             AddSimpleElement(fileFormatNode, "recordSeparator", flatfil.Postslutsmarkor);
 
-            if (flatfil.FilFormatInfo.Type == FileFormatType.Delimited)
+            if (flatfil.FilFormatInfo.Type == FileFormatType.Separated)
             {
                 // The separator exists only on NyFlatfil, so a delimited P47 file is expected to
                 // be a NyFlatfil here.
@@ -360,7 +359,7 @@ namespace Soldatec.BusinessClasses.ElArk.LeveransMetadata.Addml
 
             AddSimpleElement(fileFormatNode, "recordSeparator", flatfil.Postslutsmarkor);
 
-            if (flatfil.FilFormatInfo.Type == FileFormatType.Delimited)
+            if (flatfil.FilFormatInfo.Type == FileFormatType.Separated)
             {
                 AddSimpleElement(fileFormatNode, "fieldSeparatingChar", flatfil.Separationstecken);
             }
@@ -747,7 +746,7 @@ namespace Soldatec.BusinessClasses.ElArk.LeveransMetadata.Addml
             AddFieldType("date", node);
 
             // The extra field types are added only for P47 packages whose metadata is not Simple.
-            if (paket.Typ == Pakettyp.P47 && paket.Metadatatyp != PaketMetadatatyp.Simple)
+            if (paket.Typ == Pakettyp.AdbProjekt47 && paket.Metadatatyp != PaketMetadatatyp.Konverterat)
             {
                 AddFieldType("filler", node);
                 AddFieldType("packed_dec", node);
