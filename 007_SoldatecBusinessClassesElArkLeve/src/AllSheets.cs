@@ -13,20 +13,20 @@ internal static class AllSheets
     {
         switch (pakettyp)
         {
-            case Pakettyp.ExternADB:
+            case Pakettyp.Adb2012:
                 Sheet1.SetupAdbOrXml2010();
                 Sheet2.SetupExternAdb();
                 Sheet3.SetupExternAdb();
                 break;
-            case Pakettyp.ExternXML:
+            case Pakettyp.Xml2012:
                 Sheet1.SetupAdbOrXml2010();
                 Sheet2.SetupXml();
                 break;
-            case Pakettyp.Webb:
+            case Pakettyp.Webb2012:
                 Sheet1.SetupWebb();
                 Sheet2.SetupWebb();
                 break;
-            case Pakettyp.Intern:
+            case Pakettyp.AdbProjekt47:
                 Sheet1.SetupP47();
                 Sheet2.SetupIntern();
                 Sheet3.SetupIntern();

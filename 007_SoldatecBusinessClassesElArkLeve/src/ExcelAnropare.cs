@@ -15,12 +15,8 @@ public class ExcelAnropare
 
     public List<string> Fel { get; private set; } = new();
 
-    /// <summary>
-    /// EPPlus refuses to open packages until a license context is set.
-    /// </summary>
     public ExcelAnropare()
     {
-        ExcelPackage.License.SetNonCommercialPersonal("Soldatec");
     }
 
     public Paket LäsOchVerifiera(string excelfil) // Läs och verifiera
@@ -61,9 +57,9 @@ public class ExcelAnropare
         readSheets.ReadSheet1(tables[0]);
         readSheets.ReadSheet2(tables[1]);
 
-        // Only these two types have a third sheet; CheckSheetCount allows two, so tables[2] exists
-        // only when the workbook really has three sheets.
-        if (pakettyp == Pakettyp.Intern || pakettyp == Pakettyp.ExternADB)
+        // Only these two types have a third sheet; CheckSheetCount allows two, so it is read only
+        // when the workbook really has three sheets.
+        if ((pakettyp == Pakettyp.AdbProjekt47 || pakettyp == Pakettyp.Adb2012) && tables.Length > 2)
         {
             readSheets.ReadSheet3(tables[2]);
         }
@@ -115,7 +111,7 @@ public class ExcelAnropare
         ArgumentNullException.ThrowIfNull(fel);
 
         var table = new DataTable();
-        var workSheet = package.Workbook.Worksheets[sheet];
+        var workSheet = package.Workbook.Worksheets[sheet + 1]; // EPPlus 4 counts worksheets from 1
         if (workSheet.Dimension == null)
         {
             return table;
@@ -187,23 +183,23 @@ public class ExcelAnropare
         if (Sheet1.ReadValue(table1, 20).Equals("ra-intern",
                 StringComparison.OrdinalIgnoreCase))
         {
-            return Pakettyp.Intern;
+            return Pakettyp.AdbProjekt47;
         }
 
         if (table2.Columns[1].ColumnName.Equals("posttypnamn", StringComparison.OrdinalIgnoreCase))
         {
-            return Pakettyp.ExternADB;
+            return Pakettyp.Adb2012;
         }
 
         if (table2.Columns[3].ColumnName.Equals("schema/dtd", StringComparison.OrdinalIgnoreCase))
         {
-            return Pakettyp.ExternXML;
+            return Pakettyp.Xml2012;
         }
 
         if (table2.Columns[5].ColumnName.Equals("speltid (endast audio och video)",
                 StringComparison.OrdinalIgnoreCase))
         {
-            return Pakettyp.Webb;
+            return Pakettyp.Webb2012;
         }
 
         return Pakettyp.Unknown;

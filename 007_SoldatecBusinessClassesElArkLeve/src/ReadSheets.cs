@@ -45,7 +45,7 @@ public class ReadSheets
         paket.Arkivnamn = Sheet1.ReadValue(table, Sheet1.Arkivnamn);
         paket.Systemnamn = Sheet1.ReadValue(table, Sheet1.Systemnamn);
         paket.Startdatum = Sheet1.ReadDate(table, Sheet1.Startdatum);
-        if (paket.Typ == Pakettyp.Webb)
+        if (paket.Typ == Pakettyp.Webb2012)
         {
             // Web packages have no end date column, so the period is a single day.
             paket.Slutdatum = paket.Startdatum;
@@ -62,7 +62,7 @@ public class ReadSheets
             paket.Projektkod = Sheet1.ReadValue(table, Sheet1.Projektkod);
         }
 
-        if (paket.Typ == Pakettyp.Intern)
+        if (paket.Typ == Pakettyp.AdbProjekt47)
         {
             paket.BatchIDOriginal = Sheet1.ReadValue(table, Sheet1.BatchIDOriginal);
             // For internal packages the current batch starts as the original, while the new batch
@@ -129,11 +129,11 @@ public class ReadSheets
             }
 
             Fil fil = null;
-            if (fileType == FileFormatType.ADB || fileType == FileFormatType.Flatfil)
+            if (fileType == FileFormatType.Fixed || fileType == FileFormatType.Separated)
             {
                 fil = ReadSheet2Flatfil(row);
             }
-            else if (fileType == FileFormatType.XML || fileType == FileFormatType.XML2010)
+            else if (fileType == FileFormatType.Xml || fileType == FileFormatType.XmlRegister)
             {
                 fil = ReadSheet2XmlFil(row);
             }
@@ -149,7 +149,7 @@ public class ReadSheets
             fil.Filnamn = filnamn;
             fil.Filformat = row.Read(Sheet2.Filtyp);
 
-            if (paket.Typ == Pakettyp.Intern)
+            if (paket.Typ == Pakettyp.AdbProjekt47)
             {
                 fil.Sokvag = "";
             }
@@ -162,7 +162,7 @@ public class ReadSheets
             fil.Teckenuppsattning = row.Read(Sheet2.Teckenuppsattning);
             LasOchValideraFilstorlek(row.Read(Sheet2.Storlek), fil);
 
-            if (paket.Typ != Pakettyp.Webb)
+            if (paket.Typ != Pakettyp.Webb2012)
             {
                 fil.InnehallOchTidpunkt = row.Read(Sheet2.InnehallOchTidpunkt);
                 fil.Populationsbeskrivning = row.Read(Sheet2.Populationsbeskrivning);
@@ -176,7 +176,7 @@ public class ReadSheets
             // the header.
             fil.RadIExcel = row_index + 2; // 1-based and one header row
             fil.Paket = paket;
-            if (fil.Paket.Typ == Pakettyp.Webb)
+            if (fil.Paket.Typ == Pakettyp.Webb2012)
             {
                 fil.Speltid = row.Read(Sheet2.Speltid);
             }
@@ -191,7 +191,7 @@ public class ReadSheets
         ArgumentNullException.ThrowIfNull(row);
 
         Flatfil flatfil;
-        if (paket.Typ == Pakettyp.Intern)
+        if (paket.Typ == Pakettyp.AdbProjekt47)
         {
             flatfil = new GammalFlatfil();
         }
@@ -311,7 +311,7 @@ public class ReadSheets
                     blankLineCount = 0;
                 }
 
-                if (paket.Typ == Pakettyp.Intern && !string.IsNullOrEmpty(row.Read(Sheet3.Filnamn)))
+                if (paket.Typ == Pakettyp.AdbProjekt47 && !string.IsNullOrEmpty(row.Read(Sheet3.Filnamn)))
                 {
                     // In internal sheets a file name cell starts a new file, and following rows
                     // without one belong to it.
@@ -339,7 +339,7 @@ public class ReadSheets
                 if (posttyp != null)
                 {
                     var falt = ReadSheet3Falt(row, posttyp);
-                    if (paket.Typ == Pakettyp.Intern && falt != null)
+                    if (paket.Typ == Pakettyp.AdbProjekt47 && falt != null)
                     {
                         ReadSheets.SetupRepeterandeGrupp(falt as GammaltFalt, ref repeterandeGrupp);
                     }
@@ -388,7 +388,7 @@ public class ReadSheets
             return null;
         }
 
-        if (paket.Typ == Pakettyp.Intern)
+        if (paket.Typ == Pakettyp.AdbProjekt47)
         {
             GammaltFalt falt;
             var datatyp = row.Read(Sheet3.Datatyp).ToLower();
@@ -423,7 +423,7 @@ public class ReadSheets
         Posttyp posttyp;
         // An internal record type is dropped and yields null unless exactly one old flat file has
         // the current file name.
-        if (paket.Typ == Pakettyp.Intern)
+        if (paket.Typ == Pakettyp.AdbProjekt47)
         {
             var gamlaPosttyp = new GammalPosttyp {
                 NyttFilnamn = row.Read(Sheet3.NyttFilnamn)
@@ -467,7 +467,7 @@ public class ReadSheets
         LasOchValideraFaltLangd(row.Read(Sheet3.Langd), falt);
         falt.Beskrivning = row.Read(Sheet3.Faltbeskrivning);
 
-        if (paket.Typ == Pakettyp.Intern)
+        if (paket.Typ == Pakettyp.AdbProjekt47)
         {
             var gammaltFalt = falt as GammaltFalt;
             var gammalPosttyp = posttyp as GammalPosttyp;
