@@ -58,9 +58,9 @@ namespace Soldatec.BusinessClasses.ElArk.LeveransMetadata.FenriZa
             NamespaceManager.AddNamespace("xl", "http://www.w3.org/1999/xlink"); //Denna efterfrågas lite senare.
 
 
-            paket = new Paket(PaketMetadatatyp.EltekniskBeskrivning);
+            paket = new Paket(PaketMetadatatyp.GammelMets);
             ParseMetadata();
-            paket.Typ = Pakettyp.LorviraEld;
+            paket.Typ = Pakettyp.Scb;
             ParsePaket();
 
             return paket;
