@@ -49,7 +49,7 @@ public class Paketlogg
             // errors; for other types they count as errors, warnings included.
             return PaketMetadatatyp switch
             {
-                PaketMetadatatyp.Process or PaketMetadatatyp.Aik => AntalFilkontrollFel,
+                PaketMetadatatyp.MetsEardUtanAddml or PaketMetadatatyp.MetsEardMedAddml => AntalFilkontrollFel,
                 _ => AntalFilkontrollFel + ChecksummaFel.Count,
             };
         }
@@ -66,7 +66,7 @@ public class Paketlogg
         {
             return PaketMetadatatyp switch
             {
-                PaketMetadatatyp.Process or PaketMetadatatyp.Aik => antalVarningarFörutomChecksumma + ChecksummaFel.Count,
+                PaketMetadatatyp.MetsEardUtanAddml or PaketMetadatatyp.MetsEardMedAddml => antalVarningarFörutomChecksumma + ChecksummaFel.Count,
                 _ => antalVarningarFörutomChecksumma,
             };
         }

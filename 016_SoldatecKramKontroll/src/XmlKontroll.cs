@@ -97,14 +97,14 @@ public class XmlKontroll : Baskontroll
 
                 KontrolleraAttSchemanÄrLokala(xmlValidator.XmlDokument, logg);
 
-                if (Paket.Typ == Pakettyp.EARD || Paket.Typ == Pakettyp.ESS)
+                if (Paket.Typ == Pakettyp.Erms || Paket.Typ == Pakettyp.Personnel)
                 {
                     // Attachments and counts are read only from XML that validated without errors.
                     if (logg.XmlErrorCount == 0)
                     {
                         KontrolleraAttBilagorFinnsIMetadata(xmlValidator.XmlDokument, logg);
                         // Case and document counts apply only to EARD, not ESS.
-                        if (Paket.Typ == Pakettyp.EARD)
+                        if (Paket.Typ == Pakettyp.Erms)
                         {
                             var ah = HamtaAntalArendenHandlingar(xmlValidator.XmlDokument);
                             AntalArenden += ah.AntalArenden;

@@ -144,7 +144,7 @@ namespace Soldatec.Kram.Kontroll.Flatfiler
         {
             // A fresh log is created before validating the arguments, so errors for a missing name
             // or separator land in this new log.
-            Paketlogg = new Flatfilspaketlogg(PaketMetadatatyp.Verifieringslista, false, false, true);
+            Paketlogg = new Flatfilspaketlogg(PaketMetadatatyp.Unknown, Globals.MaxAntalLoggRader, false, false, true);
             aktuellFillogg = new Flatfilslogg(Paketlogg, null);
 
             aktuellFillogg.Flatfil = new NyFlatfil { Filnamn = AktuelltFilnamnMedSokvag };

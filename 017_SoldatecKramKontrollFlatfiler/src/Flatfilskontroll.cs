@@ -70,7 +70,7 @@ public class Flatfilskontroll : Baskontroll, IFlatfilskontroll
         grundkontroll.Paketlogg = Flatfilspaketlogg;
         // The folder and file base check, including checksums, runs only for SIP packages.
         // Checksums are skipped for the pre-conversion check.
-        if (paket.Typ == Pakettyp.SIP)
+        if (paket.Typ == Pakettyp.AdbProjekt47)
         {
             var parameter = new GrundkontrollInput
             {
@@ -120,7 +120,7 @@ public class Flatfilskontroll : Baskontroll, IFlatfilskontroll
             if (!KontrolleraFlatfil(_fil, _fil.FilnamnMedTotalSokvag))
                 continue;
 
-            if (Paket.Typ == Pakettyp.SIP)
+            if (Paket.Typ == Pakettyp.AdbProjekt47)
                 KontrolleraFilensPosttyper();
 
             // The success lists read the flags set by KontrolleraFlatfil and the line ending
@@ -156,10 +156,10 @@ public class Flatfilskontroll : Baskontroll, IFlatfilskontroll
         if (aktuelltRadnr == aktuellFil.AntalPoster)
             aktuellFillogg.HalsokontrollKorrektlista.Add($"Antal poster stämmer: {aktuelltRadnr}.");
 
-        if (aktuellFil.FilFormatInfo.Type == FileFormatType.FixedFormat && filensRaderHarKorrektLangd)
+        if (aktuellFil.FilFormatInfo.Type == FileFormatType.Fixed && filensRaderHarKorrektLangd)
             aktuellFillogg.HalsokontrollKorrektlista.Add("Alla rader i filen har korrekt längd.");
 
-        if (aktuellFil.FilFormatInfo.Type == FileFormatType.SeparatedFile && antalSeparatedKolumnerStammer)
+        if (aktuellFil.FilFormatInfo.Type == FileFormatType.Separated && antalSeparatedKolumnerStammer)
             aktuellFillogg.HalsokontrollKorrektlista.Add("Alla rader i filen har rätt antal kolumner.");
 
         var kontrolleratPrimärnyckel = false;
@@ -196,7 +196,7 @@ public class Flatfilskontroll : Baskontroll, IFlatfilskontroll
             
         // The second message is added without checking KontrolleraFilensPosttyper, so it can
         // appear next to a warning about a missing record type.
-        if (Paket.Typ == Pakettyp.SIP && allaRaderIFilenharkorrektPosttyp)
+        if (Paket.Typ == Pakettyp.AdbProjekt47 && allaRaderIFilenharkorrektPosttyp)
         {
             aktuellFillogg.HalsokontrollKorrektlista.Add("Alla rader i filen har korrekta posttyper.");
             aktuellFillogg.HalsokontrollKorrektlista.Add("Alla posttyper som anges i metadata återfinns i filen.");
@@ -371,7 +371,7 @@ public class Flatfilskontroll : Baskontroll, IFlatfilskontroll
     private bool KontrolleraOmRadenHarKorrektLangd(byte[] rad)
     {
         bool radenHarKorrektLängd = false;
-        if ((aktuellFil.FilFormatInfo.Type == Soldatec.BusinessClasses.ElArk.LeveransMetadata.FileFormatType.FixedFormat)
+        if ((aktuellFil.FilFormatInfo.Type == Soldatec.BusinessClasses.ElArk.LeveransMetadata.FileFormatType.Fixed)
             && (aktuellPosttyp.Postlangd != rad.Length))
         {
             // A row shorter than the stated length is always wrong, and rows of a NyFlatfil must
@@ -465,7 +465,7 @@ public class Flatfilskontroll : Baskontroll, IFlatfilskontroll
             return;
         }
 
-        if (aktuellFil.FilFormatInfo.Type == FileFormatType.SeparatedFile)
+        if (aktuellFil.FilFormatInfo.Type == FileFormatType.Separated)
         {
             HalsokontrolleraSepareradRad(rad);
         }

@@ -324,7 +324,7 @@ public class Flatfilslogg
         AddRadFelEllerVarning(1, false, feltyp, radnr, kolumn, posttypsnamn, beskrivning);
     }
 
-    public void AddTeckenanalysRadvarning(string feltyp, int radnr, int kolumn, string posttypsnamn, string beskrivning)
+    public void AddTeckenanalysRadvarning(string feltyp, int radnr, int kolumn, string posttypsnamn, string beskrivning = null)
     {
         AddRadFelEllerVarning(1, true, feltyp, radnr, kolumn, posttypsnamn, beskrivning);
     }
@@ -339,12 +339,12 @@ public class Flatfilslogg
         AddRadFelEllerVarning(2, true, feltyp, radnr, kolumn, posttypsnamn, beskrivning);
     }
 
-    public void AddFaltavskiljarkontrollRadfel(string feltyp, int radnr, int kolumn, string posttypsnamn, string beskrivning)
+    public void AddFaltavskiljarkontrollRadfel(string feltyp, int radnr, int kolumn, string posttypsnamn, string beskrivning = null)
     {
         AddRadFelEllerVarning(3, false, feltyp, radnr, kolumn, posttypsnamn, beskrivning);
     }
 
-    public void AddFaltavskiljarkontrollRadvarning(string feltyp, int radnr, int kolumn, string posttypsnamn, string beskrivning)
+    public void AddFaltavskiljarkontrollRadvarning(string feltyp, int radnr, int kolumn, string posttypsnamn, string beskrivning = null)
     {
         AddRadFelEllerVarning(3, true, feltyp, radnr, kolumn, posttypsnamn, beskrivning);
     }
@@ -414,7 +414,7 @@ public class Flatfilslogg
     /// Anything other than Avvikelsetyp.Varning is counted as an error. Entries are keyed by the
     /// character's decimal code, one entry per character.
     /// </summary>
-    public void AddTeckenAvvikelse(Avvikelsetyp typ, int teckenIDecimalform, int radnr, int kolumn, string posttypsnamn, string beskrivning)
+    public void AddTeckenAvvikelse(Avvikelsetyp typ, int teckenIDecimalform, int radnr, int kolumn, string posttypsnamn, string beskrivning = null)
     {
         List<Teckenlogg> list;
         if (typ == Avvikelsetyp.Varning)

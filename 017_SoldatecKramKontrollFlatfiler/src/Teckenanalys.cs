@@ -73,7 +73,7 @@ public class Teckenanalys : ITeckenanalys
     {
       byte tecken = radForAnalys[i];
       // endast teckenanalys på den del av raden som inte är fältavskiljare (på EBCDIC-raden omvandlad till ASCII, för jämförelse i listan mot korrekt fältavskiljare)
-      if (data.Fil.FilFormatInfo.Type != FileFormatType.Flatfil ||
+      if (data.Fil.FilFormatInfo.Type != FileFormatType.Separated ||
         tecken != data.Fil.SeparationsteckenAsChar)
       {
         if (!settings.Iso88591TeckenSomÄrGodkända.Contains(tecken))
@@ -104,7 +104,7 @@ public class Teckenanalys : ITeckenanalys
       teckenposition++;
       char tecken = utf8Rad[i];
       // endast teckenanalys på den del av raden som inte är fältavskiljare
-      if (data.Fil.FilFormatInfo.Type != FileFormatType.Flatfil ||
+      if (data.Fil.FilFormatInfo.Type != FileFormatType.Separated ||
         tecken != data.Fil.SeparationsteckenAsChar)
       {
         int utf32Tecken = tecken;

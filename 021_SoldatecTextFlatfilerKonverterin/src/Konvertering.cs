@@ -125,11 +125,11 @@ namespace Soldatec.Text.Flatfiler.Konvertering
             Radslutstyp radslutstyp;
             if (aktuellFil.Postslutsmarkor == "LF") 
             {
-                radslutstyp = Radslutstyp.LineFeed;
+                radslutstyp = Radslutstyp.LF;
             } 
             else 
             {
-                radslutstyp = Radslutstyp.CarriageReturnLineFeed;
+                radslutstyp = Radslutstyp.CRLF;
             }
 
             radensTeckenuppsattning = aktuellFil.Teckenuppsattning;
