@@ -92,8 +92,7 @@ namespace Soldatec.Text.Flatfiler.Konvertering
 
             if (Konverteringsflaggor.Metadatakonvertering)
             {
-                Metadatakonvertering metadatakonvertering = new Metadatakonvertering();
-                konverteratPaket = metadatakonvertering.ForkonverteraPaket(Paket, Konverteringsflaggor);
+                konverteratPaket = Metadatakonvertering.ForkonverteraPaket(Paket, Konverteringsflaggor);
             }
             else
             {
