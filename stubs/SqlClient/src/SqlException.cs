@@ -1,0 +1,14 @@
+// STAND-IN for Microsoft.Data.SqlClient.SqlException (see SqlConnection.cs).
+using System.Data.Common;
+
+namespace Microsoft.Data.SqlClient
+{
+    public sealed class SqlException : DbException
+    {
+        internal SqlException(string message, int number)
+            : base(message)
+        {
+            HResult = number;
+        }
+    }
+}
