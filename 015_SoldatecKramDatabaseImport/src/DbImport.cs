@@ -90,7 +90,7 @@ namespace Soldatec.Kram.DatabaseImport
             // cannot read or write outside them.
             KontrolleraAttSokvagenLiggerIMappen(settings.FormatFileFolder, lokalSokvagTillFormatfil);
             KontrolleraAttSokvagenLiggerIMappen(settings.DataFileFolder,
-                Path.Combine(settings.DataFileFolder, flatfil.FilnamnMedSokvag));
+                Path.Combine(settings.DataFileFolder, flatfil.FilnamnMedSokvag.Replace('\\', Path.DirectorySeparatorChar)));
             //Skapa formatfilen till Bulk Insert
             try
             {
@@ -109,7 +109,7 @@ namespace Soldatec.Kram.DatabaseImport
             var formatfilenshelaSokvagSomDatabasServerKanForsta =
                 lokalSokvagTillFormatfil.Replace(settings.RootFolder, settings.RootShare);
             var tabellensHelaSokvag = settings.DataFileFolder.Replace(settings.RootFolder, settings.RootShare);
-            tabellensHelaSokvag = Path.Combine(tabellensHelaSokvag, flatfil.FilnamnMedSokvag);
+            tabellensHelaSokvag = Path.Combine(tabellensHelaSokvag, flatfil.FilnamnMedSokvag.Replace('\\', Path.DirectorySeparatorChar));
             // Anything other than UTF-8 is read in the server's ANSI code page; 65001 is the UTF-8
             // code page.
             var kodsida = "ACP";
@@ -252,9 +252,9 @@ namespace Soldatec.Kram.DatabaseImport
 
                 faltLangd = ReturneraFaltLangd(falt, flatfil.Teckenuppsattning);
 
-                if (flatfil.FilFormatInfo.Type == FileFormatType.SeparationChar)
+                if (flatfil.FilFormatInfo.Type == FileFormatType.Separated)
                 {
-                    string fieldTerminator = flatfil.Separationstecken;
+                    string fieldTerminator = System.Security.SecurityElement.Escape(flatfil.Separationstecken.Replace("\t", "\\t"));
                     //Om detta är det sista fältet så använder vi poststutsmarkören
                     if (flatfil.Posttyper.First().Falts.Last() == falt)
                     {
@@ -278,7 +278,7 @@ namespace Soldatec.Kram.DatabaseImport
             }
 
             //Om det är en fil med fast postlängd måste sluttermineringsfältet läggas till
-            if (flatfil.FilFormatInfo.Type == FileFormatType.FixedLength)
+            if (flatfil.FilFormatInfo.Type == FileFormatType.Fixed)
             {
                 LaggTillSkriptet(radbrytning, sb, "<FIELD ID=\"TerminatorField\" xsi:type=\"CharTerm\" TERMINATOR=\"" + postslutsmarkor + "\" />",
                     3);
@@ -450,10 +450,10 @@ namespace Soldatec.Kram.DatabaseImport
             int i, x;
             ArgumentNullException.ThrowIfNull(conStr);
 
-            i = conStr.IndexOf(";database=", StringComparison.Ordinal);
+            i = conStr.IndexOf(";database=", StringComparison.OrdinalIgnoreCase);
             var foreStr = conStr.Substring(0, i + 10);
             x = conStr.IndexOf(';', i + 1);
-            var efterStr = conStr.Substring(x);
+            var efterStr = x < 0 ? "" : conStr.Substring(x);
 
             return foreStr + databasnamn + efterStr;
         }
