@@ -20,8 +20,8 @@ namespace Soldatec.Kram.Kontroll.Pdf
             this.fileSystem = fileSystem;
         }
         /// <summary>
-        /// Exceptions other than PdfKontrollException propagate to the caller; files still in the
-        /// temp folder are then not moved back.
+        /// Exceptions other than PdfKontrollException propagate to the caller, after the files of
+        /// the batch being checked are moved back from the temp folder.
         /// </summary>
         public PdfKontrollLogg Kontrollera(Paket paket)
         {
@@ -30,14 +30,15 @@ namespace Soldatec.Kram.Kontroll.Pdf
             ArgumentNullException.ThrowIfNull(paket, nameof(paket));
 
             var result = new PdfKontrollLogg();
-            var pdfFiler = paket.AllaFilerUtomMetadatafiler.Where(fil => fil.FilFormatInfo.Type == FileFormatType.pdf).ToList();
+            var pdfFiler = paket.AllaFilerUtomMetadatafiler.Where(fil => fil.FilFormatInfo.Type == FileFormatType.Pdf).ToList();
             
             // Batches share one veraPDF flavour, e.g. "pdf/a 2b" and "pdf 1.7" form separate
             // groups.
             var groupedPdfFiles = pdfFiler
                 .GroupBy(fil => (fil.FilFormatInfo.ApprovedName + " " + fil.Version).Trim());
 
-            // Throws if the package has no PDF files, since First is called on an empty list.
+            if (pdfFiler.Count == 0)
+                return result;
             var pdfRootPath = GetPdfRootPath(pdfFiler);
 
             try
@@ -85,15 +86,13 @@ namespace Soldatec.Kram.Kontroll.Pdf
                 var report = pdfValidator.ValidateWithDetailedReportAsync(tempPath, args).Result;
                 AddReportToPdfKontrollLogg(report, result, pdfBatch, tempPath);
             }
-            catch (AggregateException exception)
+            catch (Exception exception)
             {
-                // Other exceptions rethrow without restoring the files, leaving the temp folder
-                // behind.
                 if (exception.InnerException is VeraPdfException)
                 {
                     Log.Information("Fel från VeraPDF, försöker flytta tillbaka filerna från tempkatalogen.");
-                    MoveFilesBackFromTempFolder(pdfBatch, tempPath);
                 }
+                MoveFilesBackFromTempFolder(pdfBatch, tempPath);
 
                 throw;
             }
@@ -106,7 +105,7 @@ namespace Soldatec.Kram.Kontroll.Pdf
             var firstPdf = allPdfFiles.First();
             // Strips the relative part off the full path, e.g. "D:\p\doc\a.pdf" minus "doc\a.pdf"
             // gives "D:\p".
-            return firstPdf.FilnamnMedTotalSokvag.Replace(firstPdf.FilnamnMedSokvag, "").Trim(System.IO.Path.DirectorySeparatorChar);
+            return firstPdf.FilnamnMedTotalSokvag.Replace(firstPdf.FilnamnMedSokvag.Replace('\\', System.IO.Path.DirectorySeparatorChar), "").TrimEnd(System.IO.Path.DirectorySeparatorChar);
         }
 
         private string MoveFilesToTempFolder(IEnumerable<Fil> pdfFiles, string rootPath)
@@ -231,22 +230,22 @@ namespace Soldatec.Kram.Kontroll.Pdf
 
         private static void LogPdfA(Job job, PdfFilslogg logg)
         {
-            logg.IsValid = job.ValidationReport.IsCompliant;
+            logg.IsValid = job.ValidationReport?.IsCompliant ?? false;
             LogAnyJobException(job, logg);
-            logg.Message += job.ValidationReport.Statement;
+            logg.Message += job.ValidationReport?.Statement;
         }
 
         private static void LogRegularPdf(Job job, PdfFilslogg logg)
         {
             // With checks off, a parse failure shows only as a task result type or exception
             // message.
-            logg.IsValid = string.IsNullOrEmpty(job.TaskResult.Type) && string.IsNullOrEmpty(job.TaskResult.ExceptionMessage);
+            logg.IsValid = string.IsNullOrEmpty(job.TaskResult?.Type) && string.IsNullOrEmpty(job.TaskResult?.ExceptionMessage);
             LogAnyJobException(job, logg);
         }
 
         private static void LogAnyJobException(Job job, PdfFilslogg logg)
         {
-            if(!string.IsNullOrEmpty(job.TaskResult.ExceptionMessage))
+            if(!string.IsNullOrEmpty(job.TaskResult?.ExceptionMessage))
             {
                 // Known veraPDF messages are replaced with readable Swedish text; others are
                 // copied as they are.
@@ -275,8 +274,9 @@ namespace Soldatec.Kram.Kontroll.Pdf
             
             if (filformat == "pdf/a")
             {
-                // The version becomes the flavour, e.g. "2B" becomes "--flavour 2b".
-                args += "--flavour " + new string(pdfFil.Version.ToLower().Where(char.IsLetterOrDigit).ToArray());
+                // The version becomes the flavour, e.g. "2B" becomes "--flavour 2b"; without a
+                // version, flavour 0 lets veraPDF take the one the file declares.
+                args += "--flavour " + new string((pdfFil.Version ?? "0").ToLower().Where(char.IsLetterOrDigit).ToArray());
             } 
             else
             {
