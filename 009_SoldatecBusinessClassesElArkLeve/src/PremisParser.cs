@@ -1,4 +1,3 @@
-using Soldatec.BusinessClasses.ElArkBussinessLibrary.LeveransMetadata.Konstanter;
 using System;
 using System.Diagnostics.CodeAnalysis;
 using System.IO;
@@ -210,7 +209,7 @@ namespace Soldatec.BusinessClasses.ElArk.LeveransMetadata.Premis
                 // file uses that prefix.
                 if (lastChildName == "premis:eventOutcomeDetail")
                 {
-                    event_.EventOutcomeDetailNote = GetString(nodeEvent, "a:eventOutcomeInformation/a:eventOutcomeDetail/a:eventOutcomeDetailNote", mandatory: false);
+                    event_.EventOutcomeDetailNote = GetString(nodeEvent, "a:eventOutcomeInformation/a:eventOutcomeDetail/a:eventOutcomeDetailNote", isMandatory: false);
                 }
 
                 string filInfo = "";
@@ -235,7 +234,7 @@ namespace Soldatec.BusinessClasses.ElArk.LeveransMetadata.Premis
                     string linkingObjectRole = GetString(
                         linkingObjectIdentifierNode,
                         "a:linkingObjectRole",
-                        mandatory: false);
+                        isMandatory: false);
 
                     if (!string.IsNullOrEmpty(linkingObjectRole))
                     {

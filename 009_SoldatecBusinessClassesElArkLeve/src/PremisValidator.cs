@@ -1,4 +1,3 @@
-using Soldatec.BusinessClasses.ElArkBussinessLibrary.LeveransMetadata.Konstanter;
 using System;
 using System.Xml;
 using System.Xml.Schema;
