@@ -67,7 +67,7 @@ public abstract class MetadataFaltlogg
 
         // File deliveries reference foreign keys as file.record.field, other package types as
         // record.field, so the messages differ.
-        if (falt.Paket.Typ == Pakettyp.PaketTypFilleverans)
+        if (falt.Paket.Typ == Pakettyp.AdbProjekt47)
         {
             FrammandeNyckelTillatetVarde = Validations.New("Det går inte att hitta filen, posttypen eller fältet som den främmande nyckeln refererar till.",
                 "Främmande nyckel har formen <Refererat filnamn>.<Refererat postnamn>.<Refererat fältnamn>");

@@ -90,13 +90,13 @@ public class MetadataFillogg
         // Generella regler för alla leveranstyper, OBS ordningen i koden styr ordningen i felloggen
         FilnamnExistens = Validations.New("Filnamn saknas i flik 2.");
         FilnamnNamnKonvention = Validations.New("Filnamnet följer inte namnkonventionen.", "Filnamnet följer namnkonventionen.");
-        if (fil.Paket.Metadatatyp == PaketMetadatatyp.Metadatatyp5
+        if (fil.Paket.Metadatatyp == PaketMetadatatyp.Excel
             && fil.Paket.IsFlatfilsleverans)
             FilnamnLangd = Validations.New("Filnamnet är längre än 50 tecken.", "Filnamnet är kortare eller lika med 50 tecken långt.", MetadataFeltyp.Varning);
 
         // For extended and simple packages, or when all file types are allowed by setting, a wrong
         // file type is only a warning; otherwise it is an error.
-        if (fil.Paket.Typ == Pakettyp.PaketTypUtökad || fil.Paket.Typ == Pakettyp.PaketTypEnkel || DP7TillåtAllaFiltyper)
+        if (fil.Paket.Typ == Pakettyp.Xml2012 || fil.Paket.Typ == Pakettyp.Webb2012 || DP7TillåtAllaFiltyper)
             FilformatTillatetVarde = Validations.New("Filtypen är inte i målformat.", "Filtypen är i målformat.", MetadataFeltyp.Varning);
         else
             FilformatTillatetVarde = Validations.New("Filtypen är inte tillåten.", "Filtypen är tillåten.");
@@ -111,7 +111,7 @@ public class MetadataFillogg
 
 
         // XML schema, XSLT and CSS rules are skipped for metadata type 4.
-        if (fil is XmlFil && fil.Paket.Metadatatyp != PaketMetadatatyp.Metadatatyp4)
+        if (fil is XmlFil && fil.Paket.Metadatatyp != PaketMetadatatyp.MetsEardUtanAddml)
         {
             XmlSchemaExistens = Validations.New("Schema/DTD saknas.");
             XmlSchemaFilFinns = Validations.New("Schema/DTD-filnamnet finns inte i kolumnen FILNAMN");
@@ -122,7 +122,7 @@ public class MetadataFillogg
         FilStorlekExistens = Validations.New("Filstorlek saknas.");
         FilStorlekTillatetVarde = Validations.New("Filstorlek är inte angiven som en integer eller har ett felaktigt värde.", "Filstorlek är angiven som en integer.");
 
-        if (fil.Paket.Metadatatyp != PaketMetadatatyp.Metadatatyp4)
+        if (fil.Paket.Metadatatyp != PaketMetadatatyp.MetsEardUtanAddml)
         {
             // Character set is only checked for text formats; a file with no format info gets no
             // character set rules.
@@ -149,11 +149,11 @@ public class MetadataFillogg
             SpeltidExistens = Validations.New("Speltid saknas.");
         }
 
-        if (fil.Paket.Typ == Pakettyp.PaketTypEnkel)
+        if (fil.Paket.Typ == Pakettyp.Webb2012)
            SokvagExistens = Validations.New("Sökväg saknas. Om filen är en dokumentationsfil så kan du bortse från varningen.", null, MetadataFeltyp.Varning);
 
         // Speltidsvalidering ska endast göras för paket av typen "Komplett metadataleverans av annat slag än 5"
-        if (fil.Paket.Typ == Pakettyp.PaketTypEnkel && !string.IsNullOrWhiteSpace(fil.Speltid))
+        if (fil.Paket.Typ == Pakettyp.Webb2012 && !string.IsNullOrWhiteSpace(fil.Speltid))
             SpeltidTillatetVarde = Validations.New("Speltid ej angiven enligt formatet hh:mm:ss.", "Speltid är korrekt angiven enligt formatet hh:mm:ss.");
 
 

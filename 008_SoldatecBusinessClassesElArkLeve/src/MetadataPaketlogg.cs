@@ -20,7 +20,7 @@ public class MetadataPaketlogg
         if (paket == null) throw new ArgumentNullException("paket");
         Paket = paket;
 
-        if (Paket.Metadatatyp == PaketMetadatatyp.IPJson)
+        if (Paket.Metadatatyp == PaketMetadatatyp.Excel)
         {
             // IP-JSON
             ObligatoriskaFaltIFlik1 = Validations.New(null, "Obligatoriska celler är ifyllda i flik 1.");
@@ -41,7 +41,7 @@ public class MetadataPaketlogg
         Leveransspecifikation = Validations.New("Leveransspecifikation saknas.");
         // Contact checks exist only for non-archiving deliveries; for archiving packages these
         // properties stay null and must not be read unguarded.
-        if (paket.Typ != Pakettyp.Arkivering)
+        if (paket.Typ != Pakettyp.AdbProjekt47)
         {
             if (!Paket.IsEard)
             {
@@ -70,7 +70,7 @@ public class MetadataPaketlogg
         }
         // A withdrawal has one date, so SlutDatumkolumn stays null for Uttag and any reader must
         // allow for that.
-        if (paket.Typ == Pakettyp.Uttag)
+        if (paket.Typ == Pakettyp.Webb2012)
         {
             StartDatumkolumn = Validations.New($"Uttagsdatum följer INTE {tillatnaDatumFormat}", $"Uttagsdatum följer {tillatnaDatumFormat}");
         }
@@ -81,7 +81,7 @@ public class MetadataPaketlogg
         }
         // For archiving the original batch ID check is created here; the later Batch-ID assignment
         // skips archiving so this message is kept.
-        if (paket.Typ == Pakettyp.Arkivering)
+        if (paket.Typ == Pakettyp.AdbProjekt47)
         {
             BatchIDOriginalkolumn = Validations.New("Batch-ID för originalleverans saknas.");
             if (!paket.IsEndastArkivering)
@@ -97,7 +97,7 @@ public class MetadataPaketlogg
         }
 
         Projektkodkolumn = Validations.New("Projektkod saknas.");
-        if (Paket.Typ != Pakettyp.Arkivering)
+        if (Paket.Typ != Pakettyp.AdbProjekt47)
         {
             // Non-archiving packages get a plain batch ID check instead of the original-delivery
             // wording.
@@ -112,7 +112,7 @@ public class MetadataPaketlogg
             PostslutsMarkorer = Validations.New("Leveransen blandar postslutsmarkörerna CRLF och LF, endast en postslutsmarkör är tillåten per leverans.", "Leveransen blandar inte postslutsmarkörer.");
         }
 
-        if (Paket.Metadatatyp == PaketMetadatatyp.IPJson)
+        if (Paket.Metadatatyp == PaketMetadatatyp.Excel)
         {
             FilDubbletterIPaketet = new MetadataFelLista<string>("Följande filer finns mer än en gång i flik 2:", "Samtliga filnamn är unika i flik 2.");
         }
@@ -132,7 +132,7 @@ public class MetadataPaketlogg
         FilerIFlik3MenInteIFlik2 = new MetadataFelLista<string>("Följande namn på sekventiella filer finns i flik 3 men saknas i flik 2 (sekventiella filer ska ha filtypen 'fixed'):",
             "Samtliga namn på sekventiella filer i flik 3 finns med i flik 2.");
 
-        if (Paket.Metadatatyp == PaketMetadatatyp.IPJson)
+        if (Paket.Metadatatyp == PaketMetadatatyp.Excel)
         {
             PosttypsDubbletter = new MetadataFelLista<string>("Följande posttyper är angivna mer än en gång i flik 3:", "Samtliga posttypsnamn är unika i flik 3");
         }
@@ -148,7 +148,7 @@ public class MetadataPaketlogg
         Validations.Add(FiltyperGemensamTeckenuppsättning);
 
         // arkivering
-        if (paket.Typ == Pakettyp.Arkivering)
+        if (paket.Typ == Pakettyp.AdbProjekt47)
         {
             Validations.Add(FilDubbletterIFlik3);
             Validations.Add(FilerIFlik2MenInteIFlik3);
@@ -164,7 +164,7 @@ public class MetadataPaketlogg
             Validations.Add(PosttypsDubbletter);
             // The tab 2 and tab 3 record type comparisons only apply when the metadata comes as
             // IP-JSON.
-            if (paket.Metadatatyp == PaketMetadatatyp.IPJson)
+            if (paket.Metadatatyp == PaketMetadatatyp.Excel)
             {
                 Validations.Add(PosttyperIFlik2MenInteIFlik3);
                 Validations.Add(PosttyperIFlik3MenInteIFlik2);
@@ -374,7 +374,7 @@ public class MetadataPaketlogg
             // Duplicate files are counted from FelLista as well as through EnklaFel, so an entry
             // here may also show in EnklaFel if HamtaEnklaFel includes list items.
             antal += FilDubbletterIPaketet.FelLista.Count;
-            if (Paket.Typ == Pakettyp.Arkivering)
+            if (Paket.Typ == Pakettyp.AdbProjekt47)
             {
                 // arkivering (utöver FilDubbletterIPaketet från EnklaFel)
                 antal += FilDubbletterIFlik3.FelLista.Count;
@@ -386,7 +386,7 @@ public class MetadataPaketlogg
                     // The record type comparisons are counted only for FastStruktur, independent
                     // of whether they were registered in Validations; their lists are empty unless
                     // something fills them.
-                    if (Paket.Typ == Pakettyp.FastStruktur)
+                    if (Paket.Typ == Pakettyp.Adb2012)
                 {
                     antal += PosttyperIFlik2MenInteIFlik3.FelLista.Count;
                     antal += PosttyperIFlik3MenInteIFlik2.FelLista.Count;
@@ -401,7 +401,7 @@ public class MetadataPaketlogg
         {
             // Record type warnings count only for FastStruktur and Datafilsleverans, unlike
             // errors, which are summed for every type.
-            if (Paket.Typ == Pakettyp.FastStruktur || Paket.Typ == Pakettyp.Datafilsleverans)
+            if (Paket.Typ == Pakettyp.Adb2012 || Paket.Typ == Pakettyp.Database)
             {
                 antalVarningar += PosttypsloggLista.Sum(l => l.AntalVarningar);
             }

@@ -40,7 +40,7 @@ public partial class MetadataValidering
             }
         }
 
-        if (paket.Typ == Pakettyp.Import)
+        if (paket.Typ == Pakettyp.AdbProjekt47)
         {
             foreach (Posttyp posttyp in flatfil.Posttyper)
             {

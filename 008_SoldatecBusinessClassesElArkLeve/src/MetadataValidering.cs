@@ -97,14 +97,14 @@ public partial class MetadataValidering : IMetadataValidering
         ValideraDatum();
         ValideraBlandningAvPostslutsmarkorer();
 
-        if (paket.Metadatatyp == PaketMetadatatyp.Excelkalkylblad)
+        if (paket.Metadatatyp == PaketMetadatatyp.Excel)
         {
             // Batch IDs are not checked for ralf packages, even though the Excel sheets carry
             // them.
             if (!this.isRalf)
             {
                 ValideraBatchID(paket.BatchIDAktuell, Paketlogg.BatchIDOriginalkolumn);
-                if (paket.Typ == Pakettyp.Import)
+                if (paket.Typ == Pakettyp.AdbProjekt47)
                 {
                     ValideraBatchID(paket.BatchIDNy, Paketlogg.BatchIDKonverteratkolumn);
                 }
@@ -112,7 +112,7 @@ public partial class MetadataValidering : IMetadataValidering
 
             // Import packages are matched on file names between the sheets, other packages on
             // record-type names.
-            if (paket.Typ == Pakettyp.Import)
+            if (paket.Typ == Pakettyp.AdbProjekt47)
             {
                 ValideraAttFilerIFlik3FinnsIFlik2();
                 ValideraAttFilerIFlik2FinnsIFlik3();
@@ -140,7 +140,7 @@ public partial class MetadataValidering : IMetadataValidering
 
         // Import packages are left out here. ValideraPosttyp adds an import record type's log to
         // aktuellFillogg, which at this point would only be the last file's log.
-        if (paket.IsFlatfilsleverans && paket.Typ != Pakettyp.Import)
+        if (paket.IsFlatfilsleverans && paket.Typ != Pakettyp.AdbProjekt47)
         {
             ValideraPostnamnsUnikalitet();
 
@@ -199,7 +199,7 @@ public partial class MetadataValidering : IMetadataValidering
         }
 
         ValideraObligatorisktVarde(paket.Beskrivning, Paketlogg.BeskrivningAvLeverans);
-        if (paket.Metadatatyp != PaketMetadatatyp.Ead)
+        if (paket.Metadatatyp != PaketMetadatatyp.GammelMets)
         {
             ValideraObligatorisktVarde(paket.ArkivbildareID, Paketlogg.ArkivbildarID);
         }
@@ -208,7 +208,7 @@ public partial class MetadataValidering : IMetadataValidering
         ValideraObligatorisktVarde(paket.Arkivnamn, Paketlogg.Arkivnamnkolumn);
         ValideraObligatorisktVarde(paket.Systemnamn, Paketlogg.Systemnamnkolumn);
         
-        if (paket.Typ == Pakettyp.Import)
+        if (paket.Typ == Pakettyp.AdbProjekt47)
         {
             // When a package is only archived, a new batch ID must be absent. Otherwise it must be
             // present. Both cases set the same summary flag for sheet 1.
@@ -265,7 +265,7 @@ public partial class MetadataValidering : IMetadataValidering
         }
 
         // Do not validate the end date for dissemination packages.
-        if (paket.Typ != Pakettyp.Dissemination)
+        if (paket.Typ != Pakettyp.Webb2012)
         {
             if (!string.IsNullOrWhiteSpace(paket.Slutdatum) && !Validation.IsTillatandeDatum(paket.Slutdatum))
             {
@@ -463,7 +463,7 @@ public partial class MetadataValidering : IMetadataValidering
 
         // Column-format packages and dissemination validation skip the personal-data register
         // check.
-        if (paket.Metadatatyp != PaketMetadatatyp.Kolumnformat)
+        if (paket.Metadatatyp != PaketMetadatatyp.MetsEardUtanAddml)
         {
             if (!isDisseminationValidation)
             {
@@ -471,7 +471,7 @@ public partial class MetadataValidering : IMetadataValidering
             }
         }
 
-        if (paket.Metadatatyp != PaketMetadatatyp.Kolumnformat && !fil.IsMetadatafil)
+        if (paket.Metadatatyp != PaketMetadatatyp.MetsEardUtanAddml && !fil.IsMetadatafil)
         {
             if (!isDisseminationValidation)
             {
@@ -489,7 +489,7 @@ public partial class MetadataValidering : IMetadataValidering
         {
             ValideraFlatfil(fil as Flatfil);
         }
-        else if (fil is XmlFil && paket.Metadatatyp == PaketMetadatatyp.Excelkalkylblad)
+        else if (fil is XmlFil && paket.Metadatatyp == PaketMetadatatyp.Excel)
         {
             ValideraXmlFil(fil as XmlFil);
         }
@@ -515,7 +515,7 @@ public partial class MetadataValidering : IMetadataValidering
         }
         else
         {
-            if (paket.Metadatatyp == PaketMetadatatyp.Excelkalkylblad)
+            if (paket.Metadatatyp == PaketMetadatatyp.Excel)
             {
                 // lastIndex > 50 means the name is longer than 51 characters. A 51-character name
                 // has lastIndex 50 and passes.
@@ -528,7 +528,7 @@ public partial class MetadataValidering : IMetadataValidering
             // The naming convention applies to flat files in delivery packages and to register
             // files in ElArk deliveries. Such names may not start or end with '.' and may use only
             // letters a–z/A–Z, digits, '_', '.' and '-'.
-            if ((paket.Typ == Pakettyp.Leverans && fil is Flatfil) || (paket.Typ == Pakettyp.ElArkLeverans && fil.FilFormatInfo.Type == FileFormatType.ElarkRegister))
+            if ((paket.Typ == Pakettyp.Adb2012 && fil is Flatfil) || (paket.Typ == Pakettyp.Xml2012 && fil.FilFormatInfo.Type == FileFormatType.XmlRegister))
             {
 
                 // Punkt i första eller sista teckenplatsen
@@ -544,7 +544,7 @@ public partial class MetadataValidering : IMetadataValidering
         }
 
         // Check path existence
-        if (fil.Paket.Typ == Pakettyp.Dissemination)
+        if (fil.Paket.Typ == Pakettyp.Webb2012)
         {
             ValideraExistens(fil.Sokvag, aktuellFillogg.SokvagExistens);
         }
@@ -565,7 +565,7 @@ public partial class MetadataValidering : IMetadataValidering
         {
             aktuellFillogg.FilformatTillatetVarde.IsFel = true;
         }
-        else if (paket.Typ == Pakettyp.Import && !fil.Filformat.Equals("fixed", StringComparison.OrdinalIgnoreCase))
+        else if (paket.Typ == Pakettyp.AdbProjekt47 && !fil.Filformat.Equals("fixed", StringComparison.OrdinalIgnoreCase))
         {
             aktuellFillogg.FilformatFixed.IsFel = true;
         }
@@ -638,7 +638,7 @@ public partial class MetadataValidering : IMetadataValidering
         {
             aktuellFillogg.TeckenUppsattningTillatetVarde.IsFel = true;
         }
-        else if (paket.IsMets && fil is Flatfil && paket.Typ != Pakettyp.Import && fil.Teckenuppsattning != "ISO-8859-1")
+        else if (paket.IsMets && fil is Flatfil && paket.Typ != Pakettyp.AdbProjekt47 && fil.Teckenuppsattning != "ISO-8859-1")
         {
             aktuellFillogg.TeckenUppsattningTillatetVarde.IsFel = true;
         }
@@ -682,7 +682,7 @@ public partial class MetadataValidering : IMetadataValidering
         if (String.IsNullOrWhiteSpace(fil.Personregister))
         {
             // Metadatafilen innehåller inte Personregisterkolumnen. Metadatafilen skapar vi.
-            if (fil.Paket.Typ != Pakettyp.Dissemination && !fil.IsMetadatafil)
+            if (fil.Paket.Typ != Pakettyp.Webb2012 && !fil.IsMetadatafil)
             {
                 aktuellFillogg.PersonregisterExistens.IsFel = true;
                 aktuellFillogg.PersonregisterTillatetVarde.IsTested = false;
@@ -886,7 +886,7 @@ public partial class MetadataValidering : IMetadataValidering
         ValideraAttFilFinnsILeveransen(xmlFil.Xslt, aktuellFillogg.XsltFilFinns);
         ValideraAttFilFinnsILeveransen(xmlFil.Css, aktuellFillogg.CssFilFinns);
 
-        if (xmlFil.FilFormatInfo.Type == FileFormatType.ElarkRegister)
+        if (xmlFil.FilFormatInfo.Type == FileFormatType.XmlRegister)
         {
             ValideraRegisterfil(xmlFil);
         }
@@ -911,7 +911,7 @@ public partial class MetadataValidering : IMetadataValidering
         {
             aktuellFillogg.SpeltidTillatetVarde.IsFel = true;
 
-            if (paket.Metadatatyp == PaketMetadatatyp.Excelkalkylblad)
+            if (paket.Metadatatyp == PaketMetadatatyp.Excel)
             {
                 // Appended to the existing message instead of replacing it, so the log keeps both
                 // texts.
@@ -943,7 +943,7 @@ public partial class MetadataValidering : IMetadataValidering
         // An import record type's log is attached to the current file's log, other record types to
         // the package log. It has to be set before the field checks, which add to
         // aktuellPosttypslogg.
-        if (paket.Typ == Pakettyp.Import)
+        if (paket.Typ == Pakettyp.AdbProjekt47)
         {
             aktuellPosttypslogg = new MetadataGammalPosttypslogg(posttyp as GammalPosttyp);
             aktuellFillogg.PosttypsloggLista.Add(aktuellPosttypslogg);
@@ -959,7 +959,7 @@ public partial class MetadataValidering : IMetadataValidering
         if (posttyp is GammalPosttyp)
         {
             GammalPosttyp posttypImport = posttyp as GammalPosttyp;
-            if (paket.Metadatatyp == PaketMetadatatyp.Excelkalkylblad)
+            if (paket.Metadatatyp == PaketMetadatatyp.Excel)
             {
                 ValideraPTYP(posttypImport);
             }
@@ -1161,7 +1161,7 @@ public partial class MetadataValidering : IMetadataValidering
 
         // The log type follows the package type. The casts assume import packages hold only
         // old-style fields.
-        if (paket.Typ == Pakettyp.Import)
+        if (paket.Typ == Pakettyp.AdbProjekt47)
         {
             aktuellFaltlogg = new MetadataGammaltFaltlogg(falt as GammaltFalt);
         }
@@ -1175,7 +1175,7 @@ public partial class MetadataValidering : IMetadataValidering
 
         // Fields inside a repeating group are checked against group-relative positions. Other
         // fields are checked against the running record positions.
-        if (paket.Typ == Pakettyp.Import && (falt as GammaltFalt).IngarIRepeterandeGrupp)
+        if (paket.Typ == Pakettyp.AdbProjekt47 && (falt as GammaltFalt).IngarIRepeterandeGrupp)
         {
             ValideraStartSlutLangdRepeterandeGrupper(falt as GammaltFalt);
         }
@@ -1187,7 +1187,7 @@ public partial class MetadataValidering : IMetadataValidering
         ValideraDatatyp(falt);
         ValideraPrimarNyckel(falt);
         ValideraFrammandeNyckel(falt);
-        if (paket.Typ == Pakettyp.Import)
+        if (paket.Typ == Pakettyp.AdbProjekt47)
         {
             ValideraNiva(falt as GammaltFalt);
         }
@@ -1408,7 +1408,7 @@ public partial class MetadataValidering : IMetadataValidering
             {
                 aktuellFaltlogg.FrammandeNyckelTillatetVarde.IsFel = true;
             }
-            else if (paket.Metadatatyp != PaketMetadatatyp.Kolumnformat)
+            else if (paket.Metadatatyp != PaketMetadatatyp.MetsEardUtanAddml)
             {
                 Falt? target = null;
 
