@@ -81,7 +81,7 @@ namespace Soldatec.BusinessClasses.ElArk.LeveransMetadata.Premis
             bool isHierarkiskLeverans = false;
             // Only OSource packets are hierarchical, and there the match uses the file's relative
             // path and not just its name.
-            if (paket.Typ == Pakettyp.OSource)
+            if (paket.Typ == Pakettyp.AdbProjekt47)
                 isHierarkiskLeverans = true;
 
             //Misslyckas om objektId saknas
@@ -153,7 +153,7 @@ namespace Soldatec.BusinessClasses.ElArk.LeveransMetadata.Premis
 
             //Kolla om det är hierarkisk leverans
             bool isHierarkiskLeverans = false;
-            if (paket.Typ == Pakettyp.OSource)
+            if (paket.Typ == Pakettyp.AdbProjekt47)
                 isHierarkiskLeverans = true;
 
 

@@ -32,7 +32,7 @@ namespace Soldatec.BusinessClasses.ElArk.LeveransMetadata.Premis
             // Unlike the parser, this method carries on after load errors, so a document that
             // failed to load gives a null reference on the next line.
             XmlDocument xmlDocument = LoadAndValidate(premisStream, felmeddelande, false);
-            Paket paket = new Paket(PaketMetadatatyp.Premis);
+            Paket paket = new Paket(PaketMetadatatyp.Unknown);
             paket.Premis = xmlDocument.OuterXml;
 
             NamespaceManager = new XmlNamespaceManager(xmlDocument.NameTable);

@@ -181,9 +181,9 @@ namespace Soldatec.Kram.Arbetslogg
                 // counted by this writer so far and both logs report zero errors. It is never
                 // shown for comma-separated flat files. Because totaltAntalFel includes every
                 // earlier call, an error in any previous section suppresses it.
-                if (originalpaket.Metadatatyp == PaketMetadatatyp.Eard && totaltAntalFel == 0 && filkontrollLogg.AntalFel == 0 && metadatakontrollLogg.AntalFel == 0 && originalpaket.Typ != Pakettyp.Kommateradflatfil)
+                if (originalpaket.Metadatatyp == PaketMetadatatyp.Excel && totaltAntalFel == 0 && filkontrollLogg.AntalFel == 0 && metadatakontrollLogg.AntalFel == 0 && originalpaket.Typ != Pakettyp.Adb2012)
                 {
-                    if (originalpaket.Typ == Pakettyp.Fastformatflatfil)
+                    if (originalpaket.Typ == Pakettyp.AdbProjekt47)
                     {
                         Skriv("<<<<<<<<<< Ändrar du i Excel-arket måste du börja om från början med Hem-knappen >>>>>>>>>>");
                     }
@@ -213,7 +213,7 @@ namespace Soldatec.Kram.Arbetslogg
                     SkrivMetadatakontrollLoggSaknas();
                 }
                 // The conversion needs are listed only for fixed-format flat file packages.
-                if (originalpaket.Typ == Pakettyp.Fastformatflatfil)
+                if (originalpaket.Typ == Pakettyp.AdbProjekt47)
                 {
                     SkrivKonverteringsbehov(originalpaket);
                 }
@@ -725,7 +725,7 @@ namespace Soldatec.Kram.Arbetslogg
             // Record types are listed separately only for flat file deliveries that are not
             // fixed-format. In summary mode this section appears only when some record type has
             // errors or warnings.
-            if ((paketlogg.Paket.IsFlatfilsleverans) && (paketlogg.Paket.Typ != Pakettyp.Fastformatflatfil))
+            if ((paketlogg.Paket.IsFlatfilsleverans) && (paketlogg.Paket.Typ != Pakettyp.AdbProjekt47))
             {
                 if (paketlogg.PosttypsloggLista.Sum(l => l.AntalFel) > 0
                     || paketlogg.PosttypsloggLista.Sum(l => l.AntalVarningar) > 0 || IsDetaljeradArbetslogg)
@@ -886,7 +886,7 @@ namespace Soldatec.Kram.Arbetslogg
                         + " (Datatyp: " + faltlogg.Falt.Datatyp;
                     // Eard metadata comes from an Excel sheet, so its fields also show their row
                     // there. Other metadata types close the parenthesis without a row.
-                    if (faltlogg.Falt.Paket.Metadatatyp == PaketMetadatatyp.Eard)
+                    if (faltlogg.Falt.Paket.Metadatatyp == PaketMetadatatyp.Excel)
                     {
                         utStrang += $", Rad i Excel: {faltlogg.Falt.RadIExcel})";
                     }
@@ -1153,7 +1153,7 @@ namespace Soldatec.Kram.Arbetslogg
             // The summary and the attachment counts apply only to the XML+PDF and XML+TIFF package
             // types. Case and document counts are shown for XML+PDF only. Other XML packages go
             // straight to the per-file XML results.
-            if (originalpaket.Typ == Pakettyp.XmlOchPdf || originalpaket.Typ == Pakettyp.XmlOchTiff)
+            if (originalpaket.Typ == Pakettyp.Erms || originalpaket.Typ == Pakettyp.Personnel)
             {
                 string utStrang = "SUMMERING";
                 if (xmlKontroll.AntalXmlFel > 0)
@@ -1162,12 +1162,12 @@ namespace Soldatec.Kram.Arbetslogg
                 }
                 Skriv($"{utStrang}");
             }
-            if (originalpaket.Typ == Pakettyp.XmlOchPdf)
+            if (originalpaket.Typ == Pakettyp.Erms)
             {
                 SkrivIndenterat(1, $"Antal ärenden: {xmlKontroll.AntalArenden}");
                 SkrivIndenterat(1, $"Antal handlingar: {xmlKontroll.AntalHandlingar}");
             }
-            if (originalpaket.Typ == Pakettyp.XmlOchPdf || originalpaket.Typ == Pakettyp.XmlOchTiff)
+            if (originalpaket.Typ == Pakettyp.Erms || originalpaket.Typ == Pakettyp.Personnel)
             {
                 SkrivIndenterat(1, $"Antal bilage-referenser: {xmlKontroll.Bilagor.Count} ({originalpaket.AllaFiler.Count} filer totalt)");
                 if (IsDetaljeradArbetslogg)
@@ -1180,7 +1180,7 @@ namespace Soldatec.Kram.Arbetslogg
                 }
             }
             string utStringXml = $"XML-KONTROLL -  Antal fel: {xmlKontroll.AntalXmlFel}";
-            if (originalpaket.Typ == Pakettyp.XmlOchPdf || originalpaket.Typ == Pakettyp.XmlOchTiff)
+            if (originalpaket.Typ == Pakettyp.Erms || originalpaket.Typ == Pakettyp.Personnel)
             {
                 utStringXml += $"  -  Antal fel-refererade bilagor: {xmlKontroll.AntalSaknadeBilagor}";
             }
@@ -1198,7 +1198,7 @@ namespace Soldatec.Kram.Arbetslogg
                 {
                     SkrivIndenterat(3, xmlError.ToString());
                 }
-                if (originalpaket.Typ == Pakettyp.XmlOchPdf || originalpaket.Typ == Pakettyp.XmlOchTiff)
+                if (originalpaket.Typ == Pakettyp.Erms || originalpaket.Typ == Pakettyp.Personnel)
                 {
                     // Missing attachments are listed only for XML files without errors, which is
                     // why the summary warns that its totals leave out files with errors.
