@@ -92,8 +92,7 @@ namespace Soldatec.Text.Flatfiler.Konvertering
 
             if (Konverteringsflaggor.Metadatakonvertering)
             {
-                Metadatakonvertering metadatakonvertering = new Metadatakonvertering();
-                konverteratPaket = metadatakonvertering.ForkonverteraPaket(Paket, Konverteringsflaggor);
+                konverteratPaket = Metadatakonvertering.ForkonverteraPaket(Paket, Konverteringsflaggor);
             }
             else
             {
@@ -125,11 +124,11 @@ namespace Soldatec.Text.Flatfiler.Konvertering
             Radslutstyp radslutstyp;
             if (aktuellFil.Postslutsmarkor == "LF") 
             {
-                radslutstyp = Radslutstyp.LineFeed;
+                radslutstyp = Radslutstyp.LF;
             } 
             else 
             {
-                radslutstyp = Radslutstyp.CarriageReturnLineFeed;
+                radslutstyp = Radslutstyp.CRLF;
             }
 
             radensTeckenuppsattning = aktuellFil.Teckenuppsattning;
