@@ -349,7 +349,7 @@ public static class Engine
         if (Constants.UseVeraPdf && paket.FinnsPdfFiler)
         {
             leveranskontrollLogg.PdfKontrollLogg = serviceProvider.GetService<IPdfKontrollService>().Kontrollera(paket);
-            antalFel += leveranskontrollLogg.PdfKontrollLogg.AntalFel;
+            antalFel += leveranskontrollLogg.PdfKontrollLogg.Filloggar.Count(l => !l.IsValid) + (string.IsNullOrEmpty(leveranskontrollLogg.PdfKontrollLogg.GenerelltFel) ? 0 : 1);
         }
         arbetslogg.SkrivUtLeveranskontrollogg(leveranskontrollLogg, Normaliseratpaket != null, mdLogg);
         return Resultat("Leveranskontrollen", antalFel);
