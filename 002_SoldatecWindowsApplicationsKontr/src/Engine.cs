@@ -276,7 +276,7 @@ public static class Engine
         metadataValidering.ValideraPaket(Originalpaket, Constants.IsMyndighetsKRAM, IsDissemination);
         metadataPaketlogg = metadataValidering.Paketlogg;
         grundkontroll.Paketlogg = null;
-        var filkontroll = grundkontroll.KontrolleraMappOchFiler(Originalpaket, new GrundkontrollInput { RootPath = OriginalDir + Path.DirectorySeparatorChar, HasMetadataErrors = metadataPaketlogg.AntalFel > 0 });
+        var filkontroll = grundkontroll.KontrolleraMappOchFiler(Originalpaket, new GrundkontrollInput { RootPath = OriginalDir, HasMetadataErrors = metadataPaketlogg.AntalFel > 0 });
         arbetslogg.SkrivMetadatakontrollogg(filkontroll, metadataPaketlogg, Originalpaket);
         antalFel += filkontroll.AntalFel + metadataPaketlogg.AntalFel;
 
@@ -328,7 +328,7 @@ public static class Engine
         if (Normaliseratpaket != null)
         {
             grundkontroll.Paketlogg = null;
-            antalFel += grundkontroll.KontrolleraMappOchFiler(paket, new GrundkontrollInput { RootPath = mapp + Path.DirectorySeparatorChar }).AntalFel;
+            antalFel += grundkontroll.KontrolleraMappOchFiler(paket, new GrundkontrollInput { RootPath = mapp }).AntalFel;
             metadataValidering.ValideraPaket(paket, Constants.IsMyndighetsKRAM, IsDissemination);
             mdLogg = metadataValidering.Paketlogg;
             antalFel += mdLogg.AntalFel;

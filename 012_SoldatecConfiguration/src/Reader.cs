@@ -167,11 +167,10 @@ namespace Soldatec.Configuration
 
         private static string ForceEndSeparator(string path)
         {
-            // Only a backslash counts as a separator, so "C:\data" becomes "C:\data\", but a path
-            // ending in "/" still gets "\" added.
-            if (!path.EndsWith("\\"))
+            // A path not ending in a separator gets the platform's separator added.
+            if (!path.EndsWith("\\") && !path.EndsWith("/"))
             {
-                path = path + "\\";
+                path = path + Path.DirectorySeparatorChar;
             }
             return path;
         }

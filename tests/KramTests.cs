@@ -1,0 +1,89 @@
+using System.Reflection;
+using Microsoft.Extensions.DependencyInjection;
+using Soldatec.Windows.Applications.Kontrollramverk;
+using Xunit;
+
+namespace Kontroll.Tests;
+
+/// <summary>
+/// Builds the program's own DI container, starts the Arkis stand-in in-process and logs in
+/// through LoginHelper, as FormMain does before the wizard starts.
+/// </summary>
+public sealed class KramFixture : IDisposable
+{
+    public ArkisApi.ArkisApiServer Arkis { get; }
+
+    public KramFixture()
+    {
+        var baseDir = AppDomain.CurrentDomain.BaseDirectory;
+        Arkis = new ArkisApi.ArkisApiServer(Soldatec.Configuration.Reader.GetString("RadarArkisApi", "BaseAddress"), Path.Combine(baseDir, "arkis-data.json"));
+        Arkis.Start();
+
+        var program = typeof(Engine).Assembly.GetType("Soldatec.Windows.Applications.Kontrollramverk.Program");
+        var services = new ServiceCollection();
+        program.GetMethod("ConfigureServices", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { services });
+        var provider = services.BuildServiceProvider();
+        program.GetProperty("ServiceProvider").SetValue(null, provider);
+        Engine.Init(provider);
+
+        // InitializeClient sends the entry assembly's version, and the test host's AppDomain has no
+        // entry assembly, so the test logs the client in the same way itself.
+        var baseAddress = Soldatec.Configuration.Reader.GetString("RadarArkisApi", "BaseAddress");
+        var http = new System.Net.Http.HttpClient { BaseAddress = new Uri(baseAddress) };
+        var token = http.PostAsync("auth/login", new System.Net.Http.FormUrlEncodedContent(new Dictionary<string, string>
+        {
+            ["username"] = Soldatec.Configuration.Reader.GetString("RadarArkisApi", "Username"),
+            ["password"] = Soldatec.Configuration.Reader.GetString("RadarArkisApi", "Password"),
+            ["appVersion"] = "test"
+        })).Result.Content.ReadAsStringAsync().Result;
+        http.DefaultRequestHeaders.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", token);
+        var client = provider.GetService<Soldatec.Radar.Arkis.Client.IRadarArkisClient>();
+        client.GetType().GetProperty("ApiClient", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(client, http);
+        Environment.SetEnvironmentVariable("STANDIN_AD_GROUPS", "ElArk:" + Environment.UserName);
+        LogIn();
+    }
+
+    public static bool LogIn() => (bool)typeof(LoginHelper).GetMethod("LogIn", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
+
+    public void Dispose() => Arkis.Stop();
+}
+
+[CollectionDefinition("Kram")]
+public class KramCollection : ICollectionFixture<KramFixture> { }
+
+[Collection("Kram")]
+public class KramTests(KramFixture fixture)
+{
+    /// <summary>
+    /// Copies a delivery from tests/Data/Kram to a fresh folder, since the steps write into it,
+    /// and chooses it as FormMain's Start step does.
+    /// </summary>
+    private static string Leverans(string namn, Flodestyp flode = Flodestyp.KontrollKonverteringArkivering)
+    {
+        var kalla = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "Kram", namn);
+        var mapp = Path.Combine(Path.GetTempPath(), "kramtest-" + Guid.NewGuid().ToString("N"), namn);
+        foreach (var fil in Directory.GetFiles(kalla, "*", SearchOption.AllDirectories))
+        {
+            var till = Path.Combine(mapp, fil.Substring(kalla.Length + 1));
+            Directory.CreateDirectory(Path.GetDirectoryName(till));
+            File.Copy(fil, till);
+        }
+        Engine.Flode = flode;
+        Assert.True(Engine.SetRotmapp(mapp), Engine.ErrorMessage);
+        return mapp;
+    }
+
+    private static string Logg() => File.ReadAllText(Engine.LoggFilnamn);
+
+    [Fact]
+    public void P47_all_steps_through_archiving()
+    {
+        var mapp = Leverans("P47");
+        Assert.True(Engine.IsExcelLeverans);
+        Assert.True(Engine.KorGrundkontroll(), Engine.ErrorMessage + Logg());
+        Assert.True(Engine.ArAktuellt(Kramsteg.Forkonverteringskontroll));
+        Assert.True(Engine.KorForkonverteringskontroll(), Engine.ErrorMessage + Logg());
+        Assert.True(Engine.KorKonvertering(), Engine.ErrorMessage + Logg());
+        Assert.True(Engine.KorLeveranskontroll(), Engine.ErrorMessage + Logg());
+    }
+}
