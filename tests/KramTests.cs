@@ -16,8 +16,14 @@ public sealed class KramFixture : IDisposable
     public KramFixture()
     {
         var baseDir = AppDomain.CurrentDomain.BaseDirectory;
+        // The in-process Arkis stand-in uses System.Web, and on Mono its first request switches
+        // ConfigurationManager over to web configuration; the client configuration is put back
+        // after that request below.
+        var configSystemField = typeof(System.Configuration.ConfigurationManager).GetField("configSystem", BindingFlags.NonPublic | BindingFlags.Static);
+        var configSystem = configSystemField.GetValue(null);
         Arkis = new ArkisApi.ArkisApiServer(Soldatec.Configuration.Reader.GetString("RadarArkisApi", "BaseAddress"), Path.Combine(baseDir, "arkis-data.json"));
         Arkis.Start();
+        Directory.CreateDirectory("/tmp/kramtest/SqlServer");
 
         var program = typeof(Engine).Assembly.GetType("Soldatec.Windows.Applications.Kontrollramverk.Program");
         var services = new ServiceCollection();
@@ -36,6 +42,7 @@ public sealed class KramFixture : IDisposable
             ["password"] = Soldatec.Configuration.Reader.GetString("RadarArkisApi", "Password"),
             ["appVersion"] = "test"
         })).Result.Content.ReadAsStringAsync().Result;
+        configSystemField.SetValue(null, configSystem);
         http.DefaultRequestHeaders.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", token);
         var client = provider.GetService<Soldatec.Radar.Arkis.Client.IRadarArkisClient>();
         client.GetType().GetProperty("ApiClient", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(client, http);
@@ -85,5 +92,12 @@ public class KramTests(KramFixture fixture)
         Assert.True(Engine.KorForkonverteringskontroll(), Engine.ErrorMessage + Logg());
         Assert.True(Engine.KorKonvertering(), Engine.ErrorMessage + Logg());
         Assert.True(Engine.KorLeveranskontroll(), Engine.ErrorMessage + Logg());
+        Engine.ValdDatabas = "P47_" + Guid.NewGuid().ToString("N");
+        Assert.True(Engine.ArAktuellt(Kramsteg.ImportTillLeveransDB));
+        Assert.True(Engine.ImporteraTillLeveransDB(true), Engine.ErrorMessage);
+        Assert.True(Engine.ImporteraTillArkis(false, "SE/RA/420001", ""), Engine.ErrorMessage);
+        Assert.True(Engine.Arkivera(true), Engine.ErrorMessage);
+        Assert.True(Engine.ArAktuellt(Kramsteg.ArkiveringNormaliserat));
+        Assert.True(Engine.Arkivera(false), Engine.ErrorMessage);
     }
 }
