@@ -170,9 +170,8 @@ namespace Soldatec.Radar.Arkis.Client
         /// </summary>
         private async Task ApiLogin()
         {
-            // Throws if the process has no managed entry assembly, for example under some test
-            // hosts.
-            string appVersion = Assembly.GetEntryAssembly().GetName().Version.ToString();
+            // Without a managed entry assembly (some test hosts) the client's own version is sent.
+            string appVersion = (Assembly.GetEntryAssembly() ?? Assembly.GetExecutingAssembly()).GetName().Version.ToString();
 
             var formData = new List<KeyValuePair<string, string>>()
             {
