@@ -1,0 +1,76 @@
+using Codeuctivity;
+using Soldatec.BusinessClasses.ElArk.LeveransMetadata;
+using Soldatec.Kram.Kontroll.Pdf;
+using Xunit;
+
+namespace Kontroll.Tests
+{
+    /// <summary>
+    /// The PDF control of a delivery with the veraPDF stand-in (stubs/VeraPdf).
+    /// </summary>
+    public class PdfTests : IDisposable
+    {
+        private readonly string root = Path.Combine(Path.GetTempPath(), "pdf-" + Guid.NewGuid().ToString("N"), "leverans");
+        private readonly Paket paket = new Paket(PaketMetadatatyp.MetsEardMedAddml) { Typ = Pakettyp.Adb2012 };
+
+        /// <summary>A file of the delivery, copied from Data/Pdf, with the full path the basic check sets.</summary>
+        private void AddFil(string testfil, string namn, string filformat, string version)
+        {
+            Directory.CreateDirectory(root);
+            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "Pdf", testfil), Path.Combine(root, namn));
+            paket.AddFil(new Fil { Paket = paket, Filnamn = namn, Filformat = filformat, Version = version, FilnamnMedTotalSokvag = Path.Combine(root, namn) });
+        }
+
+        public void Dispose()
+        {
+            if (Directory.Exists(Path.GetDirectoryName(root)))
+                Directory.Delete(Path.GetDirectoryName(root), true);
+        }
+
+        private PdfKontrollLogg Kontrollera()
+        {
+            return new PdfKontrollService(new PdfAValidator(), new System.IO.Abstractions.FileSystem()).Kontrollera(paket);
+        }
+
+        [Fact]
+        public void ChecksPdfAAgainstTheDeclaredVersionAndPlainPdfsForReadability()
+        {
+            AddFil("pdfa2b.pdf", "a.pdf", "pdf/a", "2b");
+            AddFil("vanlig.pdf", "b.pdf", "pdf", "1.7");
+            AddFil("vanlig.pdf", "c.txt", "pdf", "1.7");
+            AddFil("pdfa2b.pdf", "d.pdf", "pdf/a", "1b");
+            AddFil("vanlig.pdf", "e.pdf", "pdf/a", "2b");
+
+            var logg = Kontrollera();
+
+            Assert.Equal(new[] { "a.pdf PDF/A 2B True", "b.pdf PDF 1.7 True", "c.txt PDF 1.7 True", "d.pdf PDF/A 1B False", "e.pdf PDF/A 2B False" },
+                logg.Filloggar.Select(l => $"{l.Fil.Filnamn} {l.ValidatedAs} {l.IsValid}"));
+            Assert.Contains("is compliant", logg.Filloggar[0].Message);
+            Assert.True(logg.FinnsFel);
+            Assert.Null(logg.GenerelltFel);
+            // Three batches ("pdf/a 2b", "pdf 1.7", "pdf/a 1b") and c.txt on its own.
+            Assert.Equal(4, logg.VeraPdfLoggar.Count);
+            Assert.False(string.IsNullOrEmpty(logg.PdfToolVersion));
+            Assert.Equal(new[] { "a.pdf", "b.pdf", "c.txt", "d.pdf", "e.pdf" }, Directory.GetFiles(root).Select(Path.GetFileName).OrderBy(n => n));
+            Assert.False(Directory.Exists(Path.Combine(Path.GetDirectoryName(root), "tmp-pdf-validation")));
+        }
+
+        [Fact]
+        public void AFileThatIsNoPdfALeftoverTempFolderAndNoPdfs()
+        {
+            Assert.Empty(Kontrollera().Filloggar);
+
+            AddFil("trasig.pdf", "trasig.pdf", "pdf/a", "2b");
+            var logg = Kontrollera();
+            Assert.False(logg.Filloggar.Single().IsValid);
+            Assert.Contains("inte vara en PDF-fil", logg.Filloggar.Single().Message);
+            Assert.True(File.Exists(Path.Combine(root, "trasig.pdf")));
+
+            var temp = Directory.CreateDirectory(Path.Combine(Path.GetDirectoryName(root), "tmp-pdf-validation")).FullName;
+            logg = Kontrollera();
+            Assert.Contains(temp, logg.GenerelltFel);
+            Assert.Empty(logg.Filloggar);
+            Assert.True(File.Exists(Path.Combine(root, "trasig.pdf")));
+        }
+    }
+}
