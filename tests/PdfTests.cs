@@ -14,11 +14,11 @@ namespace Kontroll.Tests
         private readonly Paket paket = new Paket(PaketMetadatatyp.MetsEardMedAddml) { Typ = Pakettyp.Adb2012 };
 
         /// <summary>A file of the delivery, copied from Data/Pdf, with the full path the basic check sets.</summary>
-        private void AddFil(string testfil, string namn, string filformat, string version)
+        private void AddFil(string testfil, string namn, string filformat, string version, string sokvag = "")
         {
-            Directory.CreateDirectory(root);
-            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "Pdf", testfil), Path.Combine(root, namn));
-            paket.AddFil(new Fil { Paket = paket, Filnamn = namn, Filformat = filformat, Version = version, FilnamnMedTotalSokvag = Path.Combine(root, namn) });
+            Directory.CreateDirectory(Path.Combine(root, sokvag));
+            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "Pdf", testfil), Path.Combine(root, sokvag, namn));
+            paket.AddFil(new Fil { Paket = paket, Sokvag = sokvag, Filnamn = namn, Filformat = filformat, Version = version, FilnamnMedTotalSokvag = Path.Combine(root, sokvag, namn) });
         }
 
         public void Dispose()
@@ -37,8 +37,8 @@ namespace Kontroll.Tests
         {
             AddFil("pdfa2b.pdf", "a.pdf", "pdf/a", "2b");
             AddFil("vanlig.pdf", "b.pdf", "pdf", "1.7");
-            AddFil("vanlig.pdf", "c.txt", "pdf", "1.7");
-            AddFil("pdfa2b.pdf", "d.pdf", "pdf/a", "1b");
+            AddFil("vanlig.pdf", "c.txt", "pdf", "1.7", "bilagor");
+            AddFil("pdfa2b.pdf", "d.pdf", "pdf/a", "1b", "bilagor");
             AddFil("vanlig.pdf", "e.pdf", "pdf/a", "2b");
 
             var logg = Kontrollera();
@@ -51,7 +51,8 @@ namespace Kontroll.Tests
             // Three batches ("pdf/a 2b", "pdf 1.7", "pdf/a 1b") and c.txt on its own.
             Assert.Equal(4, logg.VeraPdfLoggar.Count);
             Assert.False(string.IsNullOrEmpty(logg.PdfToolVersion));
-            Assert.Equal(new[] { "a.pdf", "b.pdf", "c.txt", "d.pdf", "e.pdf" }, Directory.GetFiles(root).Select(Path.GetFileName).OrderBy(n => n));
+            Assert.Equal(new[] { "a.pdf", "b.pdf", "bilagor/c.txt", "bilagor/d.pdf", "e.pdf" },
+                Directory.GetFiles(root, "*", SearchOption.AllDirectories).Select(f => f.Substring(root.Length + 1).Replace('\\', '/')).OrderBy(n => n));
             Assert.False(Directory.Exists(Path.Combine(Path.GetDirectoryName(root), "tmp-pdf-validation")));
         }
 

@@ -176,9 +176,9 @@ namespace Soldatec.Kram.Kontroll.Pdf
         {
             foreach (Job job in report.Jobs.AllJobs)
             {
-                // Report paths are absolute; reducing them to the relative path lets them match
-                // FilnamnMedSokvag.
-                var relativeJobItemPath = job.Item.Name?.Replace(pdfRootPath, "").Trim(System.IO.Path.DirectorySeparatorChar)!;
+                // Report paths are absolute; reducing them to the relative path, written with
+                // backslashes as in metadata, lets them match FilnamnMedSokvag.
+                var relativeJobItemPath = job.Item.Name?.Replace(pdfRootPath, "").Trim(System.IO.Path.DirectorySeparatorChar).Replace(System.IO.Path.DirectorySeparatorChar, '\\')!;
                 // Single throws if a job matches no file or more than one in the batch.
                 var pdfFile = pdfBatch.Single(f =>
                             string.Equals(f.FilnamnMedSokvag, relativeJobItemPath, StringComparison.OrdinalIgnoreCase));
