@@ -1,0 +1,87 @@
+using System.Diagnostics;
+using System.Text;
+using System.Xml;
+using Soldatec.Diagnostics.Logging;
+using Soldatec.Xml;
+using Xunit;
+
+namespace Kontroll.Tests
+{
+    public class XmlTests
+    {
+        static readonly string Schema = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "Xml", "enkel.xsd");
+
+        static Stream Doc(string body, bool withLocation = true)
+        {
+            string loc = withLocation ? $" xmlns:xsi=\"http://www.w3.org/2001/XMLSchema-instance\" xsi:schemaLocation=\"urn:test:enkel {new Uri(Schema).AbsoluteUri}\"" : "";
+            return new MemoryStream(Encoding.UTF8.GetBytes($"<?xml version=\"1.0\" encoding=\"UTF-8\"?><rot xmlns=\"urn:test:enkel\"{loc}>{body}</rot>"));
+        }
+
+        [Fact]
+        public void LoadAndValidateReadsValidDocumentAndReportsInvalidOne()
+        {
+            var parser = new XmlParser();
+            XmlDocument doc = parser.LoadAndValidate(Doc("<namn>Kalle</namn><antal>3</antal>"));
+            Assert.Empty(parser.XmlErrors);
+            parser.NamespaceManager = new XmlNamespaceManager(doc.NameTable);
+            parser.NamespaceManager.AddNamespace("t", "urn:test:enkel");
+            Assert.Equal("Kalle", parser.GetString(doc.DocumentElement, "t:namn"));
+            Assert.Equal(3, parser.GetInt(doc.DocumentElement, "t:antal"));
+            Assert.Null(parser.GetString(doc.DocumentElement, "t:saknas", false));
+            Assert.Empty(parser.XmlErrors);
+            parser.GetString(doc.DocumentElement, "t:saknas");
+            Assert.Single(parser.XmlErrors);
+
+            var invalid = new XmlParser();
+            invalid.LoadAndValidate(Doc("<namn>Kalle</namn><antal>tre</antal>"));
+            Assert.Single(invalid.XmlErrors);
+            Assert.StartsWith("Rad 1", invalid.XmlErrors[0]);
+
+            var noSchema = new XmlParser();
+            noSchema.LoadAndValidate(Doc("<namn>Kalle</namn><antal>1</antal>", false));
+            Assert.StartsWith("Filen kunde inte valideras", noSchema.XmlErrors[0]);
+        }
+
+        [Fact]
+        public void XmlValidatorCountsErrorsAndKeepsTheFirst()
+        {
+            var validator = new XmlValidator { MaxNoOfErrors = 1 };
+            Assert.True(validator.Validate(Doc("<namn>a</namn><antal>x</antal><extra/>", false), Schema));
+            Assert.Equal(2, validator.ErrorCount);
+            Assert.Single(validator.FirstErrors);
+
+            var ok = new XmlValidator();
+            Assert.False(ok.ValidateWithoutSchemaName(Doc("<namn>a</namn><antal>1</antal>"), "UTF-8"));
+            var wrongEncoding = new XmlValidator();
+            Assert.True(wrongEncoding.ValidateWithoutSchemaName(Doc("<namn>a</namn><antal>1</antal>"), "ISO-8859-1"));
+            Assert.Equal(1, wrongEncoding.ErrorCount);
+        }
+
+        [Fact]
+        public void FileTraceListenerWritesTheDaysTraceFile()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "trace" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            var listener = new FileTraceListener(Path.Combine(dir, "trace.log")) { Filter = new EventTypeFilter(SourceLevels.Information) };
+            Trace.Listeners.Add(listener);
+            try
+            {
+                Log.Information("startad");
+                Log.Error("fel", new ApplicationException("orsak"));
+                Log.Flush();
+            }
+            finally
+            {
+                Trace.Listeners.Remove(listener);
+                listener.Close();
+            }
+            string file = Directory.GetFiles(dir).Single();
+            Assert.Equal($"trace-{DateTime.Today:yyyyMMdd}-{Environment.MachineName}.log", Path.GetFileName(file));
+            string text = File.ReadAllText(file);
+            Assert.Contains("startad", text);
+            Assert.Contains("ERR: fel System.ApplicationException: orsak", text);
+            Assert.Contains("orsak", text);
+            Assert.Throws<ApplicationException>(() => new FileTraceListener(Path.Combine(dir, "utanpunkt")));
+        }
+    }
+}
