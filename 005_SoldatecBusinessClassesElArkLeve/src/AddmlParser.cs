@@ -235,9 +235,9 @@ namespace Soldatec.BusinessClasses.ElArk.LeveransMetadata.Addml
 			if (PaketSkaKompletteras)
 			{
 				// Files are matched on both name and path, so path separators must agree with the
-				// stored form. SingleOrDefault throws if two stored files share the same name and
-				// path.
-				fil = paket.AllaFiler.SingleOrDefault(x => x.Filnamn == filnamn && x.Sokvag == sokvag);
+				// stored form; a file stores a missing path as "". SingleOrDefault throws if two
+				// stored files share the same name and path.
+				fil = paket.AllaFiler.SingleOrDefault(x => x.Filnamn == filnamn && x.Sokvag == (sokvag ?? ""));
 				// Det kan bli null om filerna i ADDML ska kompletteras med andra filer, lagrade i andra postkassar,
 				// som anges i inlämningen, men som inte finns med i paketet.
 

@@ -330,9 +330,7 @@ namespace Soldatec.BusinessClasses.ElArk.LeveransMetadata.Addml
 
             if (flatfil.FilFormatInfo.Type == FileFormatType.Separated)
             {
-                // The separator exists only on NyFlatfil, so a delimited P47 file is expected to
-                // be a NyFlatfil here.
-                AddSimpleElement(fileFormatNode, "fieldSeparatingChar", (flatfil as NyFlatfil).Separationstecken);
+                AddSimpleElement(fileFormatNode, "fieldSeparatingChar", flatfil.Separationstecken);
             }
         }
 

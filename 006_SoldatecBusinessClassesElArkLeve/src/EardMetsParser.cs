@@ -296,9 +296,10 @@ public class EardMetsParser : XmlParser
 
     private static string RemoveFileScheme(string path)
     {
-        if (path.StartsWith("file:///", StringComparison.OrdinalIgnoreCase))
+        // Sokvag already has '\' for '/', so the prefix is compared in the '/' form.
+        if (path.Replace('\\', '/').StartsWith("file:///", StringComparison.OrdinalIgnoreCase))
             return path.Substring("file:///".Length);
-        if (path.StartsWith("file://", StringComparison.OrdinalIgnoreCase))
+        if (path.Replace('\\', '/').StartsWith("file://", StringComparison.OrdinalIgnoreCase))
             return path.Substring("file://".Length);
         return path.Substring("file:".Length);
     }

@@ -361,9 +361,9 @@ public class EardMetsWriter : IEardMetsWriter
             return filnamnMedSokvag;
 
         // This bound always holds, so any non-null input returns the part after its last
-        // backslash, or the whole string when none exists.
-        if (filnamnMedSokvag != null && filnamnMedSokvag.LastIndexOf('\\') + 1 <= filnamnMedSokvag.Length)
-            return filnamnMedSokvag.Substring(filnamnMedSokvag.LastIndexOf('\\') + 1);
+        // backslash or slash, or the whole string when none exists.
+        if (filnamnMedSokvag != null && filnamnMedSokvag.LastIndexOfAny(new[] { '\\', '/' }) + 1 <= filnamnMedSokvag.Length)
+            return filnamnMedSokvag.Substring(filnamnMedSokvag.LastIndexOfAny(new[] { '\\', '/' }) + 1);
 
         return null;
     }
