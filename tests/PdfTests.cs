@@ -40,24 +40,25 @@ namespace Kontroll.Tests
             AddFil("vanlig.pdf", "c.txt", "pdf", "1.7", "bilagor");
             AddFil("pdfa2b.pdf", "d.pdf", "pdf/a", "1b", "bilagor");
             AddFil("vanlig.pdf", "e.pdf", "pdf/a", "2b");
+            AddFil("pdfa2b.pdf", "f.pdf", "pdf/a", null);
 
             var logg = Kontrollera();
 
-            Assert.Equal(new[] { "a.pdf PDF/A 2B True", "b.pdf PDF 1.7 True", "c.txt PDF 1.7 True", "d.pdf PDF/A 1B False", "e.pdf PDF/A 2B False" },
+            Assert.Equal(new[] { "a.pdf PDF/A 2B True", "b.pdf PDF 1.7 True", "c.txt PDF 1.7 True", "d.pdf PDF/A 1B False", "e.pdf PDF/A 2B False", "f.pdf PDF/A True" },
                 logg.Filloggar.Select(l => $"{l.Fil.Filnamn} {l.ValidatedAs} {l.IsValid}"));
             Assert.Contains("is compliant", logg.Filloggar[0].Message);
             Assert.True(logg.FinnsFel);
             Assert.Null(logg.GenerelltFel);
-            // Three batches ("pdf/a 2b", "pdf 1.7", "pdf/a 1b") and c.txt on its own.
-            Assert.Equal(4, logg.VeraPdfLoggar.Count);
+            // Four batches ("pdf/a 2b", "pdf 1.7", "pdf/a 1b", "pdf/a") and c.txt on its own.
+            Assert.Equal(5, logg.VeraPdfLoggar.Count);
             Assert.False(string.IsNullOrEmpty(logg.PdfToolVersion));
-            Assert.Equal(new[] { "a.pdf", "b.pdf", "bilagor/c.txt", "bilagor/d.pdf", "e.pdf" },
+            Assert.Equal(new[] { "a.pdf", "b.pdf", "bilagor/c.txt", "bilagor/d.pdf", "e.pdf", "f.pdf" },
                 Directory.GetFiles(root, "*", SearchOption.AllDirectories).Select(f => f.Substring(root.Length + 1).Replace('\\', '/')).OrderBy(n => n));
             Assert.False(Directory.Exists(Path.Combine(Path.GetDirectoryName(root), "tmp-pdf-validation")));
         }
 
         [Fact]
-        public void AFileThatIsNoPdfALeftoverTempFolderAndNoPdfs()
+        public void AFileThatIsNoPdfAValidatorErrorALeftoverTempFolderAndNoPdfs()
         {
             Assert.Empty(Kontrollera().Filloggar);
 
@@ -67,11 +68,17 @@ namespace Kontroll.Tests
             Assert.Contains("inte vara en PDF-fil", logg.Filloggar.Single().Message);
             Assert.True(File.Exists(Path.Combine(root, "trasig.pdf")));
 
-            var temp = Directory.CreateDirectory(Path.Combine(Path.GetDirectoryName(root), "tmp-pdf-validation")).FullName;
+            var temp = Path.Combine(Path.GetDirectoryName(root), "tmp-pdf-validation");
+            AddFil("pdfa2b.pdf", "okand.pdf", "pdf/a", "9z");
+            Assert.IsType<VeraPdfException>(Assert.Throws<AggregateException>(() => Kontrollera()).InnerException);
+            Assert.True(File.Exists(Path.Combine(root, "okand.pdf")));
+            Assert.False(Directory.Exists(temp));
+
+            Directory.CreateDirectory(temp);
             logg = Kontrollera();
             Assert.Contains(temp, logg.GenerelltFel);
             Assert.Empty(logg.Filloggar);
-            Assert.True(File.Exists(Path.Combine(root, "trasig.pdf")));
+            Assert.True(File.Exists(Path.Combine(root, "trasig.pdf")) && File.Exists(Path.Combine(root, "okand.pdf")));
         }
     }
 }
