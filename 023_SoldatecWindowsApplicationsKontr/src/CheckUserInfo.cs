@@ -138,9 +138,9 @@ namespace Soldatec.Windows.Applications.Kontrollverktyg.Presentation
 
 			directoryFileName = filePath;
 
-			// Keeps the part after the last backslash; with no backslash, LastIndexOf gives -1 and
-			// the whole path is kept.
-			int lastIndex = filePath.LastIndexOf("\\");
+			// Keeps the part after the last directory separator; with none, LastIndexOf gives -1
+			// and the whole path is kept.
+			int lastIndex = filePath.LastIndexOf(Path.DirectorySeparatorChar);
 
 			fileName = filePath.Substring(lastIndex + 1);
 

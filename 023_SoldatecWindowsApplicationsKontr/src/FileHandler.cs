@@ -681,9 +681,9 @@ namespace Soldatec.Windows.Applications.Kontrollverktyg.Presentation {
 				return false;
 			}
 
-			// Keeps only the part after the last backslash, so the metadata shows the file name
-			// without its folder.
-			int position = fileName.LastIndexOf("\\");
+			// Keeps only the part after the last directory separator, so the metadata shows the
+			// file name without its folder.
+			int position = fileName.LastIndexOf(Path.DirectorySeparatorChar);
 			metaDataList.Add("Filnamn: ", fileName.Substring(position + 1));
 			metaDataList.Add("Filstorlek: ", fs.Length.ToString() + " bytes");
 
@@ -726,7 +726,7 @@ namespace Soldatec.Windows.Applications.Kontrollverktyg.Presentation {
 			saveFileDialog = new SaveFileDialog();
 
 			if (fileName != "") {
-				int position = fileName.LastIndexOf("\\");
+				int position = fileName.LastIndexOf(Path.DirectorySeparatorChar);
 				saveName = fileName.Substring(position + 1);
 				// The suggested name is the source file name plus ".Outtake"; the filter then only
 				// shows RTF files.

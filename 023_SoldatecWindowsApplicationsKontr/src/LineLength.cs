@@ -23,9 +23,9 @@ namespace Soldatec.Windows.Applications.Kontrollverktyg.Presentation {
 		public LineLength(int postLength, List<int> fieldStartList) {
 			this.postLength = postLength;
 			this.fieldStartList = fieldStartList;
-			// The separator is one dash longer per field start, matching one inserted separator
-			// per field, if the separator is one character.
-			SetLineSeparator(postLength + fieldStartList.Count);
+			// The separator is one dash longer per field start after the first position, matching
+			// one inserted separator per field, if the separator is one character.
+			SetLineSeparator(postLength + fieldStartList.Count(start => start > 1));
 			SetCharsCount();
 			SeparateCount();
 		}
