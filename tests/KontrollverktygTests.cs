@@ -177,10 +177,19 @@ namespace Kontroll.Tests
                     if (dialog == null)
                         return;
                     timer.Stop();
-                    ComboBox name = Controls(dialog).OfType<ComboBox>().First(c => c.Text.EndsWith(".Outtake"));
-                    suggested = name.Text;
-                    name.Text = target;
-                    Controls(dialog).OfType<Button>().First(b => b.Text == "Save").PerformClick();
+                    try
+                    {
+                        ComboBox name = Controls(dialog).OfType<ComboBox>().First(c => c.Text.EndsWith(".Outtake"));
+                        suggested = name.Text;
+                        name.Text = target;
+                        Controls(dialog).OfType<Button>().First(b => b.Text == "Save").PerformClick();
+                    }
+                    catch (InvalidOperationException)
+                    {
+                        // No suggested name or no Save button: close the dialog so the test fails
+                        // instead of waiting.
+                        dialog.DialogResult = DialogResult.Cancel;
+                    }
                 };
                 timer.Start();
                 Click(form, "saveButton_Click");
