@@ -7,7 +7,7 @@ using ExcelDataReader;
 namespace Soldatec.Interop.Excel
 {
 	/// <summary>
-	/// Reads worksheets of an Excel workbook (.xls, also .xlsx) into a DataTable. The file is opened
+	/// Reads worksheets of an Excel workbook (.xls) into a DataTable. The file is opened
 	/// for every call and closed again before the call returns, so it is never left locked.
 	/// </summary>
 	public class ExcelReader
