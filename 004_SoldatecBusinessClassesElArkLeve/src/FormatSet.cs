@@ -48,7 +48,7 @@ public class FormatSet
             Filformat = Format("fixed", "separated"),
             Datatyper = grundDatatyper.Concat(new[] { "filler", "packed_dec", "zoned_dec", "rep_grupp_fixed", "rep_grupp_var" }).ToArray()
         };
-        Adb2010 = new FormatSet { Teckenuppsattningar = teckenuppsattningar, Filformat = Format("fixed", "separated", "text", "pdf", "pdf/a"), Datatyper = grundDatatyper };
+        Adb2010 = new FormatSet { Teckenuppsattningar = teckenuppsattningar, Filformat = Format("fixed", "separated", "xml", "xsd", "text", "pdf", "pdf/a"), Datatyper = grundDatatyper };
         Xml2010 = new FormatSet { Teckenuppsattningar = teckenuppsattningar, Filformat = Format("xml", "xml-register", "xsd", "xsl", "text", "pdf", "pdf/a"), Datatyper = grundDatatyper };
         Webb2010 = new FormatSet { Teckenuppsattningar = teckenuppsattningar, Filformat = Format("html", "css", "xml", "xsd", "xsl", "text", "pdf", "pdf/a", "jpeg", "jpg", "png", "gif", "tiff", "tif", "mpeg", "mp3", "mp4", "wav"), Datatyper = grundDatatyper };
         Database = new FormatSet { Teckenuppsattningar = teckenuppsattningar, Filformat = Format("fixed", "separated", "xml", "xsd", "text", "pdf", "pdf/a"), Datatyper = grundDatatyper };
