@@ -206,6 +206,33 @@ public class MetadataTests
         Directory.Delete(dir, true);
     }
 
+    [Fact]
+    public void AddmlWriter_writes_p47_files_by_file_name_with_their_record_types()
+    {
+        // A delimited P47 file: the separator is written from the file itself.
+        var text = File.ReadAllText(DataPath("addml_p47.xml")).Replace(
+            "<addml:fixedFileFormat><addml:recordSeparator>CR+LF</addml:recordSeparator></addml:fixedFileFormat>",
+            "<addml:delimFileFormat><addml:recordSeparator>CR+LF</addml:recordSeparator><addml:fieldSeparatingChar>;</addml:fieldSeparatingChar></addml:delimFileFormat>");
+        var paket = new AddmlParser().ParseAddml(Text(text), null, Pakettyp.AdbProjekt47);
+        var dir = TempDir();
+        var fileName = Path.Combine(dir, "addml.xml");
+
+        AddmlWriter.WriteAddmlToFile(paket, fileName);
+
+        text = File.ReadAllText(fileName).Replace("http://xml.archive.example/addml/addml.xsd", "Schemas/addml.xsd");
+        Assert.Contains("<addml:fieldType name=\"packed_dec\">", text);
+        var parser = new AddmlParser();
+        var igen = parser.ParseAddml(Text(text), null, Pakettyp.AdbProjekt47);
+        Assert.Empty(parser.XmlErrors);
+        var fil = igen.GamlaFlatfiler.Single();
+        Assert.Equal("KUNDREG", fil.Filnamn);
+        Assert.Equal(";", fil.Separationstecken);
+        Assert.Equal(new[] { "KUND", "ORDER" }, fil.GamlaPosttyper.Select(p => p.Namn));
+        Assert.Equal(new[] { "PTYP", "ID", "BELOPP" }, fil.GamlaPosttyper[0].GamlaFalt.Select(f => f.Namn));
+        Assert.Equal("PTYP", fil.Posttypsfalt.Namn);
+        Directory.Delete(dir, true);
+    }
+
     // ---------- P47: derived members and pre-conversion ----------
 
     [Fact]
