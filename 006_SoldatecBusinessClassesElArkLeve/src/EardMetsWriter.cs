@@ -159,16 +159,16 @@ public class EardMetsWriter : IEardMetsWriter
         {
             string leveransspecifikation = "";
 
-            if (paket.Typ == Pakettyp.Gamla88)
+            if (paket.Typ == Pakettyp.Adb2012)
                 leveransspecifikation = "Leveransspecifikation databaser RADAR 2012";
 
-            else if (paket.Typ == Pakettyp.Gamla89)
+            else if (paket.Typ == Pakettyp.Xml2012)
                 leveransspecifikation = "Leveransspecifikation XML RADAR 2012";
 
-            else if (paket.Typ == Pakettyp.Gamla90)
+            else if (paket.Typ == Pakettyp.Webb2012)
                 leveransspecifikation = "Leveransspecifikation Webb RADAR 2012";
 
-            else if (paket.Typ == Pakettyp.Gamla91)
+            else if (paket.Typ == Pakettyp.AdbProjekt47)
                 leveransspecifikation = "Leveransspecifikation Projekt47 RADAR 2012";
 
             else if (paket.Typ == Pakettyp.Scb)
@@ -299,7 +299,7 @@ public class EardMetsWriter : IEardMetsWriter
         file.AddAttribute("USE", use);
         
         // ADMID points at the AddML techMD, whose ID is always "techMD001" in MakeAmdSec.
-        if (paket.Metadatatyp != PaketMetadatatyp.EardMets)
+        if (paket.Metadatatyp != PaketMetadatatyp.MetsEardUtanAddml)
             file.AddAttribute("ADMID", "techMD001");
     
         file.AddAttribute("CHECKSUM", fil.Checksumma);
@@ -361,9 +361,9 @@ public class EardMetsWriter : IEardMetsWriter
             return filnamnMedSokvag;
 
         // This bound always holds, so any non-null input returns the part after its last
-        // backslash, or the whole string when none exists.
-        if (filnamnMedSokvag != null && filnamnMedSokvag.LastIndexOf('\\') + 1 <= filnamnMedSokvag.Length)
-            return filnamnMedSokvag.Substring(filnamnMedSokvag.LastIndexOf('\\') + 1);
+        // backslash or slash, or the whole string when none exists.
+        if (filnamnMedSokvag != null && filnamnMedSokvag.LastIndexOfAny(new[] { '\\', '/' }) + 1 <= filnamnMedSokvag.Length)
+            return filnamnMedSokvag.Substring(filnamnMedSokvag.LastIndexOfAny(new[] { '\\', '/' }) + 1);
 
         return null;
     }
