@@ -1,4 +1,3 @@
-using Soldatec.Text.Flatfiler.Konvertering.Konvertering;
 
 namespace Soldatec.Windows.Applications.Kontrollverktyg.Faltavskiljarkontroll
 {

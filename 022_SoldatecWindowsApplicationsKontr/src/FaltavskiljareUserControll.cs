@@ -348,8 +348,7 @@ namespace Soldatec.Windows.Applications.Kontrollverktyg.Faltavskiljarkontroll
             // The reader for the separator guess runs even after a cancelled dialog, using an
             // empty name. That case yields null.
             char? fastaTeckenAvgransare = HittaFaltavskiljare(filnamn);
-            // Comma and semicolon are not in the predefined list, so they go to the free-text
-            // "other value" box rather than the combo.
+            // Comma and semicolon go to the free-text "other value" box rather than the combo.
             if (fastaTeckenAvgransare != null && (fastaTeckenAvgransare != ',' && fastaTeckenAvgransare != ';'))
             {
                 ChangeGroupBox1Status(true);
@@ -408,9 +407,8 @@ namespace Soldatec.Windows.Applications.Kontrollverktyg.Faltavskiljarkontroll
                 string[] rad = new string[numberOfLines];
                 try
                 {
-                    // The true argument lets a byte order mark override the system default
-                    // encoding.
-                    sr = new System.IO.StreamReader(txtfil, System.Text.Encoding.Default, true);
+                    // The true argument lets a byte order mark override Windows-1252.
+                    sr = new System.IO.StreamReader(txtfil, System.Text.Encoding.GetEncoding(1252), true);
                     // When the file has fewer lines than requested, the remaining slots stay null
                     // and later loops skip them.
                     for (int n = 0; n < numberOfLines; n++)
@@ -423,7 +421,7 @@ namespace Soldatec.Windows.Applications.Kontrollverktyg.Faltavskiljarkontroll
                     {
                         // Quote detection only runs when a separator was found, because it needs
                         // that separator to tell where a cell ends.
-                        LetaEftertextAvgransare(rad, foundFaltavskiljare, numberOfLines);
+                        LetaEftertextAvgransare(rad, foundFaltavskiljare, rad.Count(r => r != null));
                     }
                 }
                 catch (System.IO.FileNotFoundException)

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Soldatec.Text.Flatfiler.Konvertering.Konvertering;
 using Soldatec.Kram.Kontroll.Flatfiler;
 using Soldatec.Kram.Kontroll;
 using Soldatec.BusinessClasses.ElArk.LeveransMetadata;
@@ -20,6 +19,7 @@ namespace Soldatec.Windows.Applications.Kontrollverktyg.Faltavskiljarkontroll
                 Dictionary<char, string> list = new Dictionary<char, string>();
                 list.Add('£', "£"); list.Add('¤', "¤"); list.Add('#', "#"); list.Add('|', "|");
                 list.Add('µ', "µ"); list.Add('\t', "Tab");
+                list.Add(';', ";"); list.Add(',', ",");
                 return list;
             }
         }
