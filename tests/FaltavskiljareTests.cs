@@ -1,0 +1,74 @@
+using System.Windows.Forms;
+using FaltavskiljareExempel;
+using Xunit;
+
+namespace Kontroll.Tests
+{
+    public class FaltavskiljareTests
+    {
+        private static string Kopia(string namn)
+        {
+            string fil = Path.Combine(Path.GetTempPath(), "faltavskiljare_" + Guid.NewGuid().ToString("N") + "_" + namn);
+            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "Faltavskiljare", namn), fil);
+            return fil;
+        }
+
+        [Fact]
+        public void HittaFaltavskiljareGuessesSeparatorAndQuote()
+        {
+            using (var form = new ExempelForm())
+            {
+                var uc = form.Kontroll;
+                Assert.Equal('|', uc.HittaFaltavskiljare(Kopia("lika.txt")));
+                Assert.True(uc.rbtIngenTextavgransare.Checked);
+                // semicolon and a quote on a file shorter than AntalRader
+                Assert.Equal(';', uc.HittaFaltavskiljare(Kopia("semikolon.txt")));
+                Assert.True(uc.rbtCitationstecken.Checked);
+                // a Windows-1252 byte (0xA3 = '£') without byte order mark
+                Assert.Equal('£', uc.HittaFaltavskiljare(Kopia("pund.txt")));
+                Assert.Null(uc.HittaFaltavskiljare(Kopia("ingen.txt")));
+                Assert.Null(uc.HittaFaltavskiljare(""));
+            }
+        }
+
+        private static string KontrolleraMedLogg(string namn, out ExempelForm form)
+        {
+            form = new ExempelForm();
+            var uc = form.Kontroll;
+            uc.txtFilnamn.Text = Kopia(namn);
+            uc.cboxFastaFaltavskiljare.SelectedIndex = Soldatec.Windows.Applications.Kontrollverktyg.Faltavskiljarkontroll.Globals.GetIndexNrtillCboxFastaFaltavskiljare('|');
+            uc.Controls.OfType<CheckBox>().Single().Checked = true;
+            return form.Kontrollera();
+        }
+
+        [Fact]
+        public void KontrolleraWritesLogForEqualFieldCounts()
+        {
+            string svar = KontrolleraMedLogg("lika.txt", out ExempelForm form);
+            using (form)
+            {
+                Assert.Equal("Inga fel påträffades.", svar);
+                Assert.True(form.Kontroll.LoggKnappen);
+                string logg = File.ReadAllText(form.Kontroll.LoggFilnamn);
+                Assert.Contains("Alla rader har samma antal fält (3 fält per rad)", logg);
+                Assert.Contains("Inga fel påträffades", logg);
+            }
+        }
+
+        [Fact]
+        public void KontrolleraWritesLogForDifferingFieldCounts()
+        {
+            string svar = KontrolleraMedLogg("olika.txt", out ExempelForm form);
+            using (form)
+            {
+                Assert.NotEqual("Inga fel påträffades.", svar);
+                string logg = File.ReadAllText(form.Kontroll.LoggFilnamn);
+                Assert.DoesNotContain("Alla rader har samma antal fält", logg);
+                Assert.Contains("Följande rad har", logg);
+                Assert.Contains("3 fält per rad - Antal förekomster: 2", logg);
+                Assert.Contains("2 fält per rad - Antal förekomster: 1", logg);
+                Assert.Contains("Rad: 2", logg);
+            }
+        }
+    }
+}
