@@ -22,7 +22,7 @@ public abstract class Baskontroll
         {
             // Bytes per progress step, e.g. 1,000,000 bytes over 50 units gives 20,000, so every
             // 20,000 bytes read advance the bar by one; left unchanged when either value is zero.
-            informationsbrytpunkt = totalFilstorlek / AntalInformationsenheter;
+            informationsbrytpunkt = Math.Max(1, totalFilstorlek / AntalInformationsenheter);
         }
     }
 }

@@ -25,16 +25,16 @@ public class Checksummekontroll : IChecksummekontroll
         ArgumentNullException.ThrowIfNull(filer);
         ArgumentNullException.ThrowIfNull(errors);
 
-        // Metadata paths are relative, so a backslash is appended before concatenating. An empty
+        // Metadata paths are relative, so a separator is appended before concatenating. An empty
         // inputPath makes Last() throw.
-        if (inputPath.Last() != '\\')
+        if (inputPath.Last() != Path.DirectorySeparatorChar)
         {
-            inputPath += "\\";
+            inputPath += Path.DirectorySeparatorChar;
         }
 
         foreach (Fil file in filer)
         {
-            string fullPath = inputPath + file.FilnamnMedSokvag;
+            string fullPath = inputPath + file.FilnamnMedSokvag.Replace('\\', Path.DirectorySeparatorChar);
             if (!fileSystem.File.Exists(fullPath))
             {
                 errors.Add(new ChecksummaFel($"{file.FilnamnMedSokvag} finns inte på disk."));

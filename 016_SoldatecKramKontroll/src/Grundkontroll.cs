@@ -34,9 +34,9 @@ public class Grundkontroll : Baskontroll, IGrundkontroll
             fullInputPath = value;
             if (fullInputPath != null)
             {
-                if (!fullInputPath.Trim().EndsWith('\\'))
+                if (!fullInputPath.Trim().EndsWith(Path.DirectorySeparatorChar))
                 {
-                    fullInputPath += "\\";
+                    fullInputPath += Path.DirectorySeparatorChar;
                 }
             }
         }
@@ -73,8 +73,8 @@ public class Grundkontroll : Baskontroll, IGrundkontroll
 
         var sokvagNamnPaFilerIMetadata = paket.AllaFiler.Select(mf => mf.FilnamnMedSokvag).ToList();
         // Relative paths are cut from the full name by the root length, which relies on
-        // FullInputPath ending in a backslash.
-        var sokvagNamnPaFilerIDisk = rootfileInfos.Where(fi => !SkallFilenIgnoreras(fi, input.FilesToIgnore)).Select(fi => fi.FullName[FullInputPath.Length..]).ToList();
+        // FullInputPath ending in a separator, and written with backslashes as in metadata.
+        var sokvagNamnPaFilerIDisk = rootfileInfos.Where(fi => !SkallFilenIgnoreras(fi, input.FilesToIgnore)).Select(fi => RelativSokvag(fi)).ToList();
 
         // Ordinal, case-sensitive comparison, so paths differing only in case count as both
         // missing and extra.
@@ -85,7 +85,7 @@ public class Grundkontroll : Baskontroll, IGrundkontroll
         //// Det gäller alltså de filer som finns med i metadatat men inte i paketet.
         input.FilesToIgnore.AddRange(Paketlogg.FilerIMappEjIMetadata.Concat(Paketlogg.FilerIMetadataEjIMapp));
         //// Alla filinformationer i paketet som inte ska ignoreras sparas i en cache för att inte behöva hämtas igen vilket kan vara ett dyrt med IO-anrop, tex om det är många katalager eller en nätverksenhet.
-        var array = rootfileInfos.Where(fi => !SkallFilenIgnoreras(fi, input.FilesToIgnore)).Select(fi => new CachedFileInfo() { Name = fi.Name, LocalPathAndName = fi.FullName[FullInputPath.Length..], LastWriteTime = fi.LastWriteTimeUtc, Length = fi.Length }).OrderBy(cfi => cfi.LocalPathAndNameLowerCase).ToArray();
+        var array = rootfileInfos.Where(fi => !SkallFilenIgnoreras(fi, input.FilesToIgnore)).Select(fi => new CachedFileInfo() { Name = fi.Name, LocalPathAndName = RelativSokvag(fi), LastWriteTime = fi.LastWriteTimeUtc, Length = fi.Length }).OrderBy(cfi => cfi.LocalPathAndNameLowerCase).ToArray();
 
         for (int i = 0; i < array.Length; i++)
         {
@@ -125,7 +125,7 @@ public class Grundkontroll : Baskontroll, IGrundkontroll
     private void GrundkontrolleraFilOchUppdateraMetadata(Fil fil, CachedFileInfo cfi)
     {
         fil.Filnamn = cfi.Name;
-        fil.FilnamnMedTotalSokvag = FullInputPath + cfi.LocalPathAndName;
+        fil.FilnamnMedTotalSokvag = FullInputPath + cfi.LocalPathAndName.Replace('\\', Path.DirectorySeparatorChar);
         fil.DatumForSenasteUppdatering = cfi.LastWriteTime;
 
         // Test av om storlek stämmer.
@@ -152,12 +152,14 @@ public class Grundkontroll : Baskontroll, IGrundkontroll
         }
     }
 
+    private string RelativSokvag(IFileInfo fi) => fi.FullName[FullInputPath.Length..].Replace(Path.DirectorySeparatorChar, '\\');
+
     private bool SkallFilenIgnoreras(IFileInfo fi, IEnumerable<string> filesToIgnore)
     {
         foreach (var fti in filesToIgnore)
         {
             // Case-insensitive, unlike the ordinal difference lists above.
-            if (fi.FullName[FullInputPath.Length..].Equals(fti, StringComparison.OrdinalIgnoreCase))
+            if (RelativSokvag(fi).Equals(fti, StringComparison.OrdinalIgnoreCase))
             {
                 return true;
             }

@@ -49,10 +49,6 @@ namespace Soldatec.Kram.Kontroll.Flatfiler
         private bool FaltavskiljareFatts = true;
         public Dictionary<int, string> Dictionarytecken = new Dictionary<int, string>();
         private Encoding enc;
-        /// <summary>
-        /// This counter is not reset between checks, so reusing an instance for a second file
-        /// continues the row numbering.
-        /// </summary>
         private int aktuelltRadnr = 0;
         private long ackumulativTeckenraknare;
         private int andelLastHittills;
@@ -146,6 +142,9 @@ namespace Soldatec.Kram.Kontroll.Flatfiler
             // or separator land in this new log.
             Paketlogg = new Flatfilspaketlogg(PaketMetadatatyp.Unknown, Globals.MaxAntalLoggRader, false, false, true);
             aktuellFillogg = new Flatfilslogg(Paketlogg, null);
+            aktuelltRadnr = 0;
+            FaltavskiljareFatts = true;
+            andelLastHittills = 0;
 
             aktuellFillogg.Flatfil = new NyFlatfil { Filnamn = AktuelltFilnamnMedSokvag };
             if (string.IsNullOrEmpty(AktuelltFilnamnMedSokvag) == false &&

@@ -7,8 +7,8 @@ public class Faltkontroll : IFaltkontroll
 {
     private static readonly System.Globalization.CultureInfo culture = System.Globalization.CultureInfo.CreateSpecificCulture("sv-SE");
 
-    public bool AllaTestadeIntegerFältÄrOk { get; private set; } = true;
-    public bool IngaSträngarBörjarMedBlanktecken { get; private set; } = true;
+    public bool AllaTestadeIntegerFältÄrOk { get; set; } = true;
+    public bool IngaSträngarBörjarMedBlanktecken { get; set; } = true;
 
     public bool KontrolleraTomtVärde(FaltkontrollData data)
     {
@@ -135,7 +135,7 @@ public class Faltkontroll : IFaltkontroll
         }
         else
         {
-            if (facFloat < NumericHelper.ConvertToFloat(data.Falt.MinvardeFil) || data.Falt.MaxvardeFil == null)
+            if (facFloat < NumericHelper.ConvertToFloat(data.Falt.MinvardeFil) || data.Falt.MinvardeFil == null)
             {
                 data.Falt.MinvardeFil = data.Värde.Trim();
             }

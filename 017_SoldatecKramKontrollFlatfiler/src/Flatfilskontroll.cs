@@ -233,6 +233,9 @@ public class Flatfilskontroll : Baskontroll, IFlatfilskontroll
         allaRaderIFilenharkorrektPosttyp = true;
         ingaTommaPrimarnycklarIFilen = true;
         endastRadslutSomAngesIMetadata = true;
+        aktuellPosttyp = null;
+        faltkontroll.AllaTestadeIntegerFältÄrOk = true;
+        faltkontroll.IngaSträngarBörjarMedBlanktecken = true;
 
         Radslutstyp radslut;
                 
@@ -288,12 +291,11 @@ public class Flatfilskontroll : Baskontroll, IFlatfilskontroll
                         }
                     }
 
-                    // Only the record type of the last checked row is compared with the min and
-                    // max values in metadata. Those values are recorded by the field checks while
-                    // rows are read.
-                    if (aktuellPosttyp != null)
+                    // Every record type of the file is compared with the min and max values in
+                    // metadata. Those values are recorded by the field checks while rows are read.
+                    foreach (var posttyp in fil.Posttyper)
                     {
-                        foreach (var falt in aktuellPosttyp.Falts)
+                        foreach (var falt in posttyp.Falts)
                         {
                             if (falt.Datatyp.Equals("integer", StringComparison.OrdinalIgnoreCase) ||
                                 falt.Datatyp.Equals("float", StringComparison.OrdinalIgnoreCase))

@@ -24,8 +24,8 @@ public interface IFaltkontroll
   /// <summary>
   /// Aggregate results from HalsokontrolleraDatatyper over the fields tested so far.
   /// </summary>
-  bool AllaTestadeIntegerFältÄrOk { get; }
-  bool IngaSträngarBörjarMedBlanktecken { get; }
+  bool AllaTestadeIntegerFältÄrOk { get; set; }
+  bool IngaSträngarBörjarMedBlanktecken { get; set; }
 
   /// <summary>
   /// Tilldelar fältets verkliga längd

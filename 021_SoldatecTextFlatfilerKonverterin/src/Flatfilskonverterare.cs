@@ -66,9 +66,9 @@ public class Flatfilskonverterare
 
     public Paket Konvertera()
     {
-        if (!InputPath.Trim().EndsWith('\\'))
+        if (!InputPath.Trim().EndsWith(Path.DirectorySeparatorChar))
         {
-            InputPath += "\\";
+            InputPath += Path.DirectorySeparatorChar;
         }
 
         System.IO.Directory.CreateDirectory(OutputPath);
@@ -89,7 +89,7 @@ public class Flatfilskonverterare
         {
             // Bytes per progress step. Example: 1,000,000 bytes and 100 steps gives a callback
             // about every 10,000 bytes.
-            informationsbrytpunkt = Paket.SammanlagdFlatfilsstorlek / antalInformationsenheter;
+            informationsbrytpunkt = Math.Max(1, Paket.SammanlagdFlatfilsstorlek / antalInformationsenheter);
         }
 
         foreach (GammalFlatfil fil in Paket.GamlaFlatfiler)
@@ -129,7 +129,7 @@ public class Flatfilskonverterare
             radensTeckenuppsattning = "ISO-8859-1";
         }
 
-        FlatfilsStreamReader inputFile = new(InputPath + aktuellFil.Filnamn, radslutstyp);
+        FlatfilsStreamReader inputFile = new(InputPath + aktuellFil.FilnamnMedSokvag.Replace('\\', Path.DirectorySeparatorChar), radslutstyp);
         aktuelltRadslut = inputFile.Radslut;
 
         try

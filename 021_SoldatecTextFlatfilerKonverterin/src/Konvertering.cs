@@ -101,9 +101,8 @@ namespace Soldatec.Text.Flatfiler.Konvertering
 
             if (Utvecklingsinformator != null && antalInformationsenheter > 0)
             {
-                // Integer division. Units beyond the total size give a breakpoint of 0, and then
-                // the division in rapporteraUtveckling throws.
-                informationsbrytpunkt = Paket.SammanlagdFlatfilsstorlek / antalInformationsenheter;
+                // Integer division, at least 1 so that rapporteraUtveckling never divides by 0.
+                informationsbrytpunkt = Math.Max(1, Paket.SammanlagdFlatfilsstorlek / antalInformationsenheter);
             }
             
             foreach (GammalFlatfil fil in Paket.GamlaFlatfiler)
