@@ -92,8 +92,7 @@ namespace Soldatec.Text.Flatfiler.Konvertering
 
             if (Konverteringsflaggor.Metadatakonvertering)
             {
-                Metadatakonvertering metadatakonvertering = new Metadatakonvertering();
-                konverteratPaket = metadatakonvertering.ForkonverteraPaket(Paket, Konverteringsflaggor);
+                konverteratPaket = Metadatakonvertering.ForkonverteraPaket(Paket, Konverteringsflaggor);
             }
             else
             {
@@ -102,9 +101,8 @@ namespace Soldatec.Text.Flatfiler.Konvertering
 
             if (Utvecklingsinformator != null && antalInformationsenheter > 0)
             {
-                // Integer division. Units beyond the total size give a breakpoint of 0, and then
-                // the division in rapporteraUtveckling throws.
-                informationsbrytpunkt = Paket.SammanlagdFlatfilsstorlek / antalInformationsenheter;
+                // Integer division, at least 1 so that rapporteraUtveckling never divides by 0.
+                informationsbrytpunkt = Math.Max(1, Paket.SammanlagdFlatfilsstorlek / antalInformationsenheter);
             }
             
             foreach (GammalFlatfil fil in Paket.GamlaFlatfiler)
@@ -125,11 +123,11 @@ namespace Soldatec.Text.Flatfiler.Konvertering
             Radslutstyp radslutstyp;
             if (aktuellFil.Postslutsmarkor == "LF") 
             {
-                radslutstyp = Radslutstyp.LineFeed;
+                radslutstyp = Radslutstyp.LF;
             } 
             else 
             {
-                radslutstyp = Radslutstyp.CarriageReturnLineFeed;
+                radslutstyp = Radslutstyp.CRLF;
             }
 
             radensTeckenuppsattning = aktuellFil.Teckenuppsattning;
