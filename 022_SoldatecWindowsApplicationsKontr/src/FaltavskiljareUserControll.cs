@@ -561,7 +561,7 @@ namespace Soldatec.Windows.Applications.Kontrollverktyg.Faltavskiljarkontroll
 
         /// <summary>
         /// Falls back to notepad.exe when no editor is configured. The log file name is passed
-        /// unquoted as the only argument.
+        /// quoted as the only argument.
         /// </summary>
         private void btnExternalEditor_Click(object sender, EventArgs e)
         {
@@ -577,7 +577,7 @@ namespace Soldatec.Windows.Applications.Kontrollverktyg.Faltavskiljarkontroll
 
             System.Diagnostics.Process p = new System.Diagnostics.Process();
             p.StartInfo.FileName = startProgram;
-            p.StartInfo.Arguments = this.LoggFilnamn;            
+            p.StartInfo.Arguments = "\"" + this.LoggFilnamn + "\"";            
             try
             {
                 p.Start();
