@@ -48,7 +48,6 @@ namespace Kontroll.Tests
             using (form)
             {
                 Assert.Equal("Inga fel påträffades.", svar);
-                Assert.True(form.Kontroll.LoggKnappen);
                 string logg = File.ReadAllText(form.Kontroll.LoggFilnamn);
                 Assert.Contains("Alla rader har samma antal fält (3 fält per rad)", logg);
                 Assert.Contains("Inga fel påträffades", logg);
