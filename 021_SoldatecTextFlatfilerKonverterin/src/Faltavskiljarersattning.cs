@@ -65,9 +65,9 @@ namespace Soldatec.Text.Flatfiler.Konvertering
             }
             try
             {
-                // Reading falls back to the system code page. A byte order mark in the source
+                // Reading falls back to Windows-1252, as on Swedish Windows. A byte order mark in the source
                 // takes precedence.
-                file = new System.IO.StreamReader(filnamnSource, System.Text.Encoding.Default, true);
+                file = new System.IO.StreamReader(filnamnSource, System.Text.Encoding.GetEncoding(1252), true);
                 wrfile = new System.IO.StreamWriter(filnamnDestnation, true, System.Text.Encoding.UTF8);
                 int intAntalTraffarTot = 0;
                 // Peek returns -1 only at the end of the stream, so every line, including an empty
