@@ -63,21 +63,27 @@ namespace Kontroll.Tests
         }
 
         [Fact]
-        public void XmlKontrollValidatesXmlAgainstItsLocalSchema()
+        public void XmlKontrollValidatesXmlAndCountsAttachments()
         {
             string root = Kopia("Xml");
-            var paket = new Paket(PaketMetadatatyp.Excel) { Typ = Pakettyp.Xml2012 };
-            NyFil<XmlFil>(paket, null, "ok.xml", "xml", "UTF-8", 175);
-            NyFil<XmlFil>(paket, null, "fel.xml", "xml", "UTF-8", 173);
-            NyFil<Fil>(paket, null, "arende.xsd", "xsd", "UTF-8", 254);
+            var paket = new Paket(PaketMetadatatyp.MetsEardUtanAddml) { Typ = Pakettyp.Erms };
+            foreach (string namn in new[] { "ok.xml", "fel.xml", "erms.xml" })
+                NyFil<XmlFil>(paket, null, namn, "xml", "UTF-8", new FileInfo(Path.Combine(root, namn)).Length);
+            foreach (string namn in new[] { "arende.xsd", "erms.xsd" })
+                NyFil<Fil>(paket, null, namn, "xsd", "UTF-8", new FileInfo(Path.Combine(root, namn)).Length);
+            NyFil<Fil>(paket, "bilagor", "a.pdf", "pdf", null, 9);
             NyGrundkontroll().KontrolleraMappOchFiler(paket, new GrundkontrollInput { RootPath = root, ShouldGenerateChecksums = false });
 
             var kontroll = new XmlKontroll { AntalInformationsenheter = 1000, UpdateProgress = v => { } };
             kontroll.Kontrollera(paket);
 
-            Assert.Equal(0, kontroll.XmlFilsloggar.Single(l => l.Fil.Filnamn == "ok.xml").XmlErrorCount);
-            Assert.True(kontroll.XmlFilsloggar.Single(l => l.Fil.Filnamn == "fel.xml").XmlErrorCount > 0);
-            Assert.Equal(0, kontroll.XmlFilsloggar.Single(l => l.Fil.Filnamn == "arende.xsd").XmlErrorCount);
+            int Fel(string namn) => kontroll.XmlFilsloggar.Single(l => l.Fil.Filnamn == namn).XmlErrorCount;
+            Assert.Equal((0, 0, 0), (Fel("ok.xml"), Fel("erms.xml"), Fel("arende.xsd")));
+            Assert.True(Fel("fel.xml") > 0);
+            var erms = kontroll.XmlFilsloggar.Single(l => l.Fil.Filnamn == "erms.xml");
+            Assert.Equal(new[] { "bilagor/saknas.pdf" }, erms.SaknadeBilagor);
+            Assert.Equal((1, 2), (kontroll.AntalArenden, kontroll.AntalHandlingar));
+            Assert.DoesNotContain(kontroll.FilerSomInteÄrBilagor, f => f.Filnamn == "a.pdf");
             Assert.True(kontroll.FinnsFel);
         }
     }
