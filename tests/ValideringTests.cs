@@ -1,0 +1,253 @@
+using Soldatec.BusinessClasses.ElArk.LeveransMetadata;
+using Soldatec.BusinessClasses.ElArk.LeveransMetadata.Logg;
+using Soldatec.Radar.Arkis.Client;
+using Xunit;
+
+namespace Kontroll.Tests
+{
+    /// <summary>Small deliveries as the Excel reader and the METS parser leave them.</summary>
+    internal static class Leveranser
+    {
+        public static Paket Paket(PaketMetadatatyp metadatatyp, Pakettyp typ, string batchId = "B100")
+        {
+            return new Paket(metadatatyp)
+            {
+                Typ = typ,
+                DiarienummerLeveransöverenskommelse = "RA 1-2020",
+                DiarienummerLeverans = "RA 2-2020",
+                Beskrivning = "Testleverans",
+                Arkivbildare = "Myndigheten",
+                ArkivbildareID = "ORG:2021001234",
+                LevererandeMyndighet = "Myndigheten",
+                Kontaktperson = "Anna",
+                TelefonnummerKontaktperson = "010-1",
+                EpostKontaktperson = "anna@example.org",
+                KontaktuppgifterKontaktperson = "anna@example.org",
+                Leveransspecifikation = "spec",
+                Arkivnamn = "Arkivet",
+                Systemnamn = "Systemet",
+                Startdatum = "2020-01-01",
+                Slutdatum = "2020-12",
+                Projektkod = "P100",
+                BatchIDOriginal = batchId,
+                BatchIDAktuell = batchId,
+                BatchIDNy = batchId
+            };
+        }
+
+        private static T Fil<T>(Paket paket, T fil, string filnamn, string format) where T : Fil
+        {
+            fil.Paket = paket;
+            fil.Filnamn = filnamn;
+            fil.Filformat = format;
+            fil.Teckenuppsattning = "ISO-8859-1";
+            fil.Storlek = 20;
+            fil.Personregister = "nej";
+            fil.InnehallOchTidpunkt = "Personer 2020";
+            fil.SekretessgradHosMyndigheten = "ingen";
+            fil.UppgifternasUrsprung = "register";
+            paket.AddFil(fil);
+            return fil;
+        }
+
+        /// <summary>Adb2012 (Excel "ExternADB"): one delimited file with record type PERSON.</summary>
+        public static Paket Adb(PaketMetadatatyp metadatatyp = PaketMetadatatyp.Excel, string batchId = "B100")
+        {
+            var paket = Paket(metadatatyp, Pakettyp.Adb2012, batchId);
+            var fil = Fil(paket, new NyFlatfil { Postnamn = "PERSON", Separationstecken = "|", Postslutsmarkor = "CR+LF", AntalPoster = 2 }, "person.txt", "separated");
+            paket.PosttyperIFlik2.Add("PERSON");
+            var posttyp = new NyPosttyp(paket) { Namn = "PERSON" };
+            fil.Posttyp = posttyp;
+            paket.Posttyps.Add(posttyp);
+            posttyp.NyaFalt.Add(new NyttFalt { Namn = "ID", Datatyp = "integer", Langd = 4, Beskrivning = "Id", Paket = paket });
+            posttyp.NyaFalt.Add(new NyttFalt { Namn = "NAMN", Datatyp = "string", Langd = 20, Beskrivning = "Namn", Paket = paket });
+            paket.DeriveMembers();
+            return paket;
+        }
+
+        /// <summary>AdbProjekt47 (Excel "Intern"): one fixed file with the record types A and B.</summary>
+        public static Paket P47(string batchIdNy = "B101")
+        {
+            var paket = Paket(PaketMetadatatyp.Excel, Pakettyp.AdbProjekt47);
+            paket.BatchIDNy = batchIdNy;
+            var fil = Fil(paket, new GammalFlatfil { Postslutsmarkor = "LF", AntalPoster = 3 }, "data.dat", "fixed");
+            paket.FilerIFlik3.Add("data.dat");
+            foreach (string namn in new[] { "A", "B" })
+            {
+                var posttyp = new GammalPosttyp { Namn = namn, NyttFilnamn = "data_" + namn + ".txt", PTypStart = 1, PTypSlut = 1, Paket = paket };
+                fil.GamlaPosttyper.Add(posttyp);
+                paket.Posttyps.Add(posttyp);
+                posttyp.GamlaFalt.Add(new GammaltFalt { Namn = "PTYP", Datatyp = "string", Start = 1, Slut = 1, Langd = 1, ArPosttypsfaltVarde = "ja", IsPosttypFalt = true, Beskrivning = "Posttyp" });
+                posttyp.GamlaFalt.Add(new GammaltFalt { Namn = "BELOPP", Datatyp = "integer", Start = 2, Slut = 6, Langd = 5, Beskrivning = "Belopp" });
+            }
+            paket.DeriveMembers();
+            return paket;
+        }
+    }
+
+    /// <summary>Starts the Arkis stand-in (stubs/ArkisApi) on the address of RadarArkisApi/BaseAddress.</summary>
+    public class ArkisFixture : IDisposable
+    {
+        public ArkisApi.ArkisApiServer Server { get; }
+        private readonly Lazy<RadarArkisClient> client = new Lazy<RadarArkisClient>(() =>
+        {
+            var c = new RadarArkisClient();
+            c.InitializeClient();
+            return c;
+        });
+
+        public RadarArkisClient Client => client.Value;
+
+        public ArkisFixture()
+        {
+            Server = new ArkisApi.ArkisApiServer(Soldatec.Configuration.Reader.GetString("RadarArkisApi", "BaseAddress"),
+                Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "arkis-data.json"));
+            Server.Start();
+        }
+
+        public void Dispose() => Server.Stop();
+    }
+
+    public class ValideringTests : IClassFixture<ArkisFixture>
+    {
+        private readonly ArkisFixture arkis;
+
+        public ValideringTests(ArkisFixture arkis)
+        {
+            this.arkis = arkis;
+        }
+
+        /// <summary>Only Excel packages validated without isRalf ask the Arkis service.</summary>
+        private MetadataValidering Validering(IRadarArkisClient client = null) =>
+            new MetadataValidering(client, FilTypsVersionSettings.LoadFromConfigurationFiles(AppDomain.CurrentDomain.BaseDirectory));
+
+        [Fact]
+        public void ExcelPaketUtanFelGerTomFellogg()
+        {
+            var validering = Validering(arkis.Client);
+            validering.ValideraPaket(Leveranser.Adb());
+
+            MetadataPaketlogg logg = validering.Paketlogg;
+            Assert.Equal(0, logg.AntalFel);
+            Assert.Contains("Obligatoriska celler är ifyllda i flik 1.", logg.KorrektLista);
+            MetadataFillogg fillogg = Assert.Single(logg.FilloggsLista);
+            Assert.Contains("Postslutsmarkören är tillåten.", fillogg.KorrektLista);
+            Assert.Equal("PERSON", Assert.Single(logg.PosttypsloggLista).Posttyp.Namn);
+        }
+
+        [Fact]
+        public void RedanImporteratBatchIdArFel()
+        {
+            var bundle = new Soldatec.Radar.Arkis.SharedModels.ImportBundle
+            {
+                ReferenskodSystem = "SE/RA/420001",
+                Originalpaket = new Soldatec.Radar.Arkis.SharedModels.Arkispaket { BatchID = "B200" }
+            };
+            Assert.True(arkis.Client.PostImportBundle(bundle).Result.IsOk);
+
+            var validering = Validering(arkis.Client);
+            validering.ValideraPaket(Leveranser.Adb(batchId: "B200"));
+            Assert.True(validering.Paketlogg.BatchIDOriginalkolumn.IsFel);
+            Assert.Equal("Batch-ID B200 finns redan i databasen.", validering.Paketlogg.BatchIDOriginalkolumn.Felmeddelande);
+
+            validering.ValideraPaket(Leveranser.Adb(batchId: "B201"));
+            Assert.False(validering.Paketlogg.BatchIDOriginalkolumn.IsFel);
+
+            validering.ValideraPaket(Leveranser.Adb(batchId: "B 2"));
+            Assert.Equal("'B 2' är inte ett giltigt batch-ID.", validering.Paketlogg.BatchIDOriginalkolumn.Felmeddelande);
+        }
+
+        [Fact]
+        public void SaknatObligatorisktVardeOchFelaktigtDatum()
+        {
+            var paket = Leveranser.Adb();
+            paket.Arkivnamn = " ";
+            paket.Slutdatum = "2020-13-01";
+            var validering = Validering();
+            validering.ValideraPaket(paket, isRalf: true);
+
+            MetadataPaketlogg logg = validering.Paketlogg;
+            Assert.True(logg.ObligatoriskaFaltIFlik1.IsFel);
+            Assert.Contains("Arkivnamn saknas.", logg.EnklaFel);
+            Assert.True(logg.SlutDatumkolumn.IsFel);
+            Assert.False(logg.StartDatumkolumn.IsFel);
+        }
+
+        [Fact]
+        public void FlatfilensReglerProvas()
+        {
+            var paket = Leveranser.Adb();
+            var fil = paket.NyaFlatfiler[0];
+            fil.Postslutsmarkor = "CR";
+            fil.Separationstecken = "A";
+            fil.AntalPoster = null;
+            fil.AntalPosterSaknas = true;
+            fil.InnehallOchTidpunkt = null;
+            var validering = Validering();
+            validering.ValideraPaket(paket, isRalf: true);
+
+            List<string> fel = Assert.Single(validering.Paketlogg.FilloggsLista).EnklaFel;
+            Assert.Contains("Postslutsmarkören är inte CR+LF eller LF.", fel);
+            Assert.Contains("Separationstecknet 'A' är inte tillåtet.", fel);
+            Assert.Contains("Antal poster saknas.", fel);
+            Assert.Contains("Innehåll och tidpunkt saknas.", fel);
+            Assert.Equal(4, fel.Count);
+
+            fil.Separationstecken = ";";
+            validering.ValideraPaket(paket, isRalf: true);
+            Assert.Contains("Separationstecknet ';' är inte rekommenderat.", validering.Paketlogg.FilloggsLista[0].VarningsLista);
+        }
+
+        [Fact]
+        public void ImportpaketetsPosttyperLoggasUnderFilen()
+        {
+            var paket = Leveranser.P47();
+            var b = paket.GamlaFlatfiler[0].GamlaPosttyper[1];
+            b.NyttFilnamn = "data_A.txt";
+            b.PTypStart = 2;
+            b.GamlaFalt[1].Slut = 7;
+            var validering = Validering();
+            validering.ValideraPaket(paket, isRalf: true);
+
+            MetadataPaketlogg logg = validering.Paketlogg;
+            Assert.Empty(logg.PosttypsloggLista);
+            MetadataFillogg fillogg = Assert.Single(logg.FilloggsLista);
+            Assert.Equal(new[] { "A", "B" }, fillogg.PosttypsloggLista.Select(l => l.Posttyp.Namn));
+            Assert.Equal(new[] { "data_A.txt" }, fillogg.NyaFilnamnsDubbletter.FelDictionary.Keys);
+            Assert.Equal(new[] { "B" }, fillogg.PosttyperIFelPosition.FelLista.Select(p => p.Namn));
+            Assert.Equal(0, fillogg.PosttypsloggLista[0].AntalFel);
+            Assert.True(fillogg.PosttypsloggLista[1].FaltloggLista[1].StartSlutLangd.IsFel);
+            Assert.Equal(3, fillogg.AntalFel);
+        }
+
+        [Fact]
+        public void MetsRalfOchDisseminationHopparOverSinaKontroller()
+        {
+            var paket = Leveranser.Adb(PaketMetadatatyp.MetsEardMedAddml);
+            paket.Projektkod = null;
+            paket.NyaFlatfiler[0].Personregister = null;
+            var validering = Validering();
+            validering.ValideraPaket(paket, isRalf: false, isDisseminationValidation: true);
+
+            Assert.Equal(0, validering.Paketlogg.AntalFel);
+            Assert.Equal(0, validering.Paketlogg.FilloggsLista[0].AntalFel);
+
+            var excel = Leveranser.Adb(batchId: "");
+            excel.Projektkod = null;
+            validering.ValideraPaket(excel, isRalf: true);
+            Assert.Equal(0, validering.Paketlogg.AntalFel);
+        }
+
+        [Fact]
+        public void KonverteratPaketValideras()
+        {
+            var konverterat = Metadatakonvertering.ForkonverteraPaket(Leveranser.P47(), new Konverteringsflaggor());
+            Assert.Equal(PaketMetadatatyp.Konverterat, konverterat.Metadatatyp);
+            var validering = Validering();
+            validering.ValideraPaket(konverterat);
+
+            Assert.Equal(0, validering.Paketlogg.AntalFel);
+            Assert.Equal(konverterat.AllaFiler.Count, validering.Paketlogg.FilloggsLista.Count);
+        }
+    }
+}
