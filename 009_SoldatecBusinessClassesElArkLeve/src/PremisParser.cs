@@ -100,7 +100,7 @@ namespace Soldatec.BusinessClasses.ElArk.LeveransMetadata.Premis
                 bool filFinns = false;
                 string identifierValue = nodIdentifierValue.InnerText;
 
-                string filInfo = GetFilnamnUrPremisVarde(identifierValue, isHierarkiskLeverans);
+                string filInfo = Uri.UnescapeDataString(GetFilnamnUrPremisVarde(identifierValue, isHierarkiskLeverans));
 
                 if (identifierValue.LastIndexOf('/') == -1)
                 {
@@ -119,8 +119,9 @@ namespace Soldatec.BusinessClasses.ElArk.LeveransMetadata.Premis
                         if (isHierarkiskLeverans)
                         {
                             // Windows separators are normalised so "dir\\sub" plus "a.txt" becomes
-                            // "dir/sub/a.txt" to compare with the identifier.
-                            filnamn = fil.Sokvag.Replace("\\", "/") + "/" + filnamn;
+                            // "dir/sub/a.txt" to compare with the identifier; a file without a path
+                            // is compared by its name.
+                            filnamn = fil.HarSokvag ? fil.Sokvag.Replace("\\", "/") + "/" + filnamn : filnamn;
                         }
 
                         if (filnamn.Equals(filInfo, StringComparison.OrdinalIgnoreCase))
@@ -226,7 +227,7 @@ namespace Soldatec.BusinessClasses.ElArk.LeveransMetadata.Premis
                     // The text before the first '/' is the batch id; for "B1/x/y.txt" that is
                     // "B1".
                     string batchInfo = linkingObjectIdentifierValue.Split('/')[0];
-                    filInfo = GetFilnamnUrPremisVarde(linkingObjectIdentifierValue, isHierarkiskLeverans);
+                    filInfo = Uri.UnescapeDataString(GetFilnamnUrPremisVarde(linkingObjectIdentifierValue, isHierarkiskLeverans));
                     var linkingObjectIdentifier = new PremisLinkingObjectIdentifier();
                     linkingObjectIdentifier.LinkingObjectIdentifierValue = linkingObjectIdentifierValue;
                     event_.LinkingObjectIdentifiers.Add(linkingObjectIdentifier);
@@ -264,7 +265,7 @@ namespace Soldatec.BusinessClasses.ElArk.LeveransMetadata.Premis
                         {
                             string jsonFilnamn = fil.Filnamn;
                             if (isHierarkiskLeverans)
-                                jsonFilnamn = fil.Sokvag.Replace("\\", "/") + "/" + jsonFilnamn;
+                                jsonFilnamn = fil.HarSokvag ? fil.Sokvag.Replace("\\", "/") + "/" + jsonFilnamn : jsonFilnamn;
                             if (jsonFilnamn.Equals(filInfo, StringComparison.OrdinalIgnoreCase))
                             {
                                 fil.PremisEventList.Add(event_);

@@ -941,7 +941,7 @@ namespace Soldatec.BusinessClasses.ElArk.LeveransMetadata.Premis
             {
                 xmlDocument.LoadXml(tjansteanteckning);
             }
-            catch (XmlSchemaValidationException e)
+            catch (XmlException e)
             {
                 throw new TjansteanteckningException(
                     "Tjänsteanteckningsfilen är inte giltig mot gällande xhtml-schema. " +
