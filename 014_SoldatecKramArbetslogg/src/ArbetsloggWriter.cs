@@ -119,9 +119,9 @@ namespace Soldatec.Kram.Arbetslogg
 
         #region Överenstämmelse Mets/Metadata (Eard el Aktapost)
         /// <summary>
-        /// The null checks below come after Count() has already been called on both sequences,
-        /// which throws for null. Files present in METS but missing from the other metadata are
-        /// warnings when allMustMatch is false; the reverse direction is always an error.
+        /// A null sequence counts as empty. Files present in METS but missing from the other
+        /// metadata are warnings when allMustMatch is false; the reverse direction is always an
+        /// error.
         /// </summary>
         public void SkrivMetsMetadataMismatch(IEnumerable<string> filerIMetsInteIAndra, IEnumerable<string> filerIAndralInteIMets, string metadataNamn, bool allMustMatch = true)
         {
@@ -131,7 +131,7 @@ namespace Soldatec.Kram.Arbetslogg
                 Skriv("ÖVERENSSTÄMMELSE METS/" + metadataNamn);
                 // Count() and Any() enumerate the sequences again on each call, so a lazily
                 // evaluated sequence runs several times.
-                if (filerIMetsInteIAndra.Count() + filerIAndralInteIMets.Count() == 0)
+                if ((filerIMetsInteIAndra?.Count() ?? 0) + (filerIAndralInteIMets?.Count() ?? 0) == 0)
                 {
                     SkrivIndenterat(1, "Fillistorna i METS och " + metadataNamn + " matchar varandra.");
                 }
