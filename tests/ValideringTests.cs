@@ -85,29 +85,6 @@ namespace Kontroll.Tests
         }
     }
 
-    /// <summary>Starts the Arkis stand-in (stubs/ArkisApi) on the address of RadarArkisApi/BaseAddress.</summary>
-    public class ArkisFixture : IDisposable
-    {
-        public ArkisApi.ArkisApiServer Server { get; }
-        private readonly Lazy<RadarArkisClient> client = new Lazy<RadarArkisClient>(() =>
-        {
-            var c = new RadarArkisClient();
-            c.InitializeClient();
-            return c;
-        });
-
-        public RadarArkisClient Client => client.Value;
-
-        public ArkisFixture()
-        {
-            Server = new ArkisApi.ArkisApiServer(Soldatec.Configuration.Reader.GetString("RadarArkisApi", "BaseAddress"),
-                Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "arkis-data.json"));
-            Server.Start();
-        }
-
-        public void Dispose() => Server.Stop();
-    }
-
     public class ValideringTests : IClassFixture<ArkisFixture>
     {
         private readonly ArkisFixture arkis;
@@ -118,13 +95,13 @@ namespace Kontroll.Tests
         }
 
         /// <summary>Only Excel packages validated without isRalf ask the Arkis service.</summary>
-        private MetadataValidering Validering(IRadarArkisClient client = null) =>
+        private static MetadataValidering Validering(IRadarArkisClient client = null) =>
             new MetadataValidering(client, FilTypsVersionSettings.LoadFromConfigurationFiles(AppDomain.CurrentDomain.BaseDirectory));
 
         [Fact]
-        public void ExcelPaketUtanFelGerTomFellogg()
+        public void ExcelPaketUtanFelGerTomFellogg() => arkis.Run(() =>
         {
-            var validering = Validering(arkis.Client);
+            var validering = Validering(ArkisDomain.Client);
             validering.ValideraPaket(Leveranser.Adb());
 
             MetadataPaketlogg logg = validering.Paketlogg;
@@ -133,19 +110,19 @@ namespace Kontroll.Tests
             MetadataFillogg fillogg = Assert.Single(logg.FilloggsLista);
             Assert.Contains("Postslutsmarkören är tillåten.", fillogg.KorrektLista);
             Assert.Equal("PERSON", Assert.Single(logg.PosttypsloggLista).Posttyp.Namn);
-        }
+        });
 
         [Fact]
-        public void RedanImporteratBatchIdArFel()
+        public void RedanImporteratBatchIdArFel() => arkis.Run(() =>
         {
             var bundle = new Soldatec.Radar.Arkis.SharedModels.ImportBundle
             {
                 ReferenskodSystem = "SE/RA/420001",
                 Originalpaket = new Soldatec.Radar.Arkis.SharedModels.Arkispaket { BatchID = "B200" }
             };
-            Assert.True(arkis.Client.PostImportBundle(bundle).Result.IsOk);
+            Assert.True(ArkisDomain.Client.PostImportBundle(bundle).Result.IsOk);
 
-            var validering = Validering(arkis.Client);
+            var validering = Validering(ArkisDomain.Client);
             validering.ValideraPaket(Leveranser.Adb(batchId: "B200"));
             Assert.True(validering.Paketlogg.BatchIDOriginalkolumn.IsFel);
             Assert.Equal("Batch-ID B200 finns redan i databasen.", validering.Paketlogg.BatchIDOriginalkolumn.Felmeddelande);
@@ -155,7 +132,7 @@ namespace Kontroll.Tests
 
             validering.ValideraPaket(Leveranser.Adb(batchId: "B 2"));
             Assert.Equal("'B 2' är inte ett giltigt batch-ID.", validering.Paketlogg.BatchIDOriginalkolumn.Felmeddelande);
-        }
+        });
 
         [Fact]
         public void SaknatObligatorisktVardeOchFelaktigtDatum()
