@@ -65,6 +65,19 @@ namespace Kontroll.Tests
             return paket;
         }
 
+        /// <summary>A fixed-width file with one record type of two 4-character fields from position start.</summary>
+        public static void FastPost(Paket paket, string filnamn, string postnamn, int start)
+        {
+            var fil = Fil(paket, new NyFlatfil { Postnamn = postnamn, Postslutsmarkor = "LF", AntalPoster = 1 }, filnamn, "fixed");
+            paket.PosttyperIFlik2.Add(postnamn);
+            var posttyp = new NyPosttyp(paket) { Namn = postnamn };
+            fil.Posttyp = posttyp;
+            paket.Posttyps.Add(posttyp);
+            posttyp.NyaFalt.Add(new NyttFalt { Namn = "KOD", Datatyp = "string", Start = start, Slut = start + 3, Langd = 4, Beskrivning = "Kod", Paket = paket });
+            posttyp.NyaFalt.Add(new NyttFalt { Namn = "VARDE", Datatyp = "string", Start = start + 4, Slut = start + 7, Langd = 4, Beskrivning = "Värde", Paket = paket });
+            paket.DeriveMembers();
+        }
+
         /// <summary>AdbProjekt47 (Excel "Intern"): one fixed file with the record types A and B.</summary>
         public static Paket P47(string batchIdNy = "B101")
         {
@@ -173,6 +186,21 @@ namespace Kontroll.Tests
             fil.Separationstecken = ";";
             validering.ValideraPaket(paket, isRalf: true);
             Assert.Contains("Separationstecknet ';' är inte rekommenderat.", validering.Paketlogg.FilloggsLista[0].VarningsLista);
+        }
+
+        [Fact]
+        public void FaltpositionerProvasForVarjePosttyp()
+        {
+            var paket = Leveranser.Paket(PaketMetadatatyp.Excel, Pakettyp.Adb2012);
+            Leveranser.FastPost(paket, "person.txt", "PERSON", 1);
+            Leveranser.FastPost(paket, "ort.txt", "ORT", 9);
+            var validering = Validering();
+            validering.ValideraPaket(paket, isRalf: true);
+
+            var poster = validering.Paketlogg.PosttypsloggLista;
+            Assert.Equal(0, poster[0].AntalFel);
+            Assert.True(poster[1].FaltloggLista[0].StartJamforelseMedForegoendeSlut.IsFel);
+            Assert.False(poster[1].FaltloggLista[1].StartJamforelseMedForegoendeSlut.IsFel);
         }
 
         [Fact]

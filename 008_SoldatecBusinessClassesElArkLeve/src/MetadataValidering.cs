@@ -55,8 +55,7 @@ public partial class MetadataValidering : IMetadataValidering
 
     /// <summary>
     /// Running positions of the previous field, used to check that each fixed-width field starts
-    /// right after the one before it. They are never reset inside this class, so positions carry
-    /// over from one record type to the next.
+    /// right after the one before it. ValideraPosttyp resets them to 1 for each record type.
     /// </summary>
     private int? foregoendeFaltStart = 1;
     private int? foregoendeFaltSlut = 1;
@@ -953,6 +952,8 @@ public partial class MetadataValidering : IMetadataValidering
             aktuellPosttypslogg = new MetadataNyPosttypslogg(posttyp as NyPosttyp);
             Paketlogg.PosttypsloggLista.Add(aktuellPosttypslogg);
         }
+        foregoendeFaltStart = 1;
+        foregoendeFaltSlut = 1;
         ValideraPostnamn(posttyp);
         ValideraFaltnamnUnikalitet(posttyp);
 
