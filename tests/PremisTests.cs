@@ -10,6 +10,12 @@ namespace Kontroll.Tests
     {
         private static readonly string Data = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "Premis");
 
+        static PremisTests()
+        {
+            // The PREMIS files name their schema relative to the program folder (Schemas/...).
+            Directory.SetCurrentDirectory(AppDomain.CurrentDomain.BaseDirectory);
+        }
+
         private static string TempFil(string namn)
         {
             string dir = Path.Combine(Path.GetTempPath(), "premistest-" + Guid.NewGuid().ToString("N"));

@@ -244,6 +244,29 @@ namespace Kontroll.Tests
         }
 
         [Fact]
+        public void MetsLeveransValideras()
+        {
+            Directory.SetCurrentDirectory(AppDomain.CurrentDomain.BaseDirectory);
+            Paket paket;
+            using (var s = File.OpenRead(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "Metadata", "eard_mets.xml")))
+                paket = new Soldatec.BusinessClasses.ElArk.LeveransMetadata.Eard.EardMetsParser().ParseMets(s);
+            using (var s = File.OpenRead(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "Metadata", "addml_db.xml")))
+                new Soldatec.BusinessClasses.ElArk.LeveransMetadata.Addml.AddmlParser().ParseAddml(s, paket);
+            var validering = Validering();
+            validering.ValideraPaket(paket);
+
+            MetadataPaketlogg logg = validering.Paketlogg;
+            Assert.Empty(logg.EnklaFel);
+            Assert.Equal(new[] { "Kontaktuppgifter för kontaktperson saknas." }, logg.Varningar);
+            Assert.Equal(new[] { @"data\kund.txt", @"data\sub\order lista.xml", "bilaga.pdf" }, logg.FilloggsLista.Select(f => f.Fil.FilnamnMedSokvag));
+            Assert.Equal(new[] { "Behandling av personuppgifter saknas.", "Innehåll och tidpunkt saknas.", "Sekretessgrad hos myndigheten saknas.", "Uppgifternas ursprung saknas." },
+                logg.FilloggsLista[0].EnklaFel);
+            MetadataPosttypslogg kund = Assert.Single(logg.PosttypsloggLista);
+            Assert.Equal(2, kund.AntalFel);
+            Assert.All(kund.FaltloggLista, f => Assert.True(f.FaltbeskrivningExistens.IsFel));
+        }
+
+        [Fact]
         public void KonverteratPaketValideras()
         {
             var konverterat = Metadatakonvertering.ForkonverteraPaket(Leveranser.P47(), new Konverteringsflaggor());
