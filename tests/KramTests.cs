@@ -21,7 +21,11 @@ public sealed class KramFixture : IDisposable
         // after that request below.
         var configSystemField = typeof(System.Configuration.ConfigurationManager).GetField("configSystem", BindingFlags.NonPublic | BindingFlags.Static);
         var configSystem = configSystemField.GetValue(null);
-        Arkis = new ArkisApi.ArkisApiServer(Soldatec.Configuration.Reader.GetString("RadarArkisApi", "BaseAddress"), Path.Combine(baseDir, "arkis-data.json"));
+        var probe = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+        probe.Start();
+        var baseAddress = "http://127.0.0.1:" + ((System.Net.IPEndPoint)probe.LocalEndpoint).Port + "/";
+        probe.Stop();
+        Arkis = new ArkisApi.ArkisApiServer(baseAddress, Path.Combine(baseDir, "arkis-data.json"));
         Arkis.Start();
         Directory.CreateDirectory("/tmp/kramtest/SqlServer");
 
@@ -33,8 +37,8 @@ public sealed class KramFixture : IDisposable
         Engine.Init(provider);
 
         // InitializeClient sends the entry assembly's version, and the test host's AppDomain has no
-        // entry assembly, so the test logs the client in the same way itself.
-        var baseAddress = Soldatec.Configuration.Reader.GetString("RadarArkisApi", "BaseAddress");
+        // entry assembly, so the test logs the client in the same way itself, at the stand-in's
+        // free port.
         var http = new System.Net.Http.HttpClient { BaseAddress = new Uri(baseAddress) };
         var token = http.PostAsync("auth/login", new System.Net.Http.FormUrlEncodedContent(new Dictionary<string, string>
         {
