@@ -65,6 +65,8 @@ public class KramCollection : ICollectionFixture<KramFixture> { }
 [Collection("Kram")]
 public class KramTests(KramFixture fixture)
 {
+    private const string Ingest = "/tmp/kramtest/Ingest/";
+
     /// <summary>
     /// Copies a delivery from tests/Data/Kram to a fresh folder, since the steps write into it,
     /// and chooses it as FormMain's Start step does.
@@ -84,24 +86,172 @@ public class KramTests(KramFixture fixture)
         return mapp;
     }
 
+    /// <summary>
+    /// Runs the steps before the given one in FormMain's order, skipping those that do not
+    /// belong to the workflow, with the user's default choices.
+    /// </summary>
+    private static void KorTill(Kramsteg mal)
+    {
+        foreach (Kramsteg steg in Enum.GetValues(typeof(Kramsteg)))
+        {
+            if (steg > Kramsteg.Start && steg < mal && Engine.ArAktuellt(steg))
+            {
+                Assert.True(Kor(steg), steg + ": " + Engine.ErrorMessage);
+            }
+        }
+    }
+
+    private static bool Kor(Kramsteg steg) => steg switch
+    {
+        Kramsteg.Grundkontroll => Engine.KorGrundkontroll(),
+        Kramsteg.Forkonverteringskontroll => Engine.KorForkonverteringskontroll(),
+        Kramsteg.Konvertering => Engine.KorKonvertering(),
+        Kramsteg.Leveranskontroll => Engine.KorLeveranskontroll(),
+        Kramsteg.ImportTillLeveransDB => Engine.ImporteraTillLeveransDB(false),
+        Kramsteg.ImportTillArkis => Engine.ImporteraTillArkis(true, null, null),
+        Kramsteg.ArkiveringOriginal => Engine.Arkivera(true),
+        Kramsteg.ArkiveringNormaliserat => Engine.Arkivera(false),
+        _ => true
+    };
+
     private static string Logg() => File.ReadAllText(Engine.LoggFilnamn);
 
     [Fact]
-    public void P47_all_steps_through_archiving()
+    public void Start_reads_the_excel_metadata_into_a_new_work_log()
+    {
+        Leverans("P47");
+        Assert.Equal(Soldatec.BusinessClasses.ElArk.LeveransMetadata.Pakettyp.AdbProjekt47, Engine.Originalpaket.Typ);
+        Assert.True(Engine.IsExcelLeverans);
+        Assert.Contains("INLÄSNING AV EXCEL-ARK  -  Antal fel: 0", Logg());
+    }
+
+    [Fact]
+    public void Start_refuses_a_folder_without_o_or_without_metadata()
+    {
+        var mapp = Path.Combine(Path.GetTempPath(), "kramtest-" + Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(mapp);
+        Assert.False(Engine.SetRotmapp(mapp));
+        Assert.Contains("saknar mappen 'o'", Engine.ErrorMessage);
+
+        Directory.CreateDirectory(Path.Combine(mapp, "o"));
+        Assert.False(Engine.SetRotmapp(mapp));
+        Assert.Contains("saknar metadata", Engine.ErrorMessage);
+    }
+
+    [Fact]
+    public void Grundkontroll_passes_and_then_warns_before_excel_changes()
+    {
+        Leverans("P47");
+        Assert.True(Engine.IsOkToChangeExcelFile);
+        Assert.True(Engine.KorGrundkontroll(), Engine.ErrorMessage);
+        Assert.False(Engine.IsOkToChangeExcelFile);
+        Assert.Contains("FILKONTROLL  -  Antal fel: 0", Logg());
+        Assert.Contains("METADATAKONTROLL  -  Antal fel: 0", Logg());
+    }
+
+    [Fact]
+    public void Grundkontroll_stops_the_wizard_on_a_file_missing_from_o()
     {
         var mapp = Leverans("P47");
-        Assert.True(Engine.IsExcelLeverans);
-        Assert.True(Engine.KorGrundkontroll(), Engine.ErrorMessage + Logg());
+        File.Move(Path.Combine(mapp, "o", "PERSON.DAT"), Path.Combine(mapp, "o", "PERSONER.DAT"));
+        Assert.False(Engine.KorGrundkontroll());
+        Assert.Contains("Grundkontrollen hittade 2 fel", Engine.ErrorMessage);
+        Assert.Contains("PERSONER.DAT", Logg());
+        Assert.True(Engine.IsOkToChangeExcelFile);
+    }
+
+    [Fact]
+    public void Forkonverteringskontroll_checks_the_flat_file_before_conversion()
+    {
+        Leverans("P47");
+        KorTill(Kramsteg.Forkonverteringskontroll);
         Assert.True(Engine.ArAktuellt(Kramsteg.Forkonverteringskontroll));
-        Assert.True(Engine.KorForkonverteringskontroll(), Engine.ErrorMessage + Logg());
-        Assert.True(Engine.KorKonvertering(), Engine.ErrorMessage + Logg());
-        Assert.True(Engine.KorLeveranskontroll(), Engine.ErrorMessage + Logg());
-        Engine.ValdDatabas = "P47_" + Guid.NewGuid().ToString("N");
+        Assert.True(Engine.KorForkonverteringskontroll(), Engine.ErrorMessage);
+        Assert.Contains("FÖRKONVERTERINGSKONTROLL", Logg());
+    }
+
+    [Fact]
+    public void Konvertering_splits_the_record_types_into_n()
+    {
+        var mapp = Leverans("P47");
+        KorTill(Kramsteg.Konvertering);
+        Assert.True(Engine.KorKonvertering(), Engine.ErrorMessage);
+        Assert.NotNull(Engine.Normaliseratpaket);
+        Assert.Equal(3, File.ReadAllLines(Path.Combine(mapp, "n", "PERSON.DAT.PERSON")).Length);
+        Assert.Equal(2, File.ReadAllLines(Path.Combine(mapp, "n", "PERSON.DAT.ADRESS")).Length);
+        Assert.Contains("KONVERTERING", Logg());
+    }
+
+    [Fact]
+    public void Leveranskontroll_checks_the_converted_package()
+    {
+        Leverans("P47");
+        KorTill(Kramsteg.Leveranskontroll);
+        Assert.True(Engine.ArAktuellt(Kramsteg.Leveranskontroll));
+        Assert.True(Engine.KorLeveranskontroll(), Engine.ErrorMessage);
+        Assert.Contains("LEVERANSKONTROLL", Logg());
+    }
+
+    [Fact]
+    public void ImportTillLeveransDB_creates_the_database_and_loads_the_converted_files()
+    {
+        Leverans("P47");
+        KorTill(Kramsteg.ImportTillLeveransDB);
         Assert.True(Engine.ArAktuellt(Kramsteg.ImportTillLeveransDB));
+        Engine.ValdDatabas = "P47_" + Guid.NewGuid().ToString("N");
         Assert.True(Engine.ImporteraTillLeveransDB(true), Engine.ErrorMessage);
+        var satser = File.ReadAllText(Path.Combine("/tmp/kramtest/SqlServer", Engine.ValdDatabas, "statements.sql"));
+        Assert.Contains("PERSON.DAT.PERSON", satser);
+        Assert.Contains("BULK INSERT", satser, StringComparison.OrdinalIgnoreCase);
+
+        // The same name again is refused, and the wizard stops at this step.
+        Assert.False(Engine.ImporteraTillLeveransDB(true));
+        Assert.Contains("finns redan", Engine.ErrorMessage);
+    }
+
+    [Fact]
+    public void ImportTillArkis_posts_the_packages_and_shows_a_refusal()
+    {
+        Leverans("P47");
+        KorTill(Kramsteg.ImportTillArkis);
+        Assert.False(Engine.ImporteraTillArkis(false, "SE/RA/999999", ""));
+        Assert.Contains("referenskoden finns inte i Arkis", Engine.ErrorMessage);
         Assert.True(Engine.ImporteraTillArkis(false, "SE/RA/420001", ""), Engine.ErrorMessage);
+    }
+
+    [Fact]
+    public void ArkiveringOriginal_writes_a_sip_with_the_service_note()
+    {
+        Leverans("P47");
+        KorTill(Kramsteg.ArkiveringOriginal);
+        Engine.TjansteAnteckningsfilPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "Premis", "tjansteanteckning.xhtml");
+        if (Directory.Exists(Ingest + "B0001")) Directory.Delete(Ingest + "B0001", true);
         Assert.True(Engine.Arkivera(true), Engine.ErrorMessage);
+        Assert.Equal(new[] { "PERSON.DAT", "addml.xml", "arbetslogg.txt", "mets.xml", "premis.xml" },
+            Directory.GetFiles(Ingest + "B0001").Select(Path.GetFileName).OrderBy(f => f, StringComparer.Ordinal));
+        Assert.Contains("Leveransen kontrollerad.", File.ReadAllText(Ingest + "B0001/premis.xml"));
+        Assert.Contains(fixture.Arkis.Sips, s => s.BatchId == "B0001" && s.NumberOfFiles == 5);
+    }
+
+    [Fact]
+    public void ArkiveringNormaliserat_writes_a_sip_of_the_converted_files()
+    {
+        Leverans("P47");
+        KorTill(Kramsteg.ArkiveringNormaliserat);
         Assert.True(Engine.ArAktuellt(Kramsteg.ArkiveringNormaliserat));
+        if (Directory.Exists(Ingest + "B0002")) Directory.Delete(Ingest + "B0002", true);
         Assert.True(Engine.Arkivera(false), Engine.ErrorMessage);
+        Assert.True(File.Exists(Ingest + "B0002/PERSON.DAT.PERSON"));
+        Assert.Contains("PERSON.DAT.ADRESS", File.ReadAllText(Ingest + "B0002/mets.xml"));
+    }
+
+    [Fact]
+    public void EndastArkivering_leaves_out_the_conversion()
+    {
+        Leverans("P47", Flodestyp.EndastArkivering);
+        Assert.True(Engine.Originalpaket.IsEndastArkivering);
+        Assert.False(Engine.ArAktuellt(Kramsteg.Konvertering));
+        Assert.False(Engine.ArAktuellt(Kramsteg.ImportTillLeveransDB));
+        Assert.True(Engine.ArAktuellt(Kramsteg.ArkiveringOriginal));
     }
 }
