@@ -213,6 +213,11 @@ public class KramTests(KramFixture fixture)
     public void ImportTillArkis_posts_the_packages_and_shows_a_refusal()
     {
         Leverans("P47");
+        // A batch imported once counts as imported in every later Grundkontroll, so this test
+        // gives the delivery batch IDs of its own.
+        var batch = Guid.NewGuid().ToString("N");
+        Engine.Originalpaket.BatchIDOriginal = Engine.Originalpaket.BatchIDAktuell = "O" + batch;
+        Engine.Originalpaket.BatchIDNy = "N" + batch;
         KorTill(Kramsteg.ImportTillArkis);
         Assert.False(Engine.ImporteraTillArkis(false, "SE/RA/999999", ""));
         Assert.Contains("referenskoden finns inte i Arkis", Engine.ErrorMessage);
