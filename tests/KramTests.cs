@@ -13,6 +13,8 @@ public sealed class KramFixture : IDisposable
 {
     public ArkisApi.ArkisApiServer Arkis { get; }
 
+    public string BaseAddress { get; }
+
     public KramFixture()
     {
         var baseDir = AppDomain.CurrentDomain.BaseDirectory;
@@ -23,7 +25,7 @@ public sealed class KramFixture : IDisposable
         var configSystem = configSystemField.GetValue(null);
         var probe = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
         probe.Start();
-        var baseAddress = "http://127.0.0.1:" + ((System.Net.IPEndPoint)probe.LocalEndpoint).Port + "/";
+        var baseAddress = BaseAddress = "http://127.0.0.1:" + ((System.Net.IPEndPoint)probe.LocalEndpoint).Port + "/";
         probe.Stop();
         Arkis = new ArkisApi.ArkisApiServer(baseAddress, Path.Combine(baseDir, "arkis-data.json"));
         Arkis.Start();
@@ -59,7 +61,11 @@ public sealed class KramFixture : IDisposable
     public void Dispose() => Arkis.Stop();
 }
 
-[CollectionDefinition("Kram")]
+/// <summary>
+/// Not run beside other tests: until the fixture puts the client configuration back, other
+/// tests in this AppDomain would read no configuration.
+/// </summary>
+[CollectionDefinition("Kram", DisableParallelization = true)]
 public class KramCollection : ICollectionFixture<KramFixture> { }
 
 [Collection("Kram")]
@@ -258,5 +264,51 @@ public class KramTests(KramFixture fixture)
         Assert.False(Engine.ArAktuellt(Kramsteg.Konvertering));
         Assert.False(Engine.ArAktuellt(Kramsteg.ImportTillLeveransDB));
         Assert.True(Engine.ArAktuellt(Kramsteg.ArkiveringOriginal));
+    }
+
+    /// <summary>
+    /// Starts the program itself (the tests run under xvfb-run) with its config pointed at a
+    /// fresh delivery root and the stand-in: FormMain's Load logs the user in, and the window
+    /// stays open on the Start step.
+    /// </summary>
+    [Fact]
+    public void FormMain_opens_and_logs_in_under_xvfb()
+    {
+        var exe = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Soldatec.Windows.Applications.Kontrollramverk.exe");
+        var config = exe + ".config";
+        var original = File.ReadAllText(config);
+        var root = Path.Combine(Path.GetTempPath(), "kramtest-" + Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(Path.Combine(root, "Lev", "Leverans1", "o"));
+        Directory.CreateDirectory(Path.Combine(root, "Log"));
+        var doc = System.Xml.Linq.XDocument.Parse(original);
+        void Satt(string sektion, string nyckel, string varde) =>
+            doc.Root.Element(sektion).Elements("add").Single(e => (string)e.Attribute("key") == nyckel).SetAttributeValue("value", varde);
+        Satt("appSettings", "DeliveryPath", Path.Combine(root, "Lev"));
+        Satt("LogSettings", "LogPath", Path.Combine(root, "Log"));
+        Satt("RadarArkisApi", "BaseAddress", fixture.BaseAddress);
+        File.WriteAllText(config, doc.ToString());
+        try
+        {
+            var start = new System.Diagnostics.ProcessStartInfo("mono", "\"" + exe + "\"") { UseShellExecute = false, RedirectStandardOutput = true };
+            start.EnvironmentVariables["STANDIN_AD_GROUPS"] = "ElArk:" + Environment.UserName;
+            start.EnvironmentVariables["MONO_IOMAP"] = "all";
+            using var program = System.Diagnostics.Process.Start(start);
+            var utdata = new System.Text.StringBuilder();
+            program.OutputDataReceived += (s, e) => { lock (utdata) utdata.AppendLine(e.Data); };
+            program.BeginOutputReadLine();
+            var slut = DateTime.Now.AddSeconds(60);
+            while (DateTime.Now < slut && !program.HasExited && !utdata.ToString().Contains("Autentisering klar."))
+            {
+                System.Threading.Thread.Sleep(200);
+            }
+            System.Threading.Thread.Sleep(3000);
+            Assert.Contains("Autentisering klar.", utdata.ToString());
+            Assert.False(program.HasExited, utdata.ToString());
+            program.Kill();
+        }
+        finally
+        {
+            File.WriteAllText(config, original);
+        }
     }
 }
