@@ -411,14 +411,15 @@ public static class Engine
 
     /// <summary>
     /// Writes a SIP for the original or the converted package under IngestPath (in the agency
-    /// build inside the delivery folder): the files, the work log, ADDML, PREMIS and METS.
+    /// build inside the delivery folder, RALFSIP and RALFSIP-normaliserat): the files, the work
+    /// log, ADDML, PREMIS and METS.
     /// </summary>
     public static bool Arkivera(bool original)
     {
         var paket = original ? Originalpaket : Normaliseratpaket;
         var mapp = original ? OriginalDir : NormaliseradDir;
         var batch = Constants.IsMyndighetsKRAM ? "RALFSIP" : original ? Originalpaket.BatchIDOriginal : Normaliseratpaket.BatchIDNy;
-        var sip = Path.Combine(Constants.IsMyndighetsKRAM ? CurrentDir : Constants.IngestPath, batch);
+        var sip = Constants.IsMyndighetsKRAM ? Path.Combine(CurrentDir, original ? batch : batch + "-normaliserat") : Path.Combine(Constants.IngestPath, batch);
         Directory.CreateDirectory(sip);
 
         foreach (var fil in paket.AllaFiler.ToList())
