@@ -266,6 +266,20 @@ public class KramTests(KramFixture fixture)
         Assert.True(Engine.ArAktuellt(Kramsteg.ArkiveringOriginal));
     }
 
+    [Fact]
+    public void Mets_delivery_runs_every_step_with_komplettering()
+    {
+        Leverans("Mets");
+        Assert.True(Engine.BehoverKomplettering);
+        Assert.Contains("ADDML  -  Antal fel: 0", Logg());
+        var batch = "M" + Guid.NewGuid().ToString("N");
+        Assert.True(Engine.KompletteraMetadata("RA 2020/1", "RA 2020/2", "P100", batch), Engine.ErrorMessage);
+        Assert.Equal(100, Engine.Originalpaket.ProjektkodID);
+        KorTill(Kramsteg.ArkiveringOriginal);
+        Assert.True(Engine.Arkivera(true), Engine.ErrorMessage + Logg());
+        Assert.True(File.Exists(Path.Combine(Ingest, batch, "data", "sub", "order.xml")));
+    }
+
     /// <summary>
     /// Starts the program itself (the tests run under xvfb-run) with its config pointed at a
     /// fresh delivery root and the stand-in: FormMain's Load logs the user in, and the window
