@@ -128,7 +128,8 @@ namespace Kontroll.Tests
             }
             string utfil = TempFil("premis.xml");
 
-            new PremisWriter().WritePremisToFile(null, original, konverterat, utfil, flaggor, new Konverteringslogg(), "kontroll", "Kontroll", false);
+            new PremisWriter().WritePremisToFile(null, original, konverterat, utfil, flaggor, new Konverteringslogg(), "kontroll", "Kontroll", false,
+                tjansteanteckningPath: Path.Combine(Data, "tjansteanteckning.xhtml"));
 
             var doc = new XmlDocument();
             doc.Load(utfil);
@@ -140,6 +141,8 @@ namespace Kontroll.Tests
             var events = doc.SelectNodes("/p:premis/p:event/p:eventType", ns).Cast<XmlNode>().Select(n => n.InnerText).ToList();
             Assert.Equal(2, events.Count(e => e == "Posttypsuppdelning"));
             Assert.Equal(2, events.Count(e => e == "Generering av checksumma"));
+            Assert.Equal("Tjänsteanteckningar", events.Last());
+            Assert.Equal("B101", doc.SelectSingleNode("/p:premis/p:event[last()]/p:linkingObjectIdentifier/p:linkingObjectIdentifierValue", ns).InnerText);
         }
 
         [Fact]
