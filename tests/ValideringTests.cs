@@ -78,6 +78,55 @@ namespace Kontroll.Tests
             paket.DeriveMembers();
         }
 
+        /// <summary>
+        /// The same delivery as <see cref="Adb"/>, written as an Excel workbook of the ExternADB
+        /// template (three sheets) and read back by the Excel reader.
+        /// </summary>
+        public static Paket AdbFranExcel()
+        {
+            string[] flik1 =
+            {
+                "Soldatecs diarienummer leveransöverenskommelse", "Soldatecs diarienummer leverans", "Beskrivning av leveransen",
+                "Arkivbildare", "Organisationsnummer arkivbildare", "Levererande myndighet", "Organisationsnummer levererande myndighet",
+                "Servicebyrå/Konsult", "Kontaktperson för leverans", "Telefonnummer till kontaktperson", "E-post-adress till kontaktperson",
+                "Kostnadsställe", "Kontaktperson för e-fakturering", "Arkivets namn", "Systemets namn", "Uttagets startdatum",
+                "Uttagets slutdatum", "Kommentar", "Projektkod", "Accessions-ID", "Batch-ID"
+            };
+            string[][][] blad =
+            {
+                new[] { new[] { "Uppgift", "Värde" } }.Concat(flik1.Select(r => new[] { r, r.StartsWith("Organisationsnummer") ? "2021001234" : r.StartsWith("Uttagets") ? "2020-01-01" : r == "Batch-ID" ? "B100" : "x" })).ToArray(),
+                new[]
+                {
+                    new[] { "Filnamn", "Posttypnamn", "Filtyp", "Version", "Separationstecken", "Storlek", "Teckenuppsättning", "Postslutsmarkör", "Antal poster", "Sökväg", "Innehåll", "Population", "Sekretess", "Personregister", "Ursprung", "Kommentar" },
+                    new[] { "person.txt", "PERSON", "separated", "", "|", "20", "ISO-8859-1", "CR+LF", "2", "", "Personer 2020", "", "ingen", "nej", "register" }
+                },
+                new[]
+                {
+                    new[] { "Posttyp", "Fältnamn", "Datatyp", "Start", "Slut", "Längd", "Beskrivning", "Primärnyckel", "Främmande nyckel", "Min", "Max", "Kommentar" },
+                    new[] { "PERSON", "ID", "integer", "", "", "4", "Id", "ja" },
+                    new[] { "", "NAMN", "string", "", "", "20", "Namn" }
+                }
+            };
+            string path = Path.Combine(Path.GetTempPath(), "leverans-" + Guid.NewGuid().ToString("N") + ".xlsx");
+            using (var package = new OfficeOpenXml.ExcelPackage(new FileInfo(path)))
+            {
+                for (int b = 0; b < blad.Length; b++)
+                {
+                    var ws = package.Workbook.Worksheets.Add("Flik" + (b + 1));
+                    for (int r = 0; r < blad[b].Length; r++)
+                        for (int c = 0; c < blad[b][r].Length; c++)
+                            if (blad[b][r][c] != "")
+                                ws.Cells[r + 1, c + 1].Value = blad[b][r][c];
+                }
+                package.Save();
+            }
+            var anropare = new Soldatec.BusinessClasses.ElArk.LeveransMetadata.Excel.ExcelAnropare();
+            Paket paket = anropare.LäsOchVerifiera(path);
+            File.Delete(path);
+            Assert.Empty(anropare.Fel);
+            return paket;
+        }
+
         /// <summary>AdbProjekt47 (Excel "Intern"): one fixed file with the record types A and B.</summary>
         public static Paket P47(string batchIdNy = "B101")
         {
@@ -98,6 +147,8 @@ namespace Kontroll.Tests
         }
     }
 
+    // The Excel reader keeps its sheet layout in static state, so these tests share the Excel tests' collection.
+    [Collection("Metadata")]
     public class ValideringTests : IClassFixture<ArkisFixture>
     {
         private readonly ArkisFixture arkis;
@@ -115,7 +166,7 @@ namespace Kontroll.Tests
         public void ExcelPaketUtanFelGerTomFellogg() => arkis.Run(() =>
         {
             var validering = Validering(ArkisDomain.Client);
-            validering.ValideraPaket(Leveranser.Adb());
+            validering.ValideraPaket(Leveranser.AdbFranExcel());
 
             MetadataPaketlogg logg = validering.Paketlogg;
             Assert.Equal(0, logg.AntalFel);
