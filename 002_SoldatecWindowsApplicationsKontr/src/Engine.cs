@@ -217,8 +217,9 @@ public static class Engine
                 {
                     addmlParser.ParseAddml(stream, Originalpaket);
                 }
-                fel = addmlParser.XmlErrors.ToList();
-                arbetslogg.SkrivUtMetadataInlasning("ADDML", fel);
+                var addmlFel = addmlParser.XmlErrors.ToList();
+                arbetslogg.SkrivUtMetadataInlasning("ADDML", addmlFel);
+                fel.AddRange(addmlFel);
             }
         }
 
