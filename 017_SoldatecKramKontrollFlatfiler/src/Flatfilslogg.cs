@@ -324,7 +324,7 @@ public class Flatfilslogg
         AddRadFelEllerVarning(1, false, feltyp, radnr, kolumn, posttypsnamn, beskrivning);
     }
 
-    public void AddTeckenanalysRadvarning(string feltyp, int radnr, int kolumn, string posttypsnamn, string beskrivning = null)
+    public void AddTeckenanalysRadvarning(string feltyp, int radnr, int kolumn, string posttypsnamn, string beskrivning)
     {
         AddRadFelEllerVarning(1, true, feltyp, radnr, kolumn, posttypsnamn, beskrivning);
     }
@@ -339,12 +339,12 @@ public class Flatfilslogg
         AddRadFelEllerVarning(2, true, feltyp, radnr, kolumn, posttypsnamn, beskrivning);
     }
 
-    public void AddFaltavskiljarkontrollRadfel(string feltyp, int radnr, int kolumn, string posttypsnamn, string beskrivning = null)
+    public void AddFaltavskiljarkontrollRadfel(string feltyp, int radnr, int kolumn, string posttypsnamn, string beskrivning)
     {
         AddRadFelEllerVarning(3, false, feltyp, radnr, kolumn, posttypsnamn, beskrivning);
     }
 
-    public void AddFaltavskiljarkontrollRadvarning(string feltyp, int radnr, int kolumn, string posttypsnamn, string beskrivning = null)
+    public void AddFaltavskiljarkontrollRadvarning(string feltyp, int radnr, int kolumn, string posttypsnamn, string beskrivning)
     {
         AddRadFelEllerVarning(3, true, feltyp, radnr, kolumn, posttypsnamn, beskrivning);
     }
