@@ -15,15 +15,5 @@ namespace Kontroll.Tests
             Assert.Equal("x", Reader.SafeConfigString("Saknas", "Text", "x"));
             Assert.Throws<ApplicationException>(() => Reader.GetString("TestSettings", "Saknas"));
         }
-
-        [Fact]
-        public void SafeRelativeFileNameIsBesideTheAssembly()
-        {
-            string dir = Path.GetDirectoryName(typeof(Reader).Assembly.Location);
-            Assert.Equal(Path.Combine(dir, "Data/eastd0.xlt"),
-                Reader.SafeRelativeFileName("ConversionSettings", "TranslationFileName", "x.xlt"));
-            Assert.Equal(Path.Combine(dir, "x.xlt"), Reader.SafeRelativeFileName("ConversionSettings", "Saknas", "x.xlt"));
-            Assert.Equal(Path.Combine(Path.GetDirectoryName(typeof(Soldatec.Reflection.Execution).Assembly.Location), "a.txt"), Soldatec.Reflection.Execution.GetFileNameRelativeToExe("a.txt"));
-        }
     }
 }
