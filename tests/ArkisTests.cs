@@ -106,14 +106,6 @@ namespace Kontroll.Tests
         });
 
         [Fact]
-        public void GetsProjektInfo() => fixture.Run(() =>
-        {
-            ProjektInfo info = ArkisDomain.Client.GetProjektInfo("P100").Result;
-            Assert.Equal(100, info.ProjektkodId);
-            Assert.Equal(10, info.ProjektgruppId);
-        });
-
-        [Fact]
         public void BatchIsImportedOnlyAfterItsBundleIsPosted() => fixture.Run(() =>
         {
             var paket = new Paket(PaketMetadatatyp.Excel) { BatchIDAktuell = "B-2026-1", Projektkod = "P100", ProjektkodID = 100 };
@@ -150,7 +142,7 @@ namespace Kontroll.Tests
         });
 
         [Fact]
-        public void LogsInAgainAfter401() => fixture.Run(() =>
+        public void GetsProjektInfoAndLogsInAgainAfter401() => fixture.Run(() =>
         {
             // A restarted server knows no earlier token, so the next call gets 401.
             ArkisDomain.Server.Stop();
@@ -158,6 +150,7 @@ namespace Kontroll.Tests
 
             ProjektInfo info = ArkisDomain.Client.GetProjektInfo("P100").Result;
             Assert.Equal(100, info.ProjektkodId);
+            Assert.Equal(10, info.ProjektgruppId);
             Assert.True(ArkisDomain.Client.IsAuthorized);
         });
     }
