@@ -42,7 +42,7 @@ namespace Kontroll.Tests
         }
 
         [Fact]
-        public void KontrolleraWritesLogForEqualFieldCounts()
+        public void KontrolleraWritesLogForEqualAndDifferingFieldCounts()
         {
             string svar = KontrolleraMedLogg("lika.txt", out ExempelForm form);
             using (form)
@@ -52,12 +52,8 @@ namespace Kontroll.Tests
                 Assert.Contains("Alla rader har samma antal fält (3 fält per rad)", logg);
                 Assert.Contains("Inga fel påträffades", logg);
             }
-        }
 
-        [Fact]
-        public void KontrolleraWritesLogForDifferingFieldCounts()
-        {
-            string svar = KontrolleraMedLogg("olika.txt", out ExempelForm form);
+            svar = KontrolleraMedLogg("olika.txt", out form);
             using (form)
             {
                 Assert.NotEqual("Inga fel påträffades.", svar);
