@@ -15,12 +15,9 @@ namespace Kontroll.Tests
 {
     public class ArbetsloggTests
     {
-        private static readonly TeckenanalysSettings Settings =
-            TeckenanalysSettings.LoadFromConfigurationFiles(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "TeckenanalysSettings"));
-
         private readonly string loggfil = Path.Combine(Path.GetTempPath(), "arbetslogg-" + Guid.NewGuid().ToString("N") + ".txt");
 
-        private ArbetsloggWriter Writer() => new ArbetsloggWriter(new FileSystem(), Settings, loggfil, "utf-8", "/leveranser/L1");
+        private ArbetsloggWriter Writer() => new ArbetsloggWriter(new FileSystem(), Teckenanalysinstallningar, loggfil, "utf-8", "/leveranser/L1");
 
         private string[] Rader() => File.ReadAllLines(loggfil, Encoding.UTF8).Select(r => r.Trim()).ToArray();
 
@@ -29,12 +26,6 @@ namespace Kontroll.Tests
             var validering = new MetadataValidering(null, FilTypsVersionSettings.LoadFromConfigurationFiles(AppDomain.CurrentDomain.BaseDirectory));
             validering.ValideraPaket(paket, isRalf: true);
             return validering.Paketlogg;
-        }
-
-        private static Flatfilskontroll NyFlatfilskontroll()
-        {
-            var fs = new FileSystem();
-            return new Flatfilskontroll(new Teckenanalys(Settings, new EbcdicToAsciiMapper()), new Faltkontroll(), new Grundkontroll(fs, new Checksummekontroll(fs)));
         }
 
         [Fact]
@@ -63,8 +54,7 @@ namespace Kontroll.Tests
         {
             string root = Kopia("P47");
             var paket = P47();
-            var fs = new FileSystem();
-            Paketlogg filkontroll = new Grundkontroll(fs, new Checksummekontroll(fs)).KontrolleraMappOchFiler(paket, new GrundkontrollInput { RootPath = root });
+            Paketlogg filkontroll = NyGrundkontroll().KontrolleraMappOchFiler(paket, new GrundkontrollInput { RootPath = root });
             var flatfilskontroll = NyFlatfilskontroll();
             flatfilskontroll.Kontrollera(paket, root, true);
             var flaggor = new Konverteringsflaggor();
@@ -104,7 +94,7 @@ namespace Kontroll.Tests
             File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "Pdf", "vanlig.pdf"), Path.Combine(root, "bilagor", "a.pdf"), true);
             NyFil<Fil>(paket, "bilagor", "a.pdf", "pdf", null, new FileInfo(Path.Combine(root, "bilagor", "a.pdf")).Length).Version = "1.7";
             var fs = new FileSystem();
-            new Grundkontroll(fs, new Checksummekontroll(fs)).KontrolleraMappOchFiler(paket, new GrundkontrollInput { RootPath = root, ShouldGenerateChecksums = false });
+            NyGrundkontroll().KontrolleraMappOchFiler(paket, new GrundkontrollInput { RootPath = root, ShouldGenerateChecksums = false });
             var xml = new XmlKontroll { AntalInformationsenheter = 1000, UpdateProgress = v => { } };
             xml.Kontrollera(paket);
             var logg = new LeveranskontrollLogg

@@ -11,17 +11,9 @@ namespace Kontroll.Tests
 {
     public class FlatfilTests
     {
-        private static Flatfilskontroll NyFlatfilskontroll()
-        {
-            var fs = new FileSystem();
-            var settings = TeckenanalysSettings.LoadFromConfigurationFiles(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "TeckenanalysSettings"));
-            return new Flatfilskontroll(new Teckenanalys(settings, new EbcdicToAsciiMapper()), new Faltkontroll(), new Grundkontroll(fs, new Checksummekontroll(fs)));
-        }
-
         private static void Grundkontrollera(Paket paket, string root)
         {
-            var fs = new FileSystem();
-            new Grundkontroll(fs, new Checksummekontroll(fs)).KontrolleraMappOchFiler(paket, new GrundkontrollInput { RootPath = root, FilesToIgnore = { "extra.txt" } });
+            NyGrundkontroll().KontrolleraMappOchFiler(paket, new GrundkontrollInput { RootPath = root, FilesToIgnore = { "extra.txt" } });
         }
 
         [Fact]

@@ -1,4 +1,7 @@
+using System.IO.Abstractions;
 using Soldatec.BusinessClasses.ElArk.LeveransMetadata;
+using Soldatec.Kram.Kontroll;
+using Soldatec.Kram.Kontroll.Flatfiler;
 
 namespace Kontroll.Tests
 {
@@ -8,6 +11,18 @@ namespace Kontroll.Tests
     /// </summary>
     internal static class KontrollLeveranser
     {
+        public static readonly TeckenanalysSettings Teckenanalysinstallningar =
+            TeckenanalysSettings.LoadFromConfigurationFiles(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "TeckenanalysSettings"));
+
+        public static Grundkontroll NyGrundkontroll()
+        {
+            var fs = new FileSystem();
+            return new Grundkontroll(fs, new Checksummekontroll(fs));
+        }
+
+        public static Flatfilskontroll NyFlatfilskontroll() =>
+            new Flatfilskontroll(new Teckenanalys(Teckenanalysinstallningar, new EbcdicToAsciiMapper()), new Faltkontroll(), NyGrundkontroll());
+
         public static string Data(string namn) => Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "Kontroll", namn);
 
         /// <summary>A copy in a new temporary folder, since the checks touch the files.</summary>

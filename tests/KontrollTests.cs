@@ -8,12 +8,6 @@ namespace Kontroll.Tests
 {
     public class KontrollTests
     {
-        private static Grundkontroll NyGrundkontroll()
-        {
-            var fs = new FileSystem();
-            return new Grundkontroll(fs, new Checksummekontroll(fs));
-        }
-
         [Fact]
         public void GrundkontrollFindsMissingExtraAndWrongSizedFiles()
         {
