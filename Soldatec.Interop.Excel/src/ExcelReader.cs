@@ -42,7 +42,7 @@ namespace Soldatec.Interop.Excel
 		public bool KeepConnectionOpen { get; set; }
 
 		/// <summary>
-		/// Cell range such as "A1:Z65536". Empty means the whole sheet.
+		/// Cell range such as "A1:Z65536". Left unset, the whole sheet is read.
 		/// </summary>
 		public string SheetRange
 		{
