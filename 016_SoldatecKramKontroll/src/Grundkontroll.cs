@@ -57,7 +57,7 @@ public class Grundkontroll : Baskontroll, IGrundkontroll
 
         var directory = fileSystem.DirectoryInfo.New(input.RootPath);
         // Set before the existence check so the exception message shows the full path with its
-        // trailing backslash.
+        // trailing separator.
         FullInputPath = directory.FullName;
 
         if (!directory.Exists)
