@@ -7,9 +7,7 @@ namespace System.DirectoryServices.AccountManagement
 {
     public enum ContextType
     {
-        Machine,
-        Domain,
-        ApplicationDirectory
+        Domain
     }
 
     public class PrincipalContext : IDisposable
