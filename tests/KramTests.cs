@@ -276,6 +276,9 @@ public class KramTests(KramFixture fixture)
         Assert.True(Engine.KompletteraMetadata("RA 2020/1", "RA 2020/2", "P100", batch), Engine.ErrorMessage);
         Assert.Equal(100, Engine.Originalpaket.ProjektkodID);
         KorTill(Kramsteg.ArkiveringOriginal);
+        // UseVeraPdf is on in the tests' config, so the delivery control checks the PDF as well.
+        Assert.Contains("PDF-KONTROLL -  Antal filer som har fel: 0 av 1", Logg());
+        Assert.Contains("bilaga.pdf - kontrollerad som PDF", Logg());
         Assert.True(Engine.Arkivera(true), Engine.ErrorMessage + Logg());
         Assert.True(File.Exists(Path.Combine(Ingest, batch, "data", "sub", "order.xml")));
     }
