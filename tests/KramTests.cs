@@ -155,6 +155,33 @@ public class KramTests(KramFixture fixture)
         Assert.Contains("METADATAKONTROLL  -  Antal fel: 0", Logg());
     }
 
+    /// <summary>
+    /// The Excel button (StegKontrollMall) opens the workbook in the default application; an
+    /// opener first in PATH notes the file it is given.
+    /// </summary>
+    [Fact]
+    public void OpenExcelFile_opens_the_workbook_in_the_default_application()
+    {
+        var mapp = Leverans("P47");
+        var bin = Path.Combine(Path.GetDirectoryName(mapp), "bin");
+        var oppnad = Path.Combine(bin, "oppnad.txt");
+        Directory.CreateDirectory(bin);
+        File.WriteAllText(Path.Combine(bin, "xdg-open"), "#!/bin/sh\necho \"$1\" > " + oppnad + "\n");
+        System.Diagnostics.Process.Start("chmod", "+x " + Path.Combine(bin, "xdg-open")).WaitForExit();
+        var path = Environment.GetEnvironmentVariable("PATH");
+        Environment.SetEnvironmentVariable("PATH", bin + ":" + path);
+        try
+        {
+            Engine.OpenExcelFile();
+            for (var i = 0; i < 50 && !File.Exists(oppnad); i++) System.Threading.Thread.Sleep(100);
+            Assert.Equal(Path.Combine(mapp, "metadata.xlsx"), File.ReadAllText(oppnad).Trim());
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("PATH", path);
+        }
+    }
+
     [Fact]
     public void Grundkontroll_stops_the_wizard_on_a_file_missing_from_o()
     {

@@ -507,7 +507,16 @@ public static class Engine
 
     public static void OpenInDefaultApplication(string path)
     {
-        Process.Start(new ProcessStartInfo(path) { UseShellExecute = true });
+        try
+        {
+            Process.Start(new ProcessStartInfo(path) { UseShellExecute = true });
+        }
+        catch (System.ComponentModel.Win32Exception) when (Environment.OSVersion.Platform == PlatformID.Unix)
+        {
+            // Mono 6 hands only programs to shell execute, not documents (mono/mono#19836), so a
+            // document is given to the desktop's opener.
+            Process.Start("xdg-open", "\"" + path + "\"");
+        }
     }
 
     public static void OpenExcelFile()
