@@ -6,8 +6,8 @@ using Xunit;
 namespace Kontroll.Tests;
 
 /// <summary>
-/// Builds the program's own DI container, starts the Arkis stand-in in-process and logs in
-/// through LoginHelper, as FormMain does before the wizard starts.
+/// Builds the program's own DI container, starts the Arkis stand-in in-process, logs the Arkis
+/// client in and the user in through LoginHelper, as FormMain does before the wizard starts.
 /// </summary>
 public sealed class KramFixture : IDisposable
 {
@@ -18,11 +18,6 @@ public sealed class KramFixture : IDisposable
     public KramFixture()
     {
         var baseDir = AppDomain.CurrentDomain.BaseDirectory;
-        // The in-process Arkis stand-in uses System.Web, and on Mono its first request switches
-        // ConfigurationManager over to web configuration; the client configuration is put back
-        // after that request below.
-        var configSystemField = typeof(System.Configuration.ConfigurationManager).GetField("configSystem", BindingFlags.NonPublic | BindingFlags.Static);
-        var configSystem = configSystemField.GetValue(null);
         var probe = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
         probe.Start();
         var baseAddress = BaseAddress = "http://127.0.0.1:" + ((System.Net.IPEndPoint)probe.LocalEndpoint).Port + "/";
@@ -38,20 +33,13 @@ public sealed class KramFixture : IDisposable
         program.GetProperty("ServiceProvider").SetValue(null, provider);
         Engine.Init(provider);
 
-        // InitializeClient sends the entry assembly's version, and the test host's AppDomain has no
-        // entry assembly, so the test logs the client in the same way itself, at the stand-in's
-        // free port.
-        var http = new System.Net.Http.HttpClient { BaseAddress = new Uri(baseAddress) };
-        var token = http.PostAsync("auth/login", new System.Net.Http.FormUrlEncodedContent(new Dictionary<string, string>
-        {
-            ["username"] = Soldatec.Configuration.Reader.GetString("RadarArkisApi", "Username"),
-            ["password"] = Soldatec.Configuration.Reader.GetString("RadarArkisApi", "Password"),
-            ["appVersion"] = "test"
-        })).Result.Content.ReadAsStringAsync().Result;
-        configSystemField.SetValue(null, configSystem);
-        http.DefaultRequestHeaders.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", token);
+        // InitializeClient logs in at the configured address, and the configuration of a running
+        // AppDomain cannot be changed under Mono, so the client gets its HttpClient at the
+        // stand-in's free port here and logs in with its own ApiLogin, as InitializeClient does.
         var client = provider.GetService<Soldatec.Radar.Arkis.Client.IRadarArkisClient>();
-        client.GetType().GetProperty("ApiClient", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(client, http);
+        client.GetType().GetProperty("ApiClient", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(client, new System.Net.Http.HttpClient { BaseAddress = new Uri(baseAddress) });
+        ((System.Threading.Tasks.Task)client.GetType().GetMethod("ApiLogin", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(client, null)).Wait();
+        Assert.True(client.IsAuthorized);
         Environment.SetEnvironmentVariable("STANDIN_AD_GROUPS", "ElArk:" + Environment.UserName);
         LogIn();
     }
@@ -62,8 +50,7 @@ public sealed class KramFixture : IDisposable
 }
 
 /// <summary>
-/// Not run beside other tests: until the fixture puts the client configuration back, other
-/// tests in this AppDomain would read no configuration.
+/// Not run beside other tests: a test puts its own opener first in the process's PATH.
 /// </summary>
 [CollectionDefinition("Kram", DisableParallelization = true)]
 public class KramCollection : ICollectionFixture<KramFixture> { }
