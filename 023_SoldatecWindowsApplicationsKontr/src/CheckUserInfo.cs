@@ -165,9 +165,8 @@ namespace Soldatec.Windows.Applications.Kontrollverktyg.Presentation
 		{
 			Random random = new Random();
 
-			// Random.Next excludes the upper bound, so lastApprovedLineStart itself is never
-			// chosen; a bound below 1 makes Next throw.
-			lineToStartList.Add(random.Next(1, lastApprovedLineStart));
+			// Random.Next excludes the upper bound, hence the + 1; a bound below 0 makes Next throw.
+			lineToStartList.Add(random.Next(1, lastApprovedLineStart + 1));
 		}
 
 		public void CheckFieldRadio(RadioButton fieldRadioButton, TextBox fieldNameTextBox)
