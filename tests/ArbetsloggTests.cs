@@ -86,11 +86,7 @@ namespace Kontroll.Tests
         public void LeveranskontrollMedXmlOchPdf()
         {
             string root = Kopia("Xml");
-            var paket = new Paket(PaketMetadatatyp.MetsEardUtanAddml) { Typ = Pakettyp.Erms };
-            foreach (string namn in new[] { "ok.xml", "fel.xml", "erms.xml" })
-                NyFil<XmlFil>(paket, null, namn, "xml", "UTF-8", new FileInfo(Path.Combine(root, namn)).Length);
-            foreach (string namn in new[] { "arende.xsd", "erms.xsd" })
-                NyFil<Fil>(paket, null, namn, "xsd", "UTF-8", new FileInfo(Path.Combine(root, namn)).Length);
+            var paket = XmlPaket(root);
             File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "Pdf", "vanlig.pdf"), Path.Combine(root, "bilagor", "a.pdf"), true);
             NyFil<Fil>(paket, "bilagor", "a.pdf", "pdf", null, new FileInfo(Path.Combine(root, "bilagor", "a.pdf")).Length).Version = "1.7";
             var fs = new FileSystem();

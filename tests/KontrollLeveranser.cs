@@ -49,6 +49,17 @@ namespace Kontroll.Tests
             return fil;
         }
 
+        /// <summary>The Erms delivery in Data/Kontroll/Xml: three XML files and their two schemas.</summary>
+        public static Paket XmlPaket(string root)
+        {
+            var paket = new Paket(PaketMetadatatyp.MetsEardUtanAddml) { Typ = Pakettyp.Erms };
+            foreach (string namn in new[] { "ok.xml", "fel.xml", "erms.xml" })
+                NyFil<XmlFil>(paket, null, namn, "xml", "UTF-8", new FileInfo(Path.Combine(root, namn)).Length);
+            foreach (string namn in new[] { "arende.xsd", "erms.xsd" })
+                NyFil<Fil>(paket, null, namn, "xsd", "UTF-8", new FileInfo(Path.Combine(root, namn)).Length);
+            return paket;
+        }
+
         /// <summary>personer.txt (fixed, ISO-8859-1, CR+LF) and sub\belopp.csv (';', UTF-8, LF).</summary>
         public static Paket Leverans()
         {

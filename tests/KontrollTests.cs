@@ -60,11 +60,7 @@ namespace Kontroll.Tests
         public void XmlKontrollValidatesXmlAndCountsAttachments()
         {
             string root = Kopia("Xml");
-            var paket = new Paket(PaketMetadatatyp.MetsEardUtanAddml) { Typ = Pakettyp.Erms };
-            foreach (string namn in new[] { "ok.xml", "fel.xml", "erms.xml" })
-                NyFil<XmlFil>(paket, null, namn, "xml", "UTF-8", new FileInfo(Path.Combine(root, namn)).Length);
-            foreach (string namn in new[] { "arende.xsd", "erms.xsd" })
-                NyFil<Fil>(paket, null, namn, "xsd", "UTF-8", new FileInfo(Path.Combine(root, namn)).Length);
+            var paket = XmlPaket(root);
             NyFil<Fil>(paket, "bilagor", "a.pdf", "pdf", null, 9);
             NyGrundkontroll().KontrolleraMappOchFiler(paket, new GrundkontrollInput { RootPath = root, ShouldGenerateChecksums = false });
 
