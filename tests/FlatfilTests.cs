@@ -108,6 +108,11 @@ namespace Kontroll.Tests
             logg = kontroll.Paketlogg.Filloggar.Single();
             Assert.Equal(4, logg.FaktisktRadAntal);
             Assert.Contains(Faltavskiljarfeltyper.FaltavskiljareFattasIfilen, logg.Faltavskiljarkontrollfilfel);
+
+            // an unquoted negative number is a numeric field
+            string minus = Path.Combine(root, "minus.csv");
+            File.WriteAllText(minus, "\"a\";-7\r\n\"b\";-1,5\r\n");
+            Assert.True(kontroll.KontrolleraEnskildFil(minus, ';', null, '"'));
         }
 
         [Fact]

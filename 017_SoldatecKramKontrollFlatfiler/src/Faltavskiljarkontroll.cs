@@ -415,7 +415,7 @@ namespace Soldatec.Kram.Kontroll.Flatfiler
                                     {
                                         //Kontrollera om fältet har några tecken förutom siffror, decimaler och kommatecken
                                         if (char.IsNumber(ettTecken) == false
-                                                && ettTecken != ',' && ettTecken != '.')
+                                                && ettTecken != ',' && ettTecken != '.' && ettTecken != '-')
                                         {
                                             felTextavgransareAnvands = true;
                                             aktuellFillogg.AddFaltavskiljarkontrollRadfel(Faltavskiljarfeltyper.FaltSaknarTextavgransare,
