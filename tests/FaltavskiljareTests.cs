@@ -1,3 +1,4 @@
+using System.Reflection;
 using System.Windows.Forms;
 using FaltavskiljareExempel;
 using Xunit;
@@ -28,6 +29,33 @@ namespace Kontroll.Tests
                 Assert.Equal('£', uc.HittaFaltavskiljare(Kopia("pund.txt")));
                 Assert.Null(uc.HittaFaltavskiljare(Kopia("ingen.txt")));
                 Assert.Null(uc.HittaFaltavskiljare(""));
+
+                // picked with "..." as a user does: a file without separator after one with
+                Valj(uc, Kopia("semikolon.txt"));
+                Valj(uc, Kopia("ingen.txt"));
+                Assert.Equal("", uc.txtAnnanFaltavskiljare.Text);
+                Assert.True(uc.rbtIngenTextavgransare.Checked);
+            }
+        }
+
+        private static void Valj(Control uc, string fil)
+        {
+            using (var timer = new Timer { Interval = 200 })
+            {
+                timer.Tick += (s, e) =>
+                {
+                    Form dialog = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Namespace == "System.Windows.Forms");
+                    if (dialog == null)
+                        return;
+                    timer.Stop();
+                    var alla = new List<Control> { dialog };
+                    for (int i = 0; i < alla.Count; i++)
+                        alla.AddRange(alla[i].Controls.Cast<Control>());
+                    alla.OfType<ComboBox>().First(c => c.DropDownStyle == ComboBoxStyle.DropDown).Text = fil;
+                    alla.OfType<Button>().First(b => b.Text == "Open").PerformClick();
+                };
+                timer.Start();
+                uc.GetType().GetMethod("btnHamtaFil_Click", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(uc, new object[] { null, EventArgs.Empty });
             }
         }
 

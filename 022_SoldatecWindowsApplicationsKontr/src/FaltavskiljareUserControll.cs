@@ -367,6 +367,7 @@ namespace Soldatec.Windows.Applications.Kontrollverktyg.Faltavskiljarkontroll
             else if (fastaTeckenAvgransare == null)
             {
                 ChangeGroupBox1Status(false);
+                this.txtAnnanFaltavskiljare.Text = "";
             }
             this.btnStartaAnalysera.Enabled = true;
             // Raised without a null check, so the host has to subscribe to LaddaFil before the
@@ -423,6 +424,8 @@ namespace Soldatec.Windows.Applications.Kontrollverktyg.Faltavskiljarkontroll
                         // that separator to tell where a cell ends.
                         LetaEftertextAvgransare(rad, foundFaltavskiljare, rad.Count(r => r != null));
                     }
+                    else
+                        this.rbtIngenTextavgransare.Checked = true;
                 }
                 catch (System.IO.FileNotFoundException)
                 {
