@@ -36,7 +36,7 @@ namespace Microsoft.Data.SqlClient
             {
                 var name = create.Groups[1].Value.Replace("]]", "]");
                 if (Directory.Exists(Connection.DatabaseFolder(name)))
-                    throw new SqlException("Database '" + name + "' already exists. Choose a different database name.", 1801);
+                    throw new SqlException("CREATE DATABASE refused: '" + name + "' exists.");
                 Directory.CreateDirectory(Connection.DatabaseFolder(name));
                 return -1;
             }
@@ -48,7 +48,7 @@ namespace Microsoft.Data.SqlClient
                 foreach (var file in new[] { dataFile, formatFile })
                 {
                     if (!File.Exists(file))
-                        throw new SqlException("Cannot bulk load. The file \"" + file + "\" does not exist or you don't have file access rights.", 4860);
+                        throw new SqlException("BULK INSERT refused: no file '" + file + "'.");
                 }
                 return File.ReadLines(dataFile).Count();
             }
@@ -62,7 +62,8 @@ namespace Microsoft.Data.SqlClient
 
         public SqlDataReader ExecuteReader(CommandBehavior behavior)
         {
-            return new SqlDataReader(Query().ToList(), Connection, behavior);
+            Record();
+            return new SqlDataReader(Connection, behavior);
         }
 
         public void Dispose()

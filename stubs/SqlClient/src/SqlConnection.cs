@@ -29,11 +29,11 @@ namespace Microsoft.Data.SqlClient
         public void Open()
         {
             if (string.IsNullOrEmpty(ServerDirectory) || !Directory.Exists(ServerDirectory))
-                throw new SqlException("A network-related or instance-specific error occurred while establishing a connection to SQL Server. The server '" + ServerDirectory + "' was not found.", 53);
+                throw new SqlException("Connection refused: no server folder '" + ServerDirectory + "'.");
             if (Database.Equals("master", StringComparison.OrdinalIgnoreCase))
                 Directory.CreateDirectory(DatabaseFolder(Database));
             else if (!Directory.Exists(DatabaseFolder(Database)))
-                throw new SqlException("Cannot open database \"" + Database + "\" requested by the login. The login failed.", 4060);
+                throw new SqlException("Connection refused: no database '" + Database + "'.");
             IsOpen = true;
         }
 

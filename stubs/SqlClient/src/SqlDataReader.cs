@@ -1,25 +1,19 @@
-// STAND-IN for Microsoft.Data.SqlClient.SqlDataReader (see SqlConnection.cs): the rows of one
-// query result.
+// STAND-IN for Microsoft.Data.SqlClient.SqlDataReader (see SqlConnection.cs): it reads no rows,
+// and only closes the connection it was given CommandBehavior.CloseConnection for.
 using System.Data;
 
 namespace Microsoft.Data.SqlClient
 {
     public sealed class SqlDataReader : IDisposable
     {
-        private readonly IEnumerator<object[]> rows;
         private readonly SqlConnection connection;
         private readonly CommandBehavior behavior;
 
-        internal SqlDataReader(IEnumerable<object[]> rows, SqlConnection connection, CommandBehavior behavior)
+        internal SqlDataReader(SqlConnection connection, CommandBehavior behavior)
         {
-            this.rows = rows.GetEnumerator();
             this.connection = connection;
             this.behavior = behavior;
         }
-
-        public object this[int ordinal] => rows.Current[ordinal];
-
-        public bool Read() => rows.MoveNext();
 
         public void Dispose()
         {

@@ -5,10 +5,9 @@ namespace Microsoft.Data.SqlClient
 {
     public sealed class SqlException : DbException
     {
-        internal SqlException(string message, int number)
+        internal SqlException(string message)
             : base(message)
         {
-            HResult = number;
         }
     }
 }
