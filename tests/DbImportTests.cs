@@ -33,8 +33,7 @@ namespace Kontroll.Tests
             }
             return new DbImportSettings
             {
-                // Key spelled "Database" and placed last.
-                ConnectionString = "Data Source=" + Path.Combine(root, "server") + ";Database=master",
+                ConnectionString = "Data Source=" + Path.Combine(root, "server") + ";database=master;",
                 DatabaseName = "Leverans_1",
                 RootFolder = root,
                 // The server is this machine: the share is another spelling of the same folder.

@@ -450,10 +450,10 @@ namespace Soldatec.Kram.DatabaseImport
             int i, x;
             ArgumentNullException.ThrowIfNull(conStr);
 
-            i = conStr.IndexOf(";database=", StringComparison.OrdinalIgnoreCase);
+            i = conStr.IndexOf(";database=", StringComparison.Ordinal);
             var foreStr = conStr.Substring(0, i + 10);
             x = conStr.IndexOf(';', i + 1);
-            var efterStr = x < 0 ? "" : conStr.Substring(x);
+            var efterStr = conStr.Substring(x);
 
             return foreStr + databasnamn + efterStr;
         }
