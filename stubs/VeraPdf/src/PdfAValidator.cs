@@ -9,7 +9,6 @@
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
-using System.Xml.Linq;
 
 namespace Codeuctivity
 {
@@ -71,7 +70,8 @@ namespace Codeuctivity
             {
                 BuildInformation = new BuildInformation { ReleaseDetails = new[] { new ReleaseDetails { Version = Version } } },
                 Jobs = new Jobs { AllJobs = jobs },
-                RawOutput = ToXml(jobs)
+                RawOutput = string.Concat(jobs.Select(job => job.Item.Name + ", flavour " + (flavour ?? "off") + ": " +
+                    (job.ValidationReport?.Statement ?? (job.TaskResult.ExceptionMessage == "" ? "read" : job.TaskResult.ExceptionMessage)) + "\n"))
             };
         }
 
@@ -89,7 +89,7 @@ namespace Codeuctivity
             if (text.Contains("/Encrypt"))
             {
                 job.TaskResult.Type = "PARSE";
-                job.TaskResult.ExceptionMessage = "The document is encrypted, encrypted documents are not supported";
+                job.TaskResult.ExceptionMessage = "File is encrypted, not read";
                 return job;
             }
             if (flavour == null)
@@ -103,31 +103,13 @@ namespace Codeuctivity
                 (declared == asked || Level(asked) >= 0 && Level(declared) >= Level(asked));
             job.ValidationReport = new ValidationReport
             {
-                ProfileName = "PDF/A-" + asked.ToUpperInvariant() + " validation profile",
                 IsCompliant = compliant,
-                Statement = compliant
-                    ? "PDF file is compliant with Validation Profile requirements."
-                    : "PDF file is not compliant with Validation Profile requirements."
+                Statement = "File " + (compliant ? "is" : "is not") + " compliant with PDF/A-" + asked + "."
             };
             return job;
         }
 
         /// <summary>Conformance level b, u, a as 0, 1, 2; -1 for none (part 4) or e/f.</summary>
         private static int Level(string flavour) => flavour.Length == 2 ? "bua".IndexOf(flavour[1]) : -1;
-
-        private static string ToXml(IEnumerable<Job> jobs)
-        {
-            return new XElement("report",
-                new XElement("buildInformation", new XElement("releaseDetails", new XAttribute("id", "core"), new XAttribute("version", Version))),
-                new XElement("jobs", jobs.Select(job => new XElement("job",
-                    new XElement("item", new XElement("name", job.Item.Name)),
-                    job.ValidationReport == null ? null : new XElement("validationReport",
-                        new XAttribute("profileName", job.ValidationReport.ProfileName),
-                        new XAttribute("statement", job.ValidationReport.Statement),
-                        new XAttribute("isCompliant", job.ValidationReport.IsCompliant ? "true" : "false")),
-                    string.IsNullOrEmpty(job.TaskResult.Type) ? null : new XElement("taskResult",
-                        new XAttribute("type", job.TaskResult.Type), new XAttribute("isExecuted", "true"), new XAttribute("isSuccess", "false"),
-                        new XElement("exceptionMessage", job.TaskResult.ExceptionMessage)))))).ToString();
-        }
     }
 }

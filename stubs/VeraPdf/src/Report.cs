@@ -8,7 +8,7 @@ namespace Codeuctivity
 
         public Jobs Jobs { get; set; }
 
-        /// <summary>The report as XML, in the shape of veraPDF's XML report.</summary>
+        /// <summary>One line per file: its path, the flavour asked and the result.</summary>
         public string RawOutput { get; set; }
     }
 
@@ -45,8 +45,6 @@ namespace Codeuctivity
 
     public class ValidationReport
     {
-        public string ProfileName { get; set; }
-
         public string Statement { get; set; }
 
         public bool IsCompliant { get; set; }
