@@ -50,8 +50,6 @@ namespace Soldatec.Interop.Excel
 			set
 			{
 				Match m = Regex.Match(value ?? "", @"^\s*([A-Za-z]+)(\d+)\s*:\s*([A-Za-z]+)(\d+)\s*$");
-				if (!m.Success)
-					throw new ArgumentException("The sheet range must look like A1:Z100.", "value");
 
 				firstColumn = ColumnIndex(m.Groups[1].Value);
 				firstRow = Convert.ToInt32(m.Groups[2].Value) - 1;
@@ -86,9 +84,6 @@ namespace Soldatec.Interop.Excel
 		/// </summary>
 		public DataTable GetTable()
 		{
-			if (string.IsNullOrEmpty(SheetName))
-				throw new InvalidOperationException("No sheet name is set.");
-
 			List<object[]> rows = new List<object[]>();
 			int columnCount = 0;
 
