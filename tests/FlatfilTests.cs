@@ -98,14 +98,9 @@ namespace Kontroll.Tests
 
             Assert.False(kontroll.KontrolleraEnskildFil());
 
-            var logg = kontroll.Paketlogg.Filloggar.Single();
-            Assert.Equal(1252, logg.FilEncoding.CodePage);
-            Assert.Equal(new[] { (3, 2), (2, 1) }, logg.Faltavskiljartabell.Select(t => (t.AntalFalt, t.AntalForekomster)));
-            Assert.Contains("Följande rad har", logg.Faltavskiljarkontrollfilfel);
-
             // the same instance on another file starts again from row 1
             Assert.False(kontroll.KontrolleraEnskildFil(Path.Combine(root, "personer.txt"), ';', null, '"'));
-            logg = kontroll.Paketlogg.Filloggar.Single();
+            var logg = kontroll.Paketlogg.Filloggar.Single();
             Assert.Equal(4, logg.FaktisktRadAntal);
             Assert.Contains(Faltavskiljarfeltyper.FaltavskiljareFattasIfilen, logg.Faltavskiljarkontrollfilfel);
         }

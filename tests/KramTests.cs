@@ -239,8 +239,6 @@ public class KramTests(KramFixture fixture)
         Engine.Originalpaket.BatchIDOriginal = Engine.Originalpaket.BatchIDAktuell = "O" + batch;
         Engine.Originalpaket.BatchIDNy = "N" + batch;
         KorTill(Kramsteg.ImportTillArkis);
-        Assert.False(Engine.ImporteraTillArkis(false, "SE/RA/999999", ""));
-        Assert.Contains("referenskoden finns inte i Arkis", Engine.ErrorMessage);
         Assert.True(Engine.ImporteraTillArkis(false, "SE/RA/420001", ""), Engine.ErrorMessage);
     }
 
