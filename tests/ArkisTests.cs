@@ -81,7 +81,7 @@ namespace Kontroll.Tests
 
         public static void StartServer()
         {
-            Server = new ArkisApiServer((string)AppDomain.CurrentDomain.GetData("prefix"), Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data/Arkis/arkis-data.json"));
+            Server = new ArkisApiServer((string)AppDomain.CurrentDomain.GetData("prefix"), Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "arkis-data.json"));
             Server.Start();
         }
     }

@@ -304,7 +304,7 @@ public class MetadataTests
 
     // ---------- Excel ----------
 
-    private static readonly string[] AdbRubriker =
+    internal static readonly string[] AdbRubriker =
     {
         "Soldatecs diarienummer leveransöverenskommelse", "Soldatecs diarienummer leverans", "Beskrivning av leveransen",
         "Arkivbildare", "Organisationsnummer arkivbildare", "Levererande myndighet", "Organisationsnummer levererande myndighet",
@@ -335,7 +335,7 @@ public class MetadataTests
             _ => "x"
         } })).ToArray();
 
-    private static string Arbetsbok(string dir, params string[][][] blad)
+    internal static string Arbetsbok(string dir, params string[][][] blad)
     {
         var path = Path.Combine(dir, "leverans" + Guid.NewGuid().ToString("N") + ".xlsx");
         using (var package = new ExcelPackage(new FileInfo(path)))

@@ -84,17 +84,9 @@ namespace Kontroll.Tests
         /// </summary>
         public static Paket AdbFranExcel()
         {
-            string[] flik1 =
-            {
-                "Soldatecs diarienummer leveransöverenskommelse", "Soldatecs diarienummer leverans", "Beskrivning av leveransen",
-                "Arkivbildare", "Organisationsnummer arkivbildare", "Levererande myndighet", "Organisationsnummer levererande myndighet",
-                "Servicebyrå/Konsult", "Kontaktperson för leverans", "Telefonnummer till kontaktperson", "E-post-adress till kontaktperson",
-                "Kostnadsställe", "Kontaktperson för e-fakturering", "Arkivets namn", "Systemets namn", "Uttagets startdatum",
-                "Uttagets slutdatum", "Kommentar", "Projektkod", "Accessions-ID", "Batch-ID"
-            };
             string[][][] blad =
             {
-                new[] { new[] { "Uppgift", "Värde" } }.Concat(flik1.Select(r => new[] { r, r.StartsWith("Organisationsnummer") ? "2021001234" : r.StartsWith("Uttagets") ? "2020-01-01" : r == "Batch-ID" ? "B100" : "x" })).ToArray(),
+                new[] { new[] { "Uppgift", "Värde" } }.Concat(MetadataTests.AdbRubriker.Select(r => new[] { r, r.StartsWith("Organisationsnummer") ? "2021001234" : r.StartsWith("Uttagets") ? "2020-01-01" : r == "Batch-ID" ? "B100" : "x" })).ToArray(),
                 new[]
                 {
                     new[] { "Filnamn", "Posttypnamn", "Filtyp", "Version", "Separationstecken", "Storlek", "Teckenuppsättning", "Postslutsmarkör", "Antal poster", "Sökväg", "Innehåll", "Population", "Sekretess", "Personregister", "Ursprung", "Kommentar" },
@@ -107,19 +99,7 @@ namespace Kontroll.Tests
                     new[] { "", "NAMN", "string", "", "", "20", "Namn" }
                 }
             };
-            string path = Path.Combine(Path.GetTempPath(), "leverans-" + Guid.NewGuid().ToString("N") + ".xlsx");
-            using (var package = new OfficeOpenXml.ExcelPackage(new FileInfo(path)))
-            {
-                for (int b = 0; b < blad.Length; b++)
-                {
-                    var ws = package.Workbook.Worksheets.Add("Flik" + (b + 1));
-                    for (int r = 0; r < blad[b].Length; r++)
-                        for (int c = 0; c < blad[b][r].Length; c++)
-                            if (blad[b][r][c] != "")
-                                ws.Cells[r + 1, c + 1].Value = blad[b][r][c];
-                }
-                package.Save();
-            }
+            string path = MetadataTests.Arbetsbok(Path.GetTempPath(), blad);
             var anropare = new Soldatec.BusinessClasses.ElArk.LeveransMetadata.Excel.ExcelAnropare();
             Paket paket = anropare.LäsOchVerifiera(path);
             File.Delete(path);
