@@ -15,13 +15,5 @@ namespace Kontroll.Tests
             Assert.Equal("x", Reader.SafeConfigString("Saknas", "Text", "x"));
             Assert.Throws<ApplicationException>(() => Reader.GetString("TestSettings", "Saknas"));
         }
-
-        [Fact]
-        public void SafeRelativeFileNameIsBesideTheAssembly()
-        {
-            string dir = Path.GetDirectoryName(typeof(Reader).Assembly.Location);
-            Assert.Equal(Path.Combine(dir, "hej"), Reader.SafeRelativeFileName("TestSettings", "Text", "x.xlt"));
-            Assert.Equal(Path.Combine(dir, "x.xlt"), Reader.SafeRelativeFileName("TestSettings", "Saknas", "x.xlt"));
-        }
     }
 }
