@@ -15,6 +15,8 @@ public sealed class KramFixture : IDisposable
 
     public string BaseAddress { get; }
 
+    public IServiceProvider Provider { get; }
+
     public KramFixture()
     {
         var baseDir = AppDomain.CurrentDomain.BaseDirectory;
@@ -25,12 +27,10 @@ public sealed class KramFixture : IDisposable
         Arkis = new ArkisApi.ArkisApiServer(baseAddress, Path.Combine(baseDir, "arkis-data.json"));
         Arkis.Start();
         Directory.CreateDirectory("/tmp/kramtest/SqlServer");
+        Directory.CreateDirectory("/tmp/kramtest/Lev");
 
-        var program = typeof(Engine).Assembly.GetType("Soldatec.Windows.Applications.Kontrollramverk.Program");
-        var services = new ServiceCollection();
-        program.GetMethod("ConfigureServices", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { services });
-        var provider = services.BuildServiceProvider();
-        program.GetProperty("ServiceProvider").SetValue(null, provider);
+        var provider = Provider = Tjanster();
+        typeof(Engine).Assembly.GetType("Soldatec.Windows.Applications.Kontrollramverk.Program").GetProperty("ServiceProvider").SetValue(null, provider);
         Engine.Init(provider);
 
         // InitializeClient logs in at the configured address, and the configuration of a running
@@ -42,6 +42,17 @@ public sealed class KramFixture : IDisposable
         Assert.True(client.IsAuthorized);
         Environment.SetEnvironmentVariable("STANDIN_AD_GROUPS", "ElArk:" + Environment.UserName);
         LogIn();
+    }
+
+    /// <summary>
+    /// The services of the program's own ConfigureServices.
+    /// </summary>
+    public static IServiceProvider Tjanster()
+    {
+        var services = new ServiceCollection();
+        typeof(Engine).Assembly.GetType("Soldatec.Windows.Applications.Kontrollramverk.Program")
+            .GetMethod("ConfigureServices", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { services });
+        return services.BuildServiceProvider();
     }
 
     public static bool LogIn() => (bool)typeof(LoginHelper).GetMethod("LogIn", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
@@ -108,6 +119,28 @@ public class KramTests(KramFixture fixture)
     };
 
     private static string Logg() => File.ReadAllText(Engine.LoggFilnamn);
+
+    /// <summary>
+    /// Runs a FormMain action while a timer closes every message box it shows; gives their captions.
+    /// </summary>
+    private static List<string> Meddelanden(Action handling)
+    {
+        var rubriker = new List<string>();
+        using var timer = new System.Windows.Forms.Timer { Interval = 200 };
+        timer.Tick += (s, e) =>
+        {
+            foreach (var ruta in System.Windows.Forms.Application.OpenForms.Cast<System.Windows.Forms.Form>().Where(f => f.GetType().Namespace == "System.Windows.Forms").ToList())
+            {
+                rubriker.Add(ruta.Text);
+                ruta.Close();
+            }
+        };
+        timer.Start();
+        handling();
+        return rubriker;
+    }
+
+    private static object Falt(object objekt, Type typ, string namn) => typ.GetField(namn, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(objekt);
 
     [Fact]
     public void Start_reads_the_excel_metadata_into_a_new_work_log()
@@ -281,7 +314,7 @@ public class KramTests(KramFixture fixture)
     [Fact]
     public void Mets_delivery_runs_every_step_with_komplettering()
     {
-        Leverans("Mets");
+        var mapp = Leverans("Mets");
         Assert.True(Engine.BehoverKomplettering);
         Assert.Contains("ADDML  -  Antal fel: 0", Logg());
         var batch = "M" + Guid.NewGuid().ToString("N");
@@ -291,8 +324,83 @@ public class KramTests(KramFixture fixture)
         // UseVeraPdf is on in the tests' config, so the delivery control checks the PDF as well.
         Assert.Contains("PDF-KONTROLL -  Antal filer som har fel: 0 av 1", Logg());
         Assert.Contains("bilaga.pdf - kontrollerad som PDF", Logg());
+        Engine.ValdDatabas = "Mets_" + batch;
+        Assert.True(Engine.ImporteraTillLeveransDB(true), Engine.ErrorMessage);
         Assert.True(Engine.Arkivera(true), Engine.ErrorMessage + Logg());
-        Assert.True(File.Exists(Path.Combine(Ingest, batch, "data", "sub", "order.xml")));
+        var sip = Path.Combine(Ingest, batch);
+        Assert.True(File.Exists(Path.Combine(sip, "data", "sub", "order.xml")));
+
+        // Each file of the SIP once in its METS, with its own size and checksum; the delivered
+        // ADDML and PREMIS are kept beside the written ones.
+        System.Xml.Linq.XNamespace xlink = "http://www.w3.org/1999/xlink";
+        var poster = System.Xml.Linq.XDocument.Load(Path.Combine(sip, "mets.xml")).Descendants().Where(e => e.Attribute("CHECKSUM") != null)
+            .Select(e => (Fil: ((string)e.DescendantsAndSelf().First(d => d.Attribute(xlink + "href") != null).Attribute(xlink + "href")).Substring(5), Storlek: (long)e.Attribute("SIZE"), Checksumma: (string)e.Attribute("CHECKSUM")));
+        var filer = Directory.GetFiles(sip, "*", SearchOption.AllDirectories).Select(f => f.Substring(sip.Length + 1)).Where(f => f != "mets.xml");
+        Assert.Equal(filer.OrderBy(f => f, StringComparer.Ordinal), poster.Select(p => p.Fil).OrderBy(f => f, StringComparer.Ordinal));
+        using var md5 = System.Security.Cryptography.MD5.Create();
+        foreach (var post in poster)
+        {
+            var fil = Path.Combine(sip, post.Fil);
+            Assert.Equal((new FileInfo(fil).Length, BitConverter.ToString(md5.ComputeHash(File.ReadAllBytes(fil))).Replace("-", "")), (post.Storlek, post.Checksumma.ToUpperInvariant()));
+        }
+        Assert.Equal(File.ReadAllText(Path.Combine(mapp, "o", "premis.xml")), File.ReadAllText(Path.Combine(sip, "premis.xml")));
+
+        // The format files of the import are no METS file when the delivery is chosen again.
+        Assert.True(Engine.SetRotmapp(mapp), Engine.ErrorMessage);
+    }
+
+    /// <summary>
+    /// Without the ElArk group LoginHelper throws; the start ends at its message, as on a refusal.
+    /// </summary>
+    [Fact]
+    public void FormMain_closes_after_the_login_message_without_the_ad_group()
+    {
+        Environment.SetEnvironmentVariable("STANDIN_AD_GROUPS", null);
+        var form = new FormMain(KramFixture.Tjanster());
+        try
+        {
+            Assert.Equal(new[] { "Inloggning" }, Meddelanden(() =>
+            {
+                form.Show();
+                for (var i = 0; i < 50 && !form.IsDisposed; i++)
+                {
+                    System.Windows.Forms.Application.DoEvents();
+                    System.Threading.Thread.Sleep(100);
+                }
+            }));
+            Assert.True(form.IsDisposed);
+        }
+        finally
+        {
+            form.Dispose();
+            Environment.SetEnvironmentVariable("STANDIN_AD_GROUPS", "ElArk:" + Environment.UserName);
+            Engine.Init(fixture.Provider);
+        }
+    }
+
+    /// <summary>
+    /// An input step refused on the user's value keeps its Next button, so the corrected value runs.
+    /// </summary>
+    [Fact]
+    public void FormMain_runs_an_input_step_again_after_a_refusal()
+    {
+        Leverans("Mets");
+        using var form = new FormMain(fixture.Provider);
+        var steg = (StegKompletteraMetadata)Falt(form, typeof(FormMain), "stegKompletteraMetadata");
+        typeof(FormMain).GetMethod("VisaSteg", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { Kramsteg.Start, steg });
+        void Ange(string ruta, string varde) => ((System.Windows.Forms.TextBox)Falt(steg, typeof(StegKompletteraMetadata), ruta)).Text = varde;
+        void Nasta() => typeof(StegKompletteraMetadata).GetMethod("btnNextStep_Click", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(steg, new object[] { null, EventArgs.Empty });
+        Ange("txtLeveransoverenskommelse", "RA 2020/1");
+        Ange("txtDiarienummer", "RA 2020/2");
+        Ange("txtBatchID", "M" + Guid.NewGuid().ToString("N"));
+        Ange("txtProjektkod", "P999");
+
+        Assert.Equal(new[] { "Kan inte fortsätta" }, Meddelanden(Nasta));
+        Assert.Equal("Projektkoden P999 finns inte i Arkis.", Engine.ErrorMessage);
+        Assert.True(((System.Windows.Forms.Button)Falt(steg, typeof(StegKontrollMall), "btnNextStep")).Enabled);
+        Ange("txtProjektkod", "P100");
+        Assert.Empty(Meddelanden(Nasta));
+        Assert.Equal(Kramsteg.Grundkontroll, form.AktuelltSteg);
     }
 
     /// <summary>

@@ -234,6 +234,20 @@ public static class Engine
     }
 
     /// <summary>
+    /// Stores the service note chosen in StegTjansteanteckning; a path to a missing file is refused.
+    /// </summary>
+    public static bool SattTjansteanteckning(string path)
+    {
+        TjansteAnteckningsfilPath = path;
+        if (!string.IsNullOrEmpty(path) && !File.Exists(path))
+        {
+            ErrorMessage = "Tjänsteanteckningsfilen kan inte hittas.";
+            return false;
+        }
+        return true;
+    }
+
+    /// <summary>
     /// Stores the values given in StegKompletteraMetadata in the delivered package.
     /// </summary>
     public static bool KompletteraMetadata(string leveransoverenskommelse, string diarienummer, string projektkod, string batchID)
@@ -350,6 +364,11 @@ public static class Engine
         if (Constants.UseVeraPdf && paket.FinnsPdfFiler)
         {
             leveranskontrollLogg.PdfKontrollLogg = serviceProvider.GetService<IPdfKontrollService>().Kontrollera(paket);
+            var dokumentation = Directory.CreateDirectory(Path.Combine(CurrentDir, "dokumentation")).FullName;
+            foreach (var (regel, logg) in leveranskontrollLogg.PdfKontrollLogg.VeraPdfLoggar)
+            {
+                File.WriteAllText(Path.Combine(dokumentation, "VeraPdf " + regel.Replace('/', '_').Replace('\\', '_') + ".log"), logg);
+            }
             antalFel += leveranskontrollLogg.PdfKontrollLogg.Filloggar.Count(l => !l.IsValid) + (string.IsNullOrEmpty(leveranskontrollLogg.PdfKontrollLogg.GenerelltFel) ? 0 : 1);
         }
         arbetslogg.SkrivUtLeveranskontrollogg(leveranskontrollLogg, Normaliseratpaket != null, mdLogg);
@@ -371,7 +390,7 @@ public static class Engine
             DatabaseName = ValdDatabas,
             RootFolder = Constants.RootPath,
             RootShare = Constants.RootShare,
-            FormatFileFolder = CurrentDir,
+            FormatFileFolder = Directory.CreateDirectory(Path.Combine(CurrentDir, "formatfiler")).FullName,
             DataFileFolder = Normaliseratpaket != null ? NormaliseradDir : OriginalDir,
             ImportCommandTimeout = 600
         };
@@ -413,7 +432,8 @@ public static class Engine
     /// <summary>
     /// Writes a SIP for the original or the converted package under IngestPath (in the agency
     /// build inside the delivery folder, RALFSIP and RALFSIP-normaliserat): the files, the work
-    /// log, ADDML, PREMIS and METS.
+    /// log, ADDML, PREMIS and METS. A written file takes "sip_" before its name while a delivered
+    /// file has that name, and a run again replaces the work log of the last one.
     /// </summary>
     public static bool Arkivera(bool original)
     {
@@ -422,24 +442,27 @@ public static class Engine
         var batch = Constants.IsMyndighetsKRAM ? "RALFSIP" : original ? Originalpaket.BatchIDOriginal : Normaliseratpaket.BatchIDNy;
         var sip = Constants.IsMyndighetsKRAM ? Path.Combine(CurrentDir, original ? batch : batch + "-normaliserat") : Path.Combine(Constants.IngestPath, batch);
         Directory.CreateDirectory(sip);
+        paket.AllaFiler.Remove(paket.Arbetslogg);
+        string Ledigt(string namn) => paket.AllaFiler.Any(f => f.FilnamnMedSokvag.Equals(namn, StringComparison.OrdinalIgnoreCase)) ? Ledigt("sip_" + namn) : namn;
+        string arbetsloggNamn = Ledigt(Arbetsloggfil), addmlNamn = Ledigt("addml.xml"), premisNamn = Ledigt("premis.xml");
 
         foreach (var fil in paket.AllaFiler.ToList())
         {
             KopieraFil(mapp, sip, fil.FilnamnMedSokvag);
         }
 
-        File.Copy(LoggFilnamn, Path.Combine(sip, Arbetsloggfil), true);
-        var loggfil = SkapaFil(sip, Arbetsloggfil);
+        File.Copy(LoggFilnamn, Path.Combine(sip, arbetsloggNamn), true);
+        var loggfil = SkapaFil(sip, arbetsloggNamn);
         paket.AddFil(loggfil);
         paket.Arbetslogg = loggfil;
 
-        AddmlWriter.WriteAddmlToFile(paket, Path.Combine(sip, "addml.xml"));
-        var addmlFil = SkapaFil(sip, "addml.xml");
-        new PremisWriter().WritePremisToFile(addmlFil, Originalpaket, original ? null : Normaliseratpaket, Path.Combine(sip, "premis.xml"),
+        AddmlWriter.WriteAddmlToFile(paket, Path.Combine(sip, addmlNamn));
+        var addmlFil = SkapaFil(sip, addmlNamn);
+        new PremisWriter().WritePremisToFile(addmlFil, Originalpaket, original ? null : Normaliseratpaket, Path.Combine(sip, premisNamn),
             konverteringsflaggor ?? new Konverteringsflaggor(), konverteringslogg, LoginHelper.UserGuid, LoginHelper.FullName, original,
             Constants.IsMyndighetsKRAM, string.IsNullOrEmpty(TjansteAnteckningsfilPath) ? null : TjansteAnteckningsfilPath);
-        var premisFil = SkapaFil(sip, "premis.xml");
-        eardMetsWriter.WriteMetsToFile(paket, Path.Combine(sip, "mets.xml"), addmlFil, premisFil, Constants.IsMyndighetsKRAM);
+        var premisFil = SkapaFil(sip, premisNamn);
+        eardMetsWriter.WriteMetsToFile(paket, Path.Combine(sip, Ledigt("mets.xml")), addmlFil, premisFil, Constants.IsMyndighetsKRAM);
 
         if (Constants.IsMyndighetsKRAM)
         {
@@ -464,6 +487,8 @@ public static class Engine
         return new Fil
         {
             Filnamn = filnamn,
+            Filformat = Path.GetExtension(filnamn) == ".xml" ? "xml" : "text",
+            DatumForSenasteUppdatering = File.GetLastWriteTime(sokvag),
             Storlek = new FileInfo(sokvag).Length,
             Checksumma = checksummekontroll.GenereraChecksumma(sokvag),
             ChecksummaTyp = "MD5"

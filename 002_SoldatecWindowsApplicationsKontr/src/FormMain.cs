@@ -45,12 +45,12 @@ public class FormMain : Form
     private TreeView tvSteg;
     private ImageList imlSteg;
     private Panel pnlSteg;
-    private readonly StegStart stegStart = new();
-    private readonly StegVanligt stegVanligt = new();
-    private readonly StegTjansteanteckning stegTjansteanteckning = new();
-    private readonly StegImport stegImport = new();
-    private readonly StegArkisImport stegArkisImport = new();
-    private readonly StegKompletteraMetadata stegKompletteraMetadata = new();
+    private StegStart stegStart;
+    private StegVanligt stegVanligt;
+    private StegTjansteanteckning stegTjansteanteckning;
+    private StegImport stegImport;
+    private StegArkisImport stegArkisImport;
+    private StegKompletteraMetadata stegKompletteraMetadata;
     private StegKontrollMall aktuellKontroll;
 
     public Kramsteg AktuelltSteg { get; private set; }
@@ -60,6 +60,26 @@ public class FormMain : Form
         InitializeComponent();
         radarArkisClient = serviceProvider.GetService<IRadarArkisClient>();
         Engine.Init(serviceProvider);
+        SkapaSteg();
+    }
+
+    /// <summary>
+    /// Gives every step a new control, so a run started with Home finds no input of the last one.
+    /// The old controls are disposed after the Home button's click has returned.
+    /// </summary>
+    private void SkapaSteg()
+    {
+        foreach (Control gammal in pnlSteg.Controls.Cast<Control>().ToList())
+        {
+            pnlSteg.Controls.Remove(gammal);
+            BeginInvoke(new Action(gammal.Dispose));
+        }
+        stegStart = new();
+        stegVanligt = new();
+        stegTjansteanteckning = new();
+        stegImport = new();
+        stegArkisImport = new();
+        stegKompletteraMetadata = new();
         foreach (StegKontrollMall steg in new StegKontrollMall[] { stegStart, stegVanligt, stegTjansteanteckning, stegImport, stegArkisImport, stegKompletteraMetadata })
         {
             steg.NastaSteg = OnNasta;
@@ -79,9 +99,18 @@ public class FormMain : Form
             {
                 radarArkisClient.InitializeClient();
             }
-            if (!LoginHelper.LogIn())
+            string fel;
+            try
             {
-                GuiHelper.ShowStop(LoginHelper.ErrorMessage, "Inloggning");
+                fel = LoginHelper.LogIn() ? null : LoginHelper.ErrorMessage;
+            }
+            catch (System.Security.SecurityException ex)
+            {
+                fel = ex.Message;
+            }
+            if (fel != null)
+            {
+                GuiHelper.ShowStop(fel, "Inloggning");
                 BeginInvoke(new Action(Close));
                 return;
             }
@@ -147,7 +176,11 @@ public class FormMain : Form
         nod.ImageIndex = nod.SelectedImageIndex = ok ? NodeImages.Ok : NodeImages.Error;
         if (!ok)
         {
-            aktuellKontroll.AvaktiveraNastaKnapp();
+            // Only the control steps stop the wizard; an input step can be run again with new values.
+            if (aktuellKontroll == stegVanligt)
+            {
+                aktuellKontroll.AvaktiveraNastaKnapp();
+            }
             GuiHelper.ShowStop(Engine.ErrorMessage, "Kan inte fortsätta");
             return;
         }
@@ -176,9 +209,7 @@ public class FormMain : Form
             case Kramsteg.Forkonverteringskontroll: return Engine.KorForkonverteringskontroll();
             case Kramsteg.Konvertering: return Engine.KorKonvertering();
             case Kramsteg.Leveranskontroll: return Engine.KorLeveranskontroll();
-            case Kramsteg.InfogaTjansteanteckningar:
-                Engine.TjansteAnteckningsfilPath = stegTjansteanteckning.Tjansteanteckning;
-                return true;
+            case Kramsteg.InfogaTjansteanteckningar: return Engine.SattTjansteanteckning(stegTjansteanteckning.Tjansteanteckning);
             case Kramsteg.ImportTillLeveransDB: return Engine.ImporteraTillLeveransDB(stegImport.ValtAttSkapaNyDb);
             case Kramsteg.ImportTillArkis: return Engine.ImporteraTillArkis(stegArkisImport.IngenAtgard, stegArkisImport.SystemetsReferenskod, stegArkisImport.AccessionensReferenskod);
             case Kramsteg.ArkiveringOriginal: return Engine.Arkivera(true);
@@ -190,6 +221,7 @@ public class FormMain : Form
     private void OnOmstart()
     {
         Engine.Reset();
+        SkapaSteg();
         foreach (TreeNode nod in tvSteg.Nodes)
         {
             nod.ImageIndex = nod.SelectedImageIndex = NodeImages.Empty;

@@ -249,10 +249,10 @@ public class Paket
     public bool SkaLeveranskontrolleras => IsFlatfilsleverans || IsXmlLeverans || (FinnsPdfFiler && Globals.UseVeraPdf);
 
     /// <summary>
-    /// Throws when Projektkod is null. The comparison is culture-sensitive, unlike the other
-    /// lookups here.
+    /// A package without Projektkod is not an ra_systems one. The comparison is culture-sensitive,
+    /// unlike the other lookups here.
     /// </summary>
-    public bool IsSystemS => Projektkod.Contains(@"ra_systems", StringComparison.CurrentCultureIgnoreCase);
+    public bool IsSystemS => Projektkod != null && Projektkod.Contains(@"ra_systems", StringComparison.CurrentCultureIgnoreCase);
 
     #endregion
     #region Generated XML documents

@@ -91,6 +91,7 @@ public class EardMetsParser : XmlParser
             paket.ArkivbildareID = GetString(nod, "m:agent[@ROLE='ARCHIVIST'][@TYPE='ORGANIZATION']/m:note", Obligatoriskt);
             paket.Systemnamn = GetString(nod, "m:agent[@ROLE='ARCHIVIST'][@TYPE='OTHER'][@OTHERTYPE='SOFTWARE']/m:name", Obligatoriskt);
             paket.LevererandeMyndighet = GetString(nod, "m:agent[@ROLE='CREATOR'][@TYPE='ORGANIZATION']/m:name", Obligatoriskt);
+            paket.LevererandeMyndighetID = GetString(nod, "m:agent[@ROLE='CREATOR'][@TYPE='ORGANIZATION']/m:note", Frivilligt);
             // The "//" makes this search the whole document rather than just this header, unlike
             // the neighbouring agent queries.
             XmlNodeList editorNodList = nod.SelectNodes("//m:agent[@ROLE='EDITOR'][@TYPE='ORGANIZATION']", NamespaceManager);
