@@ -143,7 +143,7 @@ public class KramTests(KramFixture fixture)
     private static object Falt(object objekt, Type typ, string namn) => typ.GetField(namn, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(objekt);
 
     [Fact]
-    public void Start_reads_the_excel_metadata_into_a_new_work_log()
+    public void StartReadsTheExcelMetadataIntoANewWorkLog()
     {
         Leverans("P47");
         Assert.Equal(Soldatec.BusinessClasses.ElArk.LeveransMetadata.Pakettyp.AdbProjekt47, Engine.Originalpaket.Typ);
@@ -152,7 +152,7 @@ public class KramTests(KramFixture fixture)
     }
 
     [Fact]
-    public void Start_refuses_a_folder_without_o_or_without_metadata()
+    public void StartRefusesAFolderWithoutOOrWithoutMetadata()
     {
         var mapp = Path.Combine(Path.GetTempPath(), "kramtest-" + Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(mapp);
@@ -165,7 +165,7 @@ public class KramTests(KramFixture fixture)
     }
 
     [Fact]
-    public void Grundkontroll_passes_and_then_warns_before_excel_changes()
+    public void GrundkontrollPassesAndThenWarnsBeforeExcelChanges()
     {
         Leverans("P47");
         Assert.True(Engine.IsOkToChangeExcelFile);
@@ -180,7 +180,7 @@ public class KramTests(KramFixture fixture)
     /// opener first in PATH notes the file it is given.
     /// </summary>
     [Fact]
-    public void OpenExcelFile_opens_the_workbook_in_the_default_application()
+    public void OpenExcelFileOpensTheWorkbookInTheDefaultApplication()
     {
         var mapp = Leverans("P47");
         var bin = Path.Combine(Path.GetDirectoryName(mapp), "bin");
@@ -203,7 +203,7 @@ public class KramTests(KramFixture fixture)
     }
 
     [Fact]
-    public void Grundkontroll_stops_the_wizard_on_a_file_missing_from_o()
+    public void GrundkontrollStopsTheWizardOnAFileMissingFromO()
     {
         var mapp = Leverans("P47");
         File.Move(Path.Combine(mapp, "o", "PERSON.DAT"), Path.Combine(mapp, "o", "PERSONER.DAT"));
@@ -214,7 +214,7 @@ public class KramTests(KramFixture fixture)
     }
 
     [Fact]
-    public void Forkonverteringskontroll_checks_the_flat_file_before_conversion()
+    public void ForkonverteringskontrollChecksTheFlatFileBeforeConversion()
     {
         Leverans("P47");
         KorTill(Kramsteg.Forkonverteringskontroll);
@@ -224,7 +224,7 @@ public class KramTests(KramFixture fixture)
     }
 
     [Fact]
-    public void Konvertering_splits_the_record_types_into_n()
+    public void KonverteringSplitsTheRecordTypesIntoN()
     {
         var mapp = Leverans("P47");
         KorTill(Kramsteg.Konvertering);
@@ -236,7 +236,7 @@ public class KramTests(KramFixture fixture)
     }
 
     [Fact]
-    public void Leveranskontroll_checks_the_converted_package()
+    public void LeveranskontrollChecksTheConvertedPackage()
     {
         Leverans("P47");
         KorTill(Kramsteg.Leveranskontroll);
@@ -246,7 +246,7 @@ public class KramTests(KramFixture fixture)
     }
 
     [Fact]
-    public void ImportTillLeveransDB_creates_the_database_and_loads_the_converted_files()
+    public void ImportTillLeveransDBCreatesTheDatabaseAndLoadsTheConvertedFiles()
     {
         Leverans("P47");
         KorTill(Kramsteg.ImportTillLeveransDB);
@@ -263,7 +263,7 @@ public class KramTests(KramFixture fixture)
     }
 
     [Fact]
-    public void ImportTillArkis_posts_the_packages_and_shows_a_refusal()
+    public void ImportTillArkisPostsThePackagesAndShowsARefusal()
     {
         Leverans("P47");
         // A batch imported once counts as imported in every later Grundkontroll, so this test
@@ -276,7 +276,7 @@ public class KramTests(KramFixture fixture)
     }
 
     [Fact]
-    public void ArkiveringOriginal_writes_a_sip_with_the_service_note()
+    public void ArkiveringOriginalWritesASipWithTheServiceNote()
     {
         Leverans("P47");
         KorTill(Kramsteg.ArkiveringOriginal);
@@ -290,7 +290,7 @@ public class KramTests(KramFixture fixture)
     }
 
     [Fact]
-    public void ArkiveringNormaliserat_writes_a_sip_of_the_converted_files()
+    public void ArkiveringNormaliseratWritesASipOfTheConvertedFiles()
     {
         Leverans("P47");
         KorTill(Kramsteg.ArkiveringNormaliserat);
@@ -302,7 +302,7 @@ public class KramTests(KramFixture fixture)
     }
 
     [Fact]
-    public void EndastArkivering_leaves_out_the_conversion()
+    public void EndastArkiveringLeavesOutTheConversion()
     {
         Leverans("P47", Flodestyp.EndastArkivering);
         Assert.True(Engine.Originalpaket.IsEndastArkivering);
@@ -312,7 +312,7 @@ public class KramTests(KramFixture fixture)
     }
 
     [Fact]
-    public void Mets_delivery_runs_every_step_with_komplettering()
+    public void MetsDeliveryRunsEveryStepWithKomplettering()
     {
         var mapp = Leverans("Mets");
         Assert.True(Engine.BehoverKomplettering);
@@ -353,7 +353,7 @@ public class KramTests(KramFixture fixture)
     /// Without the ElArk group LoginHelper throws; the start ends at its message, as on a refusal.
     /// </summary>
     [Fact]
-    public void FormMain_closes_after_the_login_message_without_the_ad_group()
+    public void FormMainClosesAfterTheLoginMessageWithoutTheAdGroup()
     {
         Environment.SetEnvironmentVariable("STANDIN_AD_GROUPS", null);
         var form = new FormMain(KramFixture.Tjanster());
@@ -382,7 +382,7 @@ public class KramTests(KramFixture fixture)
     /// An input step refused on the user's value keeps its Next button, so the corrected value runs.
     /// </summary>
     [Fact]
-    public void FormMain_runs_an_input_step_again_after_a_refusal()
+    public void FormMainRunsAnInputStepAgainAfterARefusal()
     {
         Leverans("Mets");
         using var form = new FormMain(fixture.Provider);
@@ -409,7 +409,7 @@ public class KramTests(KramFixture fixture)
     /// stays open on the Start step.
     /// </summary>
     [Fact]
-    public void FormMain_opens_and_logs_in_under_xvfb()
+    public void FormMainOpensAndLogsInUnderXvfb()
     {
         var exe = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Soldatec.Windows.Applications.Kontrollramverk.exe");
         var config = exe + ".config";

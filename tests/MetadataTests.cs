@@ -37,7 +37,7 @@ public class MetadataTests
     // ---------- eARD METS ----------
 
     [Fact]
-    public void EardMetsParser_reads_header_metadata_files_and_data_files()
+    public void EardMetsParserReadsHeaderMetadataFilesAndDataFiles()
     {
         var parser = new EardMetsParser();
         Paket paket;
@@ -67,7 +67,7 @@ public class MetadataTests
     }
 
     [Fact]
-    public void EardMetsParser_reports_unknown_delivery_type_and_missing_mandatory_values()
+    public void EardMetsParserReportsUnknownDeliveryTypeAndMissingMandatoryValues()
     {
         var text = File.ReadAllText(DataPath("eard_mets.xml"));
 
@@ -88,7 +88,7 @@ public class MetadataTests
     }
 
     [Fact]
-    public void EardMetsWriter_writes_mets_that_parses_back_to_the_same_files()
+    public void EardMetsWriterWritesMetsThatParsesBackToTheSameFiles()
     {
         Paket paket;
         using (var s = Data("addml_db.xml")) paket = new AddmlParser().ParseAddml(s, null, Pakettyp.Adb2012);
@@ -132,7 +132,7 @@ public class MetadataTests
     // ---------- ADDML ----------
 
     [Fact]
-    public void AddmlParser_builds_a_package_with_flat_files_record_types_and_data_objects()
+    public void AddmlParserBuildsAPackageWithFlatFilesRecordTypesAndDataObjects()
     {
         var parser = new AddmlParser();
         Paket paket;
@@ -155,7 +155,7 @@ public class MetadataTests
     }
 
     [Fact]
-    public void AddmlParser_completes_a_mets_package_including_files_in_the_root_folder()
+    public void AddmlParserCompletesAMetsPackageIncludingFilesInTheRootFolder()
     {
         Paket mets;
         using (var s = Data("eard_mets.xml")) mets = new EardMetsParser().ParseMets(s);
@@ -173,7 +173,7 @@ public class MetadataTests
     }
 
     [Fact]
-    public void AddmlParser_rejects_a_document_that_fails_its_schema()
+    public void AddmlParserRejectsADocumentThatFailsItsSchema()
     {
         var parser = new AddmlParser();
         var text = File.ReadAllText(DataPath("addml_db.xml")).Replace("addml:dataset", "addml:datamangd");
@@ -182,7 +182,7 @@ public class MetadataTests
     }
 
     [Fact]
-    public void AddmlWriter_writes_addml_that_parses_back_to_the_same_package()
+    public void AddmlWriterWritesAddmlThatParsesBackToTheSamePackage()
     {
         Paket paket;
         using (var s = Data("addml_db.xml")) paket = new AddmlParser().ParseAddml(s, null, Pakettyp.Adb2012);
@@ -207,7 +207,7 @@ public class MetadataTests
     }
 
     [Fact]
-    public void AddmlWriter_writes_p47_files_by_file_name_with_their_record_types()
+    public void AddmlWriterWritesP47FilesByFileNameWithTheirRecordTypes()
     {
         // A delimited P47 file: the separator is written from the file itself.
         var text = File.ReadAllText(DataPath("addml_p47.xml")).Replace(
@@ -236,7 +236,7 @@ public class MetadataTests
     // ---------- P47: derived members and pre-conversion ----------
 
     [Fact]
-    public void P47_package_derives_conversion_needs_and_is_preconverted_on_a_clone()
+    public void P47PackageDerivesConversionNeedsAndIsPreconvertedOnAClone()
     {
         var parser = new AddmlParser();
         Paket paket;
@@ -273,7 +273,7 @@ public class MetadataTests
     // ---------- FenriZa (SCB METS) ----------
 
     [Fact]
-    public void FenriZaParser_reads_scb_mets_and_its_addml_gives_the_lorvira_package()
+    public void FenriZaParserReadsScbMetsAndItsAddmlGivesTheLorviraPackage()
     {
         var parser = new FenriZaParser();
         Paket mets;
@@ -360,7 +360,7 @@ public class MetadataTests
     [InlineData("ExternXML")]
     [InlineData("Webb")]
     [InlineData("Intern")]
-    public void ExcelAnropare_reads_each_sheet_type(string typ)
+    public void ExcelAnropareReadsEachSheetType(string typ)
     {
         var dir = TempDir();
         string path;
@@ -469,7 +469,7 @@ public class MetadataTests
     }
 
     [Fact]
-    public void ExcelAnropare_rejects_workbooks_of_the_wrong_shape()
+    public void ExcelAnropareRejectsWorkbooksOfTheWrongShape()
     {
         var dir = TempDir();
         var fem = new[] { new[] { "A", "B", "C", "D", "E", "F" }, new[] { "1", "2", "3", "4", "5", "6" } };
