@@ -234,63 +234,70 @@ public class FormMain : Form
         Engine.Flode = (Flodestyp)cbxFlode.SelectedIndex;
     }
 
-    private static Bitmap Nodbild(Color color)
-    {
-        var bild = new Bitmap(16, 16);
-        using (var g = Graphics.FromImage(bild))
-        using (var pensel = new SolidBrush(color))
-        {
-            g.FillEllipse(pensel, 3, 3, 10, 10);
-        }
-        return bild;
-    }
-
     private void InitializeComponent()
     {
-        lblFlode = new Label();
-        cbxFlode = new ComboBox();
-        tvSteg = new TreeView();
-        imlSteg = new ImageList();
-        pnlSteg = new Panel();
-        SuspendLayout();
-        lblFlode.AutoSize = true;
-        lblFlode.Location = new Point(12, 15);
-        lblFlode.Text = "Arbetsflöde:";
-        cbxFlode.DropDownStyle = ComboBoxStyle.DropDownList;
-        cbxFlode.Location = new Point(100, 12);
-        cbxFlode.Size = new Size(300, 24);
-        cbxFlode.Name = "cbxFlode";
-        cbxFlode.Items.AddRange(new object[] { "Kontroll, konvertering och arkivering", "Endast arkivering", "Dissemination" });
-        cbxFlode.SelectedIndex = (int)Flodestyp.KontrollKonverteringArkivering;
-        cbxFlode.SelectedIndexChanged += cbxFlode_SelectedIndexChanged;
-        imlSteg.ImageSize = new Size(16, 16);
-        imlSteg.Images.Add(new Bitmap(16, 16));
-        imlSteg.Images.Add(Nodbild(Color.Green));
-        imlSteg.Images.Add(Nodbild(Color.Red));
-        tvSteg.ImageList = imlSteg;
-        tvSteg.Location = new Point(12, 45);
-        tvSteg.Size = new Size(220, 300);
-        tvSteg.Name = "tvSteg";
-        tvSteg.HideSelection = false;
+        this.lblFlode = new Label();
+        this.cbxFlode = new ComboBox();
+        this.tvSteg = new TreeView();
+        this.imlSteg = new ImageList();
+        this.pnlSteg = new Panel();
+        this.SuspendLayout();
+        // 
+        // lblFlode
+        // 
+        this.lblFlode.AutoSize = true;
+        this.lblFlode.Location = new System.Drawing.Point(12, 15);
+        this.lblFlode.Text = "Arbetsflöde:";
+        // 
+        // cbxFlode
+        // 
+        this.cbxFlode.DropDownStyle = ComboBoxStyle.DropDownList;
+        this.cbxFlode.Items.AddRange(new object[] { "Kontroll, konvertering och arkivering", "Endast arkivering", "Dissemination" });
+        this.cbxFlode.Location = new System.Drawing.Point(100, 12);
+        this.cbxFlode.Name = "cbxFlode";
+        this.cbxFlode.SelectedIndex = (int)Flodestyp.KontrollKonverteringArkivering;
+        this.cbxFlode.Size = new System.Drawing.Size(300, 24);
+        this.cbxFlode.SelectedIndexChanged += new System.EventHandler(this.cbxFlode_SelectedIndexChanged);
+        // 
+        // imlSteg
+        // 
+        this.imlSteg.ImageSize = new System.Drawing.Size(16, 16);
+        this.imlSteg.Images.Add(new Bitmap(16, 16));
+        this.imlSteg.Images.Add(new Bitmap(16, 16));
+        this.imlSteg.Images.Add(new Bitmap(16, 16));
+        // 
+        // tvSteg
+        // 
+        this.tvSteg.HideSelection = false;
+        this.tvSteg.ImageList = this.imlSteg;
+        this.tvSteg.Location = new System.Drawing.Point(12, 45);
+        this.tvSteg.Name = "tvSteg";
+        this.tvSteg.Size = new System.Drawing.Size(220, 300);
         foreach (Kramsteg steg in Enum.GetValues(typeof(Kramsteg)))
         {
-            tvSteg.Nodes.Add(new TreeNode(Stegnamn[steg], NodeImages.Empty, NodeImages.Empty));
+            this.tvSteg.Nodes.Add(new TreeNode(Stegnamn[steg], NodeImages.Empty, NodeImages.Empty));
         }
-        tvSteg.BeforeSelect += (s, e) => e.Cancel = e.Node.Index != (int)AktuelltSteg;
-        pnlSteg.Location = new Point(240, 45);
-        pnlSteg.Size = new Size(704, 300);
-        pnlSteg.Name = "pnlSteg";
-        ClientSize = new Size(956, 357);
-        Controls.Add(lblFlode);
-        Controls.Add(cbxFlode);
-        Controls.Add(tvSteg);
-        Controls.Add(pnlSteg);
-        FormBorderStyle = FormBorderStyle.FixedSingle;
-        MaximizeBox = false;
-        Name = "FormMain";
-        StartPosition = FormStartPosition.CenterScreen;
-        Text = Constants.AppName;
-        ResumeLayout(false);
-        PerformLayout();
+        this.tvSteg.BeforeSelect += (s, e) => e.Cancel = e.Node.Index != (int)this.AktuelltSteg;
+        // 
+        // pnlSteg
+        // 
+        this.pnlSteg.Location = new System.Drawing.Point(240, 45);
+        this.pnlSteg.Name = "pnlSteg";
+        this.pnlSteg.Size = new System.Drawing.Size(704, 300);
+        // 
+        // FormMain
+        // 
+        this.ClientSize = new System.Drawing.Size(956, 357);
+        this.Controls.Add(this.lblFlode);
+        this.Controls.Add(this.cbxFlode);
+        this.Controls.Add(this.tvSteg);
+        this.Controls.Add(this.pnlSteg);
+        this.FormBorderStyle = FormBorderStyle.FixedSingle;
+        this.MaximizeBox = false;
+        this.Name = "FormMain";
+        this.StartPosition = FormStartPosition.CenterScreen;
+        this.Text = Constants.AppName;
+        this.ResumeLayout(false);
+        this.PerformLayout();
     }
 }
