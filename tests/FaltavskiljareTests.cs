@@ -40,8 +40,6 @@ namespace Kontroll.Tests
 
         private static void Valj(Control uc, string fil)
         {
-            // Mono's file dialog opens on the desktop folder and stops at a message box where there is none.
-            Directory.CreateDirectory(Environment.GetFolderPath(Environment.SpecialFolder.Desktop));
             using (var timer = new Timer { Interval = 200 })
             {
                 timer.Tick += (s, e) =>
