@@ -75,6 +75,26 @@ namespace Kontroll.Tests
         }
 
         [Fact]
+        public void FlatfilskontrollLogsARowEndingBeforeItsRecordType()
+        {
+            string root = Kopia("P47");
+            File.WriteAllText(Path.Combine(root, "kort.dat"), "1A\r\n2\r\n");
+            var paket = new Paket(PaketMetadatatyp.Excel) { Typ = Pakettyp.AdbProjekt47, Projektkod = "p1" };
+            var fil = NyFil<GammalFlatfil>(paket, null, "kort.dat", "fixed", "ISO-8859-1", 7);
+            fil.Postslutsmarkor = "CR+LF";
+            fil.AntalPoster = 2;
+            GammalPosttyp(paket, fil, "A", ("nr", "integer", 1), ("typ", "string", 1));
+            paket.DeriveMembers();
+            var kontroll = NyFlatfilskontroll();
+
+            kontroll.Kontrollera(paket, root);
+
+            var logg = Assert.Single(kontroll.Flatfilspaketlogg.Filloggar);
+            var fel = Assert.Single(logg.TeckenanalysRadfel, f => f.Feltyp == Feltyper.PosttypSaknas(null));
+            Assert.Equal(2, fel.Radlogg.Single().Radnr);
+        }
+
+        [Fact]
         public void FlatfilskontrollLogsAMissingFileAndGoesOn()
         {
             string root = Kopia("Leverans");

@@ -111,7 +111,7 @@ namespace Kontroll.Tests
             return paket;
         }
 
-        static GammalPosttyp GammalPosttyp(Paket paket, GammalFlatfil fil, string namn, params (string namn, string typ, int langd)[] faltlista)
+        public static GammalPosttyp GammalPosttyp(Paket paket, GammalFlatfil fil, string namn, params (string namn, string typ, int langd)[] faltlista)
         {
             var posttyp = new GammalPosttyp { Namn = namn, Paket = paket, Flatfil = fil };
             paket.Posttyps.Add(posttyp);

@@ -775,7 +775,7 @@ public class Flatfilskontroll : Baskontroll, IFlatfilskontroll
 
         // A row too short to contain the record type field yields null and is logged as a missing
         // record type.
-        if (posttypLangd > rad.Length)
+        if (((int)fil.PosttypStart) - 1 + posttypLangd > rad.Length)
             return null;
 
         var posttyparray = new byte[posttypLangd];
