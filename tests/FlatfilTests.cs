@@ -53,6 +53,7 @@ namespace Kontroll.Tests
             Assert.Contains("Inga radslutstecken utöver de som anges i metadata hittades.", belopp.TeckenanalysKorrektlista);
             Assert.Equal(("-1,25", "9"), (beloppFalt.MinvardeFil, beloppFalt.MaxvardeFil));
             Assert.True(kontroll.FinnsFel);
+            Assert.All(paket.Posttyps, p => Assert.True(p.FinnsIFlatfilen));
         }
 
         [Fact]

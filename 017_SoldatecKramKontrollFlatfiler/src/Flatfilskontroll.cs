@@ -431,7 +431,11 @@ public class Flatfilskontroll : Baskontroll, IFlatfilskontroll
     private void KontrolleraRad(byte[] rad)
     {
         if (aktuellFil is NyFlatfil)
+        {
             aktuellPosttyp = (aktuellFil as NyFlatfil).Posttyp;
+            if (aktuellPosttyp != null && !posttypskontrollista.Contains(aktuellPosttyp))
+                posttypskontrollista.Add(aktuellPosttyp);
+        }
         else
             aktuellPosttyp = HamtaPosttypOchLaddaAktuellPost(rad);
 
