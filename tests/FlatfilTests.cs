@@ -61,6 +61,8 @@ namespace Kontroll.Tests
         {
             string root = Kopia("P47");
             var paket = P47();
+            // a packed primary key holds a value
+            ((GammalPosttyp)paket.Posttyps[0]).GamlaFalt[3].Primarnyckel = true;
             var kontroll = NyFlatfilskontroll();
 
             kontroll.Kontrollera(paket, root);

@@ -574,10 +574,9 @@ public class Flatfilskontroll : Baskontroll, IFlatfilskontroll
 
     private bool HalsokontrolleraFixedFalt(byte[] rad, Falt falt, int startpos)
     {
-        // Packed fields are not checked and count as having no value. A packed primary key is
-        // therefore always reported as empty.
+        // Packed fields are not checked here; they have a value unless all their bytes are blank.
         if (falt is GammaltFalt && (falt as GammaltFalt).IsPackatFalt)
-            return false;
+            return !ArrayInnehallerEndastBlanktecken(rad.Skip(startpos).Take(falt.Langd.Value).ToArray());
 
         var värde = new byte[(int)falt.Langd];
         Array.Copy(rad, startpos, värde, 0, falt.Langd.Value);
