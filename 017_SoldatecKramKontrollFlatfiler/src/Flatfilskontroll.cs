@@ -250,7 +250,7 @@ public class Flatfilskontroll : Baskontroll, IFlatfilskontroll
         {
             using (var flatfilsStreamReader = new FlatfilsStreamReader(filnamn, radslut))
             {
-                flatfilsStreamReader.HamtaFilstorlek();
+                filenHarKorrektFillangd = flatfilsStreamReader.HamtaFilstorlek() == fil.Storlek;
                 byte[] rad = null;
                 try
                 {
@@ -329,7 +329,7 @@ public class Flatfilskontroll : Baskontroll, IFlatfilskontroll
                 catch(IOException ioException)
                 {
                     // The reader signals a missing terminator only through this message text.
-                    // Other IOExceptions just stop this file and are not logged.
+                    // Other IOExceptions stop this file and are logged with their own message.
                     if (ioException.Message == "Kunde inte hitta radslut i fil")
                     {
                         // The row number is incremented only after a successful read, so the
@@ -347,6 +347,10 @@ public class Flatfilskontroll : Baskontroll, IFlatfilskontroll
                         {
                             aktuellFillogg.InkrementeraAntalLF(flatfilsStreamReader.AntalLFVidSenasteReadLine, -1, -1, false);
                         }
+                    }
+                    else
+                    {
+                        aktuellFillogg.addHalsoKontrollFilfel($"Kunde inte läsa fil {filnamn}, rad {aktuelltRadnr + 1}: {ioException.Message}");
                     }
                     
                     // Returning false skips the record type, line ending and success list steps
