@@ -85,6 +85,8 @@ public class FlatfilsStreamReader : IDisposable
 				bytesInBuffer = fileStream.Read(buffer, remainingBytesInBuffer, buffer.Length - remainingBytesInBuffer) + remainingBytesInBuffer;
 			}
 			positionInBuffer = 0;
+			antalCRLFVidSenasteReadLine = 0;
+			antalLFVidSenasteReadLine = 0;
 			lineEndPos = FindLineEndInBuffer();
 		}
 		if (lineEndPos == -1)
