@@ -160,7 +160,7 @@ public class Teckenanalys : ITeckenanalys
                 Array.Copy(data.Rad, startPosition, packatFalt, 0, (int)packatEllerFillerFält.Langd.Value);
                 if (packatEllerFillerFält.IsPackatFalt)
                 {
-                  KontrolleraPackatFalt(data, packatEllerFillerFält.Datatyp, packatFalt, startPosition);
+                  KontrolleraPackatFalt(data, packatEllerFillerFält.Datatyp, packatFalt, startPosition + 1);
                 }
                 BlankaDelAvArray(radForAnalys, startPosition, packatEllerFillerFält.Langd.Value, data.Fil.Teckenuppsattning);
               }
@@ -174,8 +174,8 @@ public class Teckenanalys : ITeckenanalys
         Array.Copy(data.Rad, (int)ettFält.Start - 1, packatFalt, 0, (int)ettFält.Langd.Value);
         if (ettFält.IsPackatFalt)
         {
-          // Here the 1-based Start is passed as offset, while the repeating branch passes a
-          // 0-based position, so reported positions differ by one between the two.
+          // Here the 1-based Start is passed as offset, as the repeating branch passes its 0-based
+          // position plus one.
           KontrolleraPackatFalt(data, ettFält.Datatyp, packatFalt, (int)ettFält.Start);
         }
         BlankaDelAvArray(radForAnalys, (int)ettFält.Start - 1, ettFält.Langd.Value, data.Fil.Teckenuppsattning);
