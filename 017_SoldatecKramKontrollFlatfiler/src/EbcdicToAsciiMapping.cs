@@ -125,12 +125,12 @@ namespace Soldatec.Kram.Kontroll.Flatfiler
                         {
                             ascii = new byte[(fs.Length - fs.Position)];
                         }
-                        fs.Read(ascii, 0, ascii.Length);
+                        int antal = fs.Read(ascii, 0, ascii.Length);
                         // Reassigning the buffer is harmless because the next iteration either
                         // keeps a translated full-size array or replaces it with the smaller
                         // remainder buffer.
                         ascii = ConvertEbcdicToAscii(ascii);
-                        outStream.Write(ascii, 0, ascii.Length);
+                        outStream.Write(ascii, 0, antal);
                     }
                 }
             }
