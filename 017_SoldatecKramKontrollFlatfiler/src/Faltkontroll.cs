@@ -135,12 +135,12 @@ public class Faltkontroll : IFaltkontroll
         }
         else
         {
-            if (facFloat < NumericHelper.ConvertToFloat(data.Falt.MinvardeFil) || data.Falt.MinvardeFil == null)
+            if (facFloat < NumericHelper.ConvertToFloat(data.Falt.MinvardeFil) || string.IsNullOrWhiteSpace(data.Falt.MinvardeFil))
             {
                 data.Falt.MinvardeFil = data.Värde.Trim();
             }
 
-            if (facFloat > NumericHelper.ConvertToFloat(data.Falt.MaxvardeFil) || data.Falt.MaxvardeFil == null)
+            if (facFloat > NumericHelper.ConvertToFloat(data.Falt.MaxvardeFil) || string.IsNullOrWhiteSpace(data.Falt.MaxvardeFil))
             {
                 data.Falt.MaxvardeFil = data.Värde.Trim();
             }
