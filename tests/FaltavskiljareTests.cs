@@ -30,6 +30,26 @@ namespace Kontroll.Tests
                 Assert.Null(uc.HittaFaltavskiljare(Kopia("ingen.txt")));
                 Assert.Null(uc.HittaFaltavskiljare(""));
 
+                // a file another program holds gives the message instead of an exception
+                string upptagen = Kopia("lika.txt");
+                bool visad = false;
+                using (new FileStream(upptagen, FileMode.Open, FileAccess.Read, FileShare.None))
+                using (var timer = new Timer { Interval = 200 })
+                {
+                    timer.Tick += (s, e) =>
+                    {
+                        Form dialog = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Namespace == "System.Windows.Forms");
+                        if (dialog == null)
+                            return;
+                        timer.Stop();
+                        visad = true;
+                        dialog.Close();
+                    };
+                    timer.Start();
+                    Assert.Null(uc.HittaFaltavskiljare(upptagen));
+                }
+                Assert.True(visad);
+
                 // picked with "..." as a user does: a file without separator after one with
                 Valj(uc, Kopia("semikolon.txt"));
                 Valj(uc, Kopia("ingen.txt"));

@@ -427,7 +427,7 @@ namespace Soldatec.Windows.Applications.Kontrollverktyg.Faltavskiljarkontroll
                     else
                         this.rbtIngenTextavgransare.Checked = true;
                 }
-                catch (System.IO.FileNotFoundException)
+                catch (Exception ex) when (ex is System.IO.IOException || ex is UnauthorizedAccessException)
                 {
                     MessageBox.Show("Det gick inte att öppna filen. kontrollera om filen '" + txtfil + "' finns och inte är upptagen av något annat program");
                     return foundFaltavskiljare;
