@@ -538,11 +538,11 @@ namespace Soldatec.Windows.Applications.Kontrollverktyg.Faltavskiljarkontroll
                         }
                     }
                 }
-                // Cell state is reset for each line, but radSlut is never reset, so once set every
-                // following line is counted.
+                // Cell state is reset for each line, so only lines with a closing quote are counted.
                 nyCell = false;
                 if (radSlut)
                     antalRaderMedMoj += 1;
+                radSlut = false;
             }
         }
         #endregion
