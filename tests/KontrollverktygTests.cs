@@ -75,6 +75,11 @@ namespace Kontroll.Tests
                 Set(form, "nrOfPostsTextBox", "200");
                 Assert.Equal(12, Click(form, "showPostsButton_Click").Split('\n').Count(l => l.Contains(" Rad: ")));
                 Assert.Equal("12", Get<TextBox>(form, "nrOfPostsTextBox").Text);
+
+                // A file of one line (with its line end) is shown like any other.
+                Set(form, "fileTextBox", Data("enrad.txt"));
+                Assert.StartsWith("Filnamn: enrad.txt\nFilstorlek: 13 bytes\nPostlängd: 11\nAntal rader: 1\n\n12345678901\nbara en rad Rad: 1\n",
+                    Click(form, "showPostsButton_Click"));
             }
         }
 
@@ -234,7 +239,6 @@ namespace Kontroll.Tests
                 Assert.Equal("Du måste ange en fil.", show(""));
                 Assert.Equal("Kan inte hitta filen!\r\n", show(Data("saknas.txt")));
                 Assert.Equal("Kan inte visa fil med filändelsen xls", show(Data("postbeskrivning.xls")));
-                Assert.Equal("Saknas radslut i filen.", show(Data("enrad.txt")));
 
                 Set(form, "nrOfPostsTextBox", "tio");
                 Assert.Equal("Värdet i textrutan för antal poster måste vara numerisk.", show(Data("kunder.txt")));

@@ -669,6 +669,7 @@ namespace Soldatec.Windows.Applications.Kontrollverktyg.Presentation {
 			ref int postLength, string fileName, ref string errorMessage) {
 			FileStream fs = null;
 			StreamReader sr = null;
+			string line;
 			bool postLengthBool = false;
 
 			try {
@@ -687,14 +688,11 @@ namespace Soldatec.Windows.Applications.Kontrollverktyg.Presentation {
 			metaDataList.Add("Filnamn: ", fileName.Substring(position + 1));
 			metaDataList.Add("Filstorlek: ", fs.Length.ToString() + " bytes");
 
-			// Each pass reads a line in the condition; on the first pass another line is read for
-			// the record length, so the length comes from line 2 and that line is not counted in
-			// linesInFile. A file of one line without a following line gives null here, reported
-			// as a missing line end.
-			while (sr.ReadLine() != null) {
+			// Each pass reads and counts one line; the record length is taken from line 1.
+			while ((line = sr.ReadLine()) != null) {
 				if (postLengthBool == false) {
 					try {
-						postLength = sr.ReadLine().Length;
+						postLength = line.Length;
 					} catch (NullReferenceException) {
 						errorMessage = "Saknas radslut i filen.";
 						return false;

@@ -154,8 +154,8 @@ namespace Soldatec.Windows.Applications.Kontrollverktyg.Presentation
             string directoryFileName = "";
             string errorMessage = "";
             string separator = "";
-            // Starts at 1 and is overwritten by FileMetaData.
-            int linesInFile = 1;
+            // Counted from 0 by FileMetaData.
+            int linesInFile = 0;
             int postLength = 0;
             int linesToShow = 0;
             int postBeginOrFieldBegin = 0;
@@ -235,8 +235,8 @@ namespace Soldatec.Windows.Applications.Kontrollverktyg.Presentation
             string directoryFileName = "";
             string processingFileName = "";
             string errorMessage = "";
-            // Starts at 1 and is overwritten by FileMetaData.
-            int linesInFile = 1;
+            // Counted from 0 by FileMetaData.
+            int linesInFile = 0;
             int postLength = 0;
             int fieldStart = 0;
             int fieldLength = 0;
