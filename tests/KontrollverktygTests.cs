@@ -166,6 +166,36 @@ namespace Kontroll.Tests
         }
 
         [Fact]
+        public void RecordsShorterThanTheRecordLengthAreShownAndMeasured()
+        {
+            string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "kontrollverktyg_" + Guid.NewGuid().ToString("N"))).FullName;
+            string lang = Path.Combine(dir, "lang.txt");
+            File.WriteAllText(lang, new string('x', 1200) + "\r\n" + new string('y', 1200) + "\r\nkort\r\n");
+            string kunder = Path.Combine(dir, "kunder.txt");
+            File.Copy(Data("kunder.txt"), kunder);
+            File.AppendAllText(kunder, "1900000013Bo\r\n");
+
+            using (MainForm form = Open(lang))
+            {
+                Set(form, "nrOfPostsTextBox", "3");
+                Assert.Contains("\nkort Rad: 3 ", Click(form, "showPostsButton_Click"));
+
+                Set(form, "fileTextBox", kunder);
+                Set(form, "pbTextBox", Data("postbeskrivning.xls"));
+                Check(form, "chooseRowRadioButton");
+                Set(form, "chooseLineTextBox", "12");
+                Set(form, "nrOfPostsTextBox", "2");
+                Check(form, "separateCheckBox");
+                Assert.Contains("\n1900000013|Bo Rad: 13", Click(form, "showPostsButton_Click"));
+
+                Check(form, "fieldRadioButton");
+                Set(form, "fieldNameTextBox", "namn");
+                Assert.Contains("Rad 13 är kortast med 2 tecken!\nBo ", Click(form, "maxMinButton_Click"));
+            }
+            Directory.Delete(dir, true);
+        }
+
+        [Fact]
         public void SaveWritesTheLastResultUnderTheSuggestedName()
         {
             string target = Path.Combine(Path.GetTempPath(), "kontrollverktyg_" + Guid.NewGuid().ToString("N") + ".txt");

@@ -336,9 +336,9 @@ namespace Soldatec.Windows.Applications.Kontrollverktyg.Presentation {
 
 			//Läsa in fil iom lineText
 			while ((lineText = sr.ReadLine()) != null) {
-				// Throws ArgumentOutOfRangeException for a line shorter than fieldStart +
-				// fieldLength.
-				field = lineText.Substring(fieldStart, fieldLength);
+				// A line shorter than fieldStart + fieldLength is padded with blanks, so its field
+				// holds only the characters the line has.
+				field = lineText.PadRight(fieldStart + fieldLength).Substring(fieldStart, fieldLength);
 
 				// The length is measured on the field without leading and trailing spaces, but the
 				// untrimmed field is stored so the shown text keeps its fixed width.
@@ -442,16 +442,15 @@ namespace Soldatec.Windows.Applications.Kontrollverktyg.Presentation {
 			//Läser igenom alla poster i listan
 			for (int i = 0; i < lineList.Count; i++){
 				int r = 1000;
-				string textLine = lineList[i];
+				// A shorter record, or a line past the end of the file, is padded with blanks to
+				// totalLength so every piece can be taken.
+				string textLine = lineList[i].PadRight(totalLength);
 				//Delar upp i 1000 tecken långa delar
 				for (int j = 0; j < totalLength; j += r) {
 					// The last piece takes the rest of the record; with totalLength 2500 the
 					// pieces start at 0, 1000 and 2000, and the last is 500 long.
 					if ((j + r) > totalLength) {
 						resultList.Add(charCounts.Substring(j));
-						// Assumes each record is at least totalLength − (pieces before) long; a
-						// shorter record throws here, because Substring needs the start within the
-						// string.
 						resultList.Add(textLine.Substring(j));
 					} else {
 						resultList.Add(charCounts.Substring(j, r));

@@ -114,8 +114,9 @@ namespace Soldatec.Windows.Applications.Kontrollverktyg.Presentation {
 				foreach (var item in fieldStartList) {
 					if (item > 1) {
 						// Same offset rule as SeparateCount; with a separator longer than one
-						// character, later fields shift more than the offset allows for.
-						tmp = textLine.Insert(item + i, separator);
+						// character, later fields shift more than the offset allows for. A field
+						// start past the end of a shorter record puts the separator at its end.
+						tmp = textLine.Insert(Math.Min(item + i, textLine.Length), separator);
 						textLine = tmp;
 						i++;
 					}
