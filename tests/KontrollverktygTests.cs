@@ -335,6 +335,10 @@ namespace Kontroll.Tests
             object[] lengths = { table, "ORDER.TXT", "", new List<int>(), 15 };
             Assert.True(call("FindFieldLengths", lengths));
             Assert.Equal(new[] { 1, 7 }, (List<int>)lengths[3]);
+            table.Rows[4]["START"] = "sju";
+            lengths = new object[] { table, "ORDER.TXT", "", new List<int>(), 15 };
+            Assert.False(call("FindFieldLengths", lengths));
+            Assert.Equal("START-fältet måste vara numeriskt", lengths[2]);
 
             table.Columns.Remove("START");
             object[] file = { table, "KUNDER.TXT", "", new List<int>(), 40 };

@@ -334,21 +334,21 @@ namespace Soldatec.Windows.Applications.Kontrollverktyg.Presentation
 								//För alltid motsvara filens längd för varje rad. Eller alltid vara det högsta startvärdet som finns skrivet i posten.
 								//Kolla om värdet i fieldStart för det sista tillagda fältet är högre än det senast tillagda värdet i listan med start-
 								//värden i listan fieldStartList. Anropa en funktion för att sätta detta true eller false. Skicka med samma.
-								if (fieldStartList.Count > 0)
-								{
-									int i = fieldStartList.Count;
-									// A START that is not greater than the previous one is taken
-									// as the beginning of another file's fields and ends the scan
-									// with success. Example: starts 1, 11, 31 followed by 1 stop
-									// at the 1.
-									if (!CompareValues(fieldStartList[i-1], Convert.ToInt32(row["START"])))
-										return true;
-								}
-
-								//Plockar undan värdet i fältet start och lägger i en ArrayList. Vet ej om man kan byta till en vanlig int array.
-								//Men lägg in de siffror som erhålles. Först 0, sen startvärde och sen undan en siffra.
 								try
 								{
+									if (fieldStartList.Count > 0)
+									{
+										int i = fieldStartList.Count;
+										// A START that is not greater than the previous one is taken
+										// as the beginning of another file's fields and ends the scan
+										// with success. Example: starts 1, 11, 31 followed by 1 stop
+										// at the 1.
+										if (!CompareValues(fieldStartList[i-1], Convert.ToInt32(row["START"])))
+											return true;
+									}
+
+									//Plockar undan värdet i fältet start och lägger i en ArrayList. Vet ej om man kan byta till en vanlig int array.
+									//Men lägg in de siffror som erhålles. Först 0, sen startvärde och sen undan en siffra.
 									// The list is passed by reference and never cleared, so
 									// repeated calls add to starts already collected.
 									fieldStartList.Add(Convert.ToInt32(row["START"]));
