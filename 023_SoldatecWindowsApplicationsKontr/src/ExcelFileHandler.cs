@@ -112,8 +112,7 @@ namespace Soldatec.Windows.Applications.Kontrollverktyg.Presentation
 
 				try
 				{
-					// With two or fewer sheets this check is skipped and sheet stays empty, so the
-					// table read below runs with an empty sheet name instead of failing here.
+					// With two or fewer sheets there is no third sheet to read.
 					if (sheets.Length > 2)
 					{
 						sheet = sheets[2];
@@ -126,6 +125,11 @@ namespace Soldatec.Windows.Applications.Kontrollverktyg.Presentation
                             return false;
                         }
 					}				
+					else
+					{
+						errorMessage = "Blad tre existerar inte i postbeskrivningen!";
+						return false;
+					}
 				}
 				catch (IndexOutOfRangeException)
 				{
