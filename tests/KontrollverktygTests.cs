@@ -75,6 +75,11 @@ namespace Kontroll.Tests
                 Set(form, "nrOfPostsTextBox", "200");
                 Assert.Equal(12, Click(form, "showPostsButton_Click").Split('\n').Count(l => l.Contains(" Rad: ")));
                 Assert.Equal("12", Get<TextBox>(form, "nrOfPostsTextBox").Text);
+
+                // A file of one line (with its line end) is shown like any other.
+                Set(form, "fileTextBox", Data("enrad.txt"));
+                Assert.StartsWith("Filnamn: enrad.txt\nFilstorlek: 13 bytes\nPostlängd: 11\nAntal rader: 1\n\n12345678901\nbara en rad Rad: 1\n",
+                    Click(form, "showPostsButton_Click"));
             }
         }
 
@@ -161,6 +166,36 @@ namespace Kontroll.Tests
         }
 
         [Fact]
+        public void RecordsShorterThanTheRecordLengthAreShownAndMeasured()
+        {
+            string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "kontrollverktyg_" + Guid.NewGuid().ToString("N"))).FullName;
+            string lang = Path.Combine(dir, "lang.txt");
+            File.WriteAllText(lang, new string('x', 1200) + "\r\n" + new string('y', 1200) + "\r\nkort\r\n");
+            string kunder = Path.Combine(dir, "kunder.txt");
+            File.Copy(Data("kunder.txt"), kunder);
+            File.AppendAllText(kunder, "1900000013Bo\r\n");
+
+            using (MainForm form = Open(lang))
+            {
+                Set(form, "nrOfPostsTextBox", "3");
+                Assert.Contains("\nkort Rad: 3 ", Click(form, "showPostsButton_Click"));
+
+                Set(form, "fileTextBox", kunder);
+                Set(form, "pbTextBox", Data("postbeskrivning.xls"));
+                Check(form, "chooseRowRadioButton");
+                Set(form, "chooseLineTextBox", "12");
+                Set(form, "nrOfPostsTextBox", "2");
+                Check(form, "separateCheckBox");
+                Assert.Contains("\n1900000013|Bo Rad: 13", Click(form, "showPostsButton_Click"));
+
+                Check(form, "fieldRadioButton");
+                Set(form, "fieldNameTextBox", "namn");
+                Assert.Contains("Rad 13 är kortast med 2 tecken!\nBo ", Click(form, "maxMinButton_Click"));
+            }
+            Directory.Delete(dir, true);
+        }
+
+        [Fact]
         public void SaveWritesTheLastResultUnderTheSuggestedName()
         {
             string target = Path.Combine(Path.GetTempPath(), "kontrollverktyg_" + Guid.NewGuid().ToString("N") + ".txt");
@@ -234,7 +269,6 @@ namespace Kontroll.Tests
                 Assert.Equal("Du måste ange en fil.", show(""));
                 Assert.Equal("Kan inte hitta filen!\r\n", show(Data("saknas.txt")));
                 Assert.Equal("Kan inte visa fil med filändelsen xls", show(Data("postbeskrivning.xls")));
-                Assert.Equal("Saknas radslut i filen.", show(Data("enrad.txt")));
 
                 Set(form, "nrOfPostsTextBox", "tio");
                 Assert.Equal("Värdet i textrutan för antal poster måste vara numerisk.", show(Data("kunder.txt")));
@@ -301,6 +335,10 @@ namespace Kontroll.Tests
             object[] lengths = { table, "ORDER.TXT", "", new List<int>(), 15 };
             Assert.True(call("FindFieldLengths", lengths));
             Assert.Equal(new[] { 1, 7 }, (List<int>)lengths[3]);
+            table.Rows[4]["START"] = "sju";
+            lengths = new object[] { table, "ORDER.TXT", "", new List<int>(), 15 };
+            Assert.False(call("FindFieldLengths", lengths));
+            Assert.Equal("START-fältet måste vara numeriskt", lengths[2]);
 
             table.Columns.Remove("START");
             object[] file = { table, "KUNDER.TXT", "", new List<int>(), 40 };

@@ -427,7 +427,7 @@ namespace Soldatec.Windows.Applications.Kontrollverktyg.Faltavskiljarkontroll
                     else
                         this.rbtIngenTextavgransare.Checked = true;
                 }
-                catch (System.IO.FileNotFoundException)
+                catch (Exception ex) when (ex is System.IO.IOException || ex is UnauthorizedAccessException)
                 {
                     MessageBox.Show("Det gick inte att öppna filen. kontrollera om filen '" + txtfil + "' finns och inte är upptagen av något annat program");
                     return foundFaltavskiljare;
@@ -538,11 +538,11 @@ namespace Soldatec.Windows.Applications.Kontrollverktyg.Faltavskiljarkontroll
                         }
                     }
                 }
-                // Cell state is reset for each line, but radSlut is never reset, so once set every
-                // following line is counted.
+                // Cell state is reset for each line, so only lines with a closing quote are counted.
                 nyCell = false;
                 if (radSlut)
                     antalRaderMedMoj += 1;
+                radSlut = false;
             }
         }
         #endregion
