@@ -482,6 +482,11 @@ public class MetadataTests
         Assert.Null(anropare.LäsOchVerifiera(Arbetsbok(dir, Flik1(AdbRubriker), fem)));
         Assert.StartsWith("Excelarks-typen kunde inte identifieras.", anropare.Fel.Single());
 
+        // A second sheet with fewer than six columns is not identified either.
+        anropare = new ExcelAnropare();
+        Assert.Null(anropare.LäsOchVerifiera(Arbetsbok(dir, Flik1(AdbRubriker), new[] { new[] { "A", "B" }, new[] { "1", "2" } })));
+        Assert.StartsWith("Excelarks-typen kunde inte identifieras.", anropare.Fel.Single());
+
         // A misspelt heading on sheet 1 lists the headings the template wants.
         var felstavad = Flik1(AdbRubriker.Select(r => r == "Arkivbildare" ? "Arkivbildar" : r));
         anropare = new ExcelAnropare();

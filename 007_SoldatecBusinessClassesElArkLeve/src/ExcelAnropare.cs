@@ -168,7 +168,7 @@ public class ExcelAnropare
 
     /// <summary>
     /// The checks run in this order and the first match wins; each later check reads column 1, 3 or
-    /// 5 of sheet 2, which must exist or indexing throws.
+    /// 5 of sheet 2, and a sheet 2 without that column does not match it.
     /// </summary>
     public static Pakettyp IdentifyPakettyp(DataTable table1, DataTable table2)
     {
@@ -186,17 +186,17 @@ public class ExcelAnropare
             return Pakettyp.AdbProjekt47;
         }
 
-        if (table2.Columns[1].ColumnName.Equals("posttypnamn", StringComparison.OrdinalIgnoreCase))
+        if (table2.Columns.Count > 1 && table2.Columns[1].ColumnName.Equals("posttypnamn", StringComparison.OrdinalIgnoreCase))
         {
             return Pakettyp.Adb2012;
         }
 
-        if (table2.Columns[3].ColumnName.Equals("schema/dtd", StringComparison.OrdinalIgnoreCase))
+        if (table2.Columns.Count > 3 && table2.Columns[3].ColumnName.Equals("schema/dtd", StringComparison.OrdinalIgnoreCase))
         {
             return Pakettyp.Xml2012;
         }
 
-        if (table2.Columns[5].ColumnName.Equals("speltid (endast audio och video)",
+        if (table2.Columns.Count > 5 && table2.Columns[5].ColumnName.Equals("speltid (endast audio och video)",
                 StringComparison.OrdinalIgnoreCase))
         {
             return Pakettyp.Webb2012;
