@@ -469,6 +469,20 @@ public class MetadataTests
     }
 
     [Fact]
+    public void ExcelAnropareReadsALayoutWithoutColumnsOfTheLayoutBefore()
+    {
+        var dir = TempDir();
+        Assert.NotNull(new ExcelAnropare().LäsOchVerifiera(Arbetsbok(dir, Flik1(AdbRubriker),
+            new[] { new[] { "Filnamn", "Filtyp", "Version", "Schema/DTD" }, new[] { "a.xml", "xml", "1.0", "a.xsd" } })));
+
+        // The database layout has no schema column, so its XML file gets no schema.
+        var paket = new ExcelAnropare().LäsOchVerifiera(Arbetsbok(dir, Flik1(AdbRubriker),
+            new[] { new[] { "Filnamn", "Posttypnamn", "Filtyp", "Version" }, new[] { "b.xml", "", "xml", "1.0" } }));
+        Directory.Delete(dir, true);
+        Assert.Equal("", paket.XmlFiler.Single().SchemaDTD);
+    }
+
+    [Fact]
     public void ExcelAnropareRejectsWorkbooksOfTheWrongShape()
     {
         var dir = TempDir();

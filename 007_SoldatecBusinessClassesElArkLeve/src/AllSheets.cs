@@ -48,11 +48,11 @@ internal static class AllSheets
 
     /// <summary>
     /// Columns past the end of the row give an empty string, so sheets with fewer columns than a
-    /// layout expects read as blank cells.
+    /// layout expects read as blank cells; so does -1, an item with no column in the layout.
     /// </summary>
     internal static string Read(this System.Data.DataRow row, int kolumn)
     {
-        return row.ItemArray.Length <= kolumn ? "" : row[kolumn].ToString().Trim();
+        return kolumn < 0 || row.ItemArray.Length <= kolumn ? "" : row[kolumn].ToString().Trim();
     }
 
     /// <summary>

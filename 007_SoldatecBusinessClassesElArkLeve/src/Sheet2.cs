@@ -6,8 +6,8 @@ namespace Soldatec.BusinessClasses.ElArk.LeveransMetadata.Excel
     public static class Sheet2
     {
         /// <summary>
-        /// A value of -1 means the item has no row in the current layout. Callers need to check for
-        /// it before reading.
+        /// A value of -1 means the item has no row in the current layout; reading it gives an empty
+        /// string.
         /// </summary>
         public static int Filnamn { get; set; } = -1;
         public static int Sokvag { get; set; } = -1;
@@ -60,12 +60,23 @@ namespace Soldatec.BusinessClasses.ElArk.LeveransMetadata.Excel
 
 
         /// <summary>
-        /// Only the items used by this layout are assigned. Every other property keeps whatever an
-        /// earlier setup gave it, so after SetupExternAdb followed by SetupXml, Postnamn is still
-        /// 1.
+        /// Sets every item to -1, so that no row number from an earlier setup is left over.
+        /// </summary>
+        private static void Reset()
+        {
+            foreach (var property in typeof(Sheet2).GetProperties())
+            {
+                property.SetValue(null, -1);
+            }
+        }
+
+        /// <summary>
+        /// Only the items used by this layout are assigned; every other property is reset to -1
+        /// first, so after SetupExternAdb followed by SetupXml, Postnamn is -1.
         /// </summary>
         public static void SetupExternAdb()
         {
+            Reset();
             Filnamn = 0;
             // Only the database layout has a record-name row and a separator row.
             Postnamn = 1;
@@ -87,6 +98,7 @@ namespace Soldatec.BusinessClasses.ElArk.LeveransMetadata.Excel
 
         public static void SetupXml()
         {
+            Reset();
             Filnamn = 0;
             Filtyp = 1;
             Version = 2;
@@ -106,11 +118,11 @@ namespace Soldatec.BusinessClasses.ElArk.LeveransMetadata.Excel
         }
 
         /// <summary>
-        /// This layout has no file-path row. Sokvag stays -1 only if no earlier setup has assigned
-        /// it.
+        /// This layout has no file-path row, so Sokvag is -1.
         /// </summary>
         public static void SetupIntern()
         {
+            Reset();
             Filnamn = 0;
             Filtyp = 1;
             Version = 2;
@@ -135,6 +147,7 @@ namespace Soldatec.BusinessClasses.ElArk.LeveransMetadata.Excel
         /// </summary>
         public static void SetupWebb()
         {
+            Reset();
             Filnamn = 0;
             Filtyp = 1;
             Version = 2;
