@@ -232,6 +232,12 @@ namespace Kontroll.Tests
             Assert.Equal(0, poster[0].AntalFel);
             Assert.True(poster[1].FaltloggLista[0].StartJamforelseMedForegoendeSlut.IsFel);
             Assert.False(poster[1].FaltloggLista[1].StartJamforelseMedForegoendeSlut.IsFel);
+
+            // A field without a data type (as an ADDML field without typeReference is read) is
+            // reported by the data-type check.
+            paket.Posttyps[0].Falts.First().Datatyp = null;
+            validering.ValideraPaket(paket, isRalf: true);
+            Assert.True(validering.Paketlogg.PosttypsloggLista[0].FaltloggLista[0].DatatypExistens.IsFel);
         }
 
         [Fact]

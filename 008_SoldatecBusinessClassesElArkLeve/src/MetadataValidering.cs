@@ -1302,7 +1302,7 @@ public partial class MetadataValidering : IMetadataValidering
                 {
                     aktuellFaltlogg.StartJamforelseMedForegoendeSlut.IsFel = true;
                 }
-                if (falt.Datatyp.Equals("string", StringComparison.OrdinalIgnoreCase) && falt.Langd > 4000)
+                if ("string".Equals(falt.Datatyp, StringComparison.OrdinalIgnoreCase) && falt.Langd > 4000)
                 {
                     aktuellFaltlogg.StrangLangd.IsFel = true;
                 }
@@ -1336,7 +1336,7 @@ public partial class MetadataValidering : IMetadataValidering
             {
                 aktuellFaltlogg.StartJamforelseMedForegoendeSlut.IsFel = true;
             }
-            if (falt.Datatyp.Equals("string", StringComparison.OrdinalIgnoreCase) && falt.Langd > 4000)
+            if ("string".Equals(falt.Datatyp, StringComparison.OrdinalIgnoreCase) && falt.Langd > 4000)
             {
                 aktuellFaltlogg.StrangLangd.IsFel = true;
             }
