@@ -241,6 +241,22 @@ namespace Kontroll.Tests
         }
 
         [Fact]
+        public void FrammandeNyckelAngivenTvaGangerProvas()
+        {
+            var paket = Leveranser.P47();
+            var belopp = paket.GamlaFlatfiler[0].GamlaPosttyper[1].GamlaFalt[1];
+            belopp.FrammandeNycklar.Add("data.dat.A.BELOPP");
+            belopp.FrammandeNycklar.Add("data.dat.A.BELOPP");
+            paket.DeriveMembers();
+            var validering = Validering();
+            validering.ValideraPaket(paket, isRalf: true);
+
+            MetadataFaltlogg logg = validering.Paketlogg.FilloggsLista[0].PosttypsloggLista[1].FaltloggLista[1];
+            Assert.False(logg.FrammandeNyckelTillatetVarde.IsFel);
+            Assert.False(logg.FrammandeNyckelPekarPaAnnanPost.IsFel);
+        }
+
+        [Fact]
         public void ImportpaketetsPosttyperLoggasUnderFilen()
         {
             var paket = Leveranser.P47();

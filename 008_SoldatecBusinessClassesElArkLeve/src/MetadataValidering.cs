@@ -1390,7 +1390,7 @@ public partial class MetadataValidering : IMetadataValidering
         string faltnamn = "";
 
         // Each foreign key must parse into parts: file, record and field for old-style fields, and
-        // record and field otherwise. It must also resolve to exactly one target among the field's
+        // record and field otherwise. It must also resolve to a target among the field's
         // candidates. Column-format packages only need the field name to match.
         foreach (string nyckel in falt.FrammandeNycklar)
         {
@@ -1415,15 +1415,16 @@ public partial class MetadataValidering : IMetadataValidering
 
                 if (falt is GammaltFalt)
                 {
-                    // SingleOrDefault throws when more than one candidate matches.
-                    target = falt.FrammandeNyckelTill.SingleOrDefault(f =>
+                    // A key given twice resolves to the same field twice, so the first match is
+                    // taken.
+                    target = falt.FrammandeNyckelTill.FirstOrDefault(f =>
                         f.Namn == faltnamn
                         && f.Posttyp.Namn == postnamn
                         && (f as GammaltFalt).GammalPosttyp.Flatfil.Filnamn == filnamn);
                 }
                 else
                 {
-                    target = falt.FrammandeNyckelTill.SingleOrDefault(f => f.Namn == faltnamn && f.Posttyp.Namn == postnamn);
+                    target = falt.FrammandeNyckelTill.FirstOrDefault(f => f.Namn == faltnamn && f.Posttyp.Namn == postnamn);
                 }
 
                 if (target == null)
