@@ -1431,12 +1431,10 @@ public partial class MetadataValidering : IMetadataValidering
                 {
                     aktuellFaltlogg.FrammandeNyckelTillatetVarde.IsFel = true;
                 }
-                else
+                else if (target.Posttyp == falt.Posttyp)
                 {
-                    // Assigned rather than only set, so each key overwrites the result of the
-                    // previous one. Only the last resolved key decides whether pointing at its own
-                    // record type is flagged.
-                    aktuellFaltlogg.FrammandeNyckelPekarPaAnnanPost.IsFel = (target.Posttyp == falt.Posttyp);
+                    // Only set, never cleared, so any key pointing at its own record type is flagged.
+                    aktuellFaltlogg.FrammandeNyckelPekarPaAnnanPost.IsFel = true;
                 }
             }
             else if (!falt.FrammandeNyckelTill.Any(f => f.Namn == faltnamn))
