@@ -305,9 +305,9 @@ public class ReadSheets
             {
                 if (blankLineCount > 0)
                 {
-                    // The row index is zero-based, so the reported row number is two lower than in
-                    // the spreadsheet.
-                    this.Fel.Add("Flik 3: Tom rad / tomma rader i närheten av rad " + row.GetIndex());
+                    // +2 converts the zero-based index to a spreadsheet row, as for the other row
+                    // numbers.
+                    this.Fel.Add("Flik 3: Tom rad / tomma rader i närheten av rad " + (row.GetIndex() + 2));
                     blankLineCount = 0;
                 }
 
