@@ -55,13 +55,13 @@ public class Datatypskontroll
     }
 
     /// <summary>
-    /// Serial 1 is 1900-01-01. Below 59 the serial is shifted by one to make up for the nonexistent
+    /// Serial 1 is 1900-01-01. Up to 59 the serial is shifted by one to make up for the nonexistent
     /// 1900-02-29 that Excel counts; 693593 is the day count from 0001-01-01 to 1899-12-31, and the
     /// product converts days to 100-nanosecond ticks.
     /// </summary>
     private static DateTime ExcelDate(int serialNumber)
     {
-        if (serialNumber < 59)
+        if (serialNumber < 60)
         {
             serialNumber++;
         }
