@@ -232,6 +232,28 @@ namespace Kontroll.Tests
             Assert.Equal(0, poster[0].AntalFel);
             Assert.True(poster[1].FaltloggLista[0].StartJamforelseMedForegoendeSlut.IsFel);
             Assert.False(poster[1].FaltloggLista[1].StartJamforelseMedForegoendeSlut.IsFel);
+
+            // A field without a data type (as an ADDML field without typeReference is read) is
+            // reported by the data-type check.
+            paket.Posttyps[0].Falts.First().Datatyp = null;
+            validering.ValideraPaket(paket, isRalf: true);
+            Assert.True(validering.Paketlogg.PosttypsloggLista[0].FaltloggLista[0].DatatypExistens.IsFel);
+        }
+
+        [Fact]
+        public void FrammandeNyckelAngivenTvaGangerProvas()
+        {
+            var paket = Leveranser.P47();
+            var belopp = paket.GamlaFlatfiler[0].GamlaPosttyper[1].GamlaFalt[1];
+            belopp.FrammandeNycklar.Add("data.dat.A.BELOPP");
+            belopp.FrammandeNycklar.Add("data.dat.A.BELOPP");
+            paket.DeriveMembers();
+            var validering = Validering();
+            validering.ValideraPaket(paket, isRalf: true);
+
+            MetadataFaltlogg logg = validering.Paketlogg.FilloggsLista[0].PosttypsloggLista[1].FaltloggLista[1];
+            Assert.False(logg.FrammandeNyckelTillatetVarde.IsFel);
+            Assert.False(logg.FrammandeNyckelPekarPaAnnanPost.IsFel);
         }
 
         [Fact]

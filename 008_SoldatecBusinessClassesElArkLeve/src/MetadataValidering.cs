@@ -1302,7 +1302,7 @@ public partial class MetadataValidering : IMetadataValidering
                 {
                     aktuellFaltlogg.StartJamforelseMedForegoendeSlut.IsFel = true;
                 }
-                if (falt.Datatyp.Equals("string", StringComparison.OrdinalIgnoreCase) && falt.Langd > 4000)
+                if ("string".Equals(falt.Datatyp, StringComparison.OrdinalIgnoreCase) && falt.Langd > 4000)
                 {
                     aktuellFaltlogg.StrangLangd.IsFel = true;
                 }
@@ -1336,7 +1336,7 @@ public partial class MetadataValidering : IMetadataValidering
             {
                 aktuellFaltlogg.StartJamforelseMedForegoendeSlut.IsFel = true;
             }
-            if (falt.Datatyp.Equals("string", StringComparison.OrdinalIgnoreCase) && falt.Langd > 4000)
+            if ("string".Equals(falt.Datatyp, StringComparison.OrdinalIgnoreCase) && falt.Langd > 4000)
             {
                 aktuellFaltlogg.StrangLangd.IsFel = true;
             }
@@ -1390,7 +1390,7 @@ public partial class MetadataValidering : IMetadataValidering
         string faltnamn = "";
 
         // Each foreign key must parse into parts: file, record and field for old-style fields, and
-        // record and field otherwise. It must also resolve to exactly one target among the field's
+        // record and field otherwise. It must also resolve to a target among the field's
         // candidates. Column-format packages only need the field name to match.
         foreach (string nyckel in falt.FrammandeNycklar)
         {
@@ -1415,27 +1415,26 @@ public partial class MetadataValidering : IMetadataValidering
 
                 if (falt is GammaltFalt)
                 {
-                    // SingleOrDefault throws when more than one candidate matches.
-                    target = falt.FrammandeNyckelTill.SingleOrDefault(f =>
+                    // A key given twice resolves to the same field twice, so the first match is
+                    // taken.
+                    target = falt.FrammandeNyckelTill.FirstOrDefault(f =>
                         f.Namn == faltnamn
                         && f.Posttyp.Namn == postnamn
                         && (f as GammaltFalt).GammalPosttyp.Flatfil.Filnamn == filnamn);
                 }
                 else
                 {
-                    target = falt.FrammandeNyckelTill.SingleOrDefault(f => f.Namn == faltnamn && f.Posttyp.Namn == postnamn);
+                    target = falt.FrammandeNyckelTill.FirstOrDefault(f => f.Namn == faltnamn && f.Posttyp.Namn == postnamn);
                 }
 
                 if (target == null)
                 {
                     aktuellFaltlogg.FrammandeNyckelTillatetVarde.IsFel = true;
                 }
-                else
+                else if (target.Posttyp == falt.Posttyp)
                 {
-                    // Assigned rather than only set, so each key overwrites the result of the
-                    // previous one. Only the last resolved key decides whether pointing at its own
-                    // record type is flagged.
-                    aktuellFaltlogg.FrammandeNyckelPekarPaAnnanPost.IsFel = (target.Posttyp == falt.Posttyp);
+                    // Only set, never cleared, so any key pointing at its own record type is flagged.
+                    aktuellFaltlogg.FrammandeNyckelPekarPaAnnanPost.IsFel = true;
                 }
             }
             else if (!falt.FrammandeNyckelTill.Any(f => f.Namn == faltnamn))
