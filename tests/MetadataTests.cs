@@ -270,6 +270,37 @@ public class MetadataTests
         Assert.Equal("EBCDIC", paket.GamlaFlatfiler.Single().Teckenuppsattning);
     }
 
+    [Fact]
+    public void RepeatingGroupsAreLiftedPerRecordTypeWithoutRecordTypeSplitting()
+    {
+        var dir = TempDir();
+        var path = Arbetsbok(dir, Flik1(InternRubriker),
+            new[]
+            {
+                new[] { "Filnamn", "Filtyp", "Version", "Storlek", "Teckenuppsättning", "Postslutsmarkör", "Postslutsmarkörens teckenuppsättning", "Antal poster" },
+                new[] { "KUNDREG", "fixed", "", "80", "ISO-8859-1", "", "", "10" },
+            },
+            new[]
+            {
+                new[] { "Filnamn", "Posttyp", "Nytt filnamn", "Underpost till", "Fältnamn", "Fältnivå", "Datatyp", "Start", "Slut", "Längd", "Beskrivning", "Posttypsfält", "Primärnyckel", "Främmande nyckel", "Min", "Max", "Kommentar" },
+                new[] { "KUNDREG", "KUND", "", "", "PTYP", "1", "string", "1", "1", "1", "", "ja" },
+                new[] { "", "", "", "", "TEL", "1", "rep_grupp_fixed", "2", "9", "8" },
+                new[] { "", "", "", "", "NR", "2", "string", "1", "4", "4" },
+                new[] { "", "ORDER", "", "", "PTYP", "1", "string", "1", "1", "1", "", "ja" },
+                new[] { "", "", "", "", "RAD", "1", "rep_grupp_fixed", "2", "5", "4" },
+                new[] { "", "", "", "", "VARA", "2", "string", "1", "2", "2" },
+                new[] { "", "", "", "", "ONR", "1", "string", "6", "9", "4" },
+            });
+        var paket = new ExcelAnropare().LäsOchVerifiera(path);
+        Directory.Delete(dir, true);
+
+        var konverterat = Metadatakonvertering.ForkonverteraPaket(paket, new Konverteringsflaggor(false, true, false, false, false, true));
+
+        // ORDER's fields move left by its own group alone, not by KUND's too.
+        var onr = konverterat.GamlaFlatfiler.SelectMany(f => f.GamlaPosttyper).Single(p => p.Namn == "ORDER").GamlaFalt.Single(f => f.Namn == "ONR");
+        Assert.Equal((2, 5), (onr.Start, onr.Slut));
+    }
+
     // ---------- FenriZa (SCB METS) ----------
 
     [Fact]

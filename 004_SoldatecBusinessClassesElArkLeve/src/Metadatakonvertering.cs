@@ -281,11 +281,11 @@ public static class Metadatakonvertering
         {
             // The original file is kept and each lifted group is added after it.
             nyaFlatfiler.Add(flatfil);
-            var forskjutning = 0;
             foreach (var posttyp in flatfil.GamlaPosttyper)
             {
                 if (posttyp.HarRepeterandeGrupp)
                 {
+                    var forskjutning = 0;
                     var nyForskjutning = 0;
                     var behallnaFalt = new FaltList<GammaltFalt>(posttyp);
                     foreach (GammaltFalt falt in posttyp.Falts)
