@@ -170,6 +170,12 @@ public class MetadataTests
         Assert.Equal("KUND", paket.NyaFlatfiler.Single().Posttyp.Namn);
         Assert.Equal("order.xsd", paket.XmlFiler.Single().SchemaDTD);
         Assert.Equal("Avtal", paket.AllaFiler.Single(f => f.Filnamn == "bilaga.pdf").Kommentar);
+
+        // The same parser then builds a new package of its own.
+        using (var s = Data("addml_db.xml")) paket = parser.ParseAddml(s, null, Pakettyp.Adb2012);
+        Assert.NotSame(mets, paket);
+        Assert.Equal(Pakettyp.Adb2012, paket.Typ);
+        Assert.Equal(3, paket.AllaFiler.Count);
     }
 
     [Fact]
@@ -331,6 +337,11 @@ public class MetadataTests
         Assert.Equal(FileFormatType.Separated, lon.FilFormatInfo.Type);
         Assert.Equal(";", lon.Separationstecken);
         Assert.Equal("LON", lon.Posttyp.Namn);
+
+        // Reused for a package of its own, the parser reads no LORVIRA values.
+        using (var s = Data("addml_db.xml")) paket = addmlParser.ParseAddml(s, null, Pakettyp.Adb2012);
+        Assert.Equal(PaketMetadatatyp.Unknown, paket.Metadatatyp);
+        Assert.Null(paket.ArkivbildareID);
     }
 
     // ---------- Excel ----------

@@ -21,6 +21,8 @@ namespace Soldatec.BusinessClasses.ElArk.LeveransMetadata.Addml
 		public Paket ParseAddml(Stream addmlStream, Paket paket = null , Pakettyp pakettyp = Pakettyp.Unknown)
 		{
 			this.pakettyp = pakettyp;
+			IsLORVIRA = false;
+			PaketSkaKompletteras = false;
 			//LORVIRA=BestallningBeskrivning:
 			if (paket != null
 				&& paket.Typ == Pakettyp.Scb
