@@ -81,6 +81,11 @@ namespace Soldatec.BusinessClasses.ElArk.LeveransMetadata.Addml
 			return "a:properties/a:property[@name='" + elementName + "']/a:value";
 		}
 
+		static string GetXpathLiteral(string value)
+		{
+			return value != null && value.Contains("'") ? "\"" + value + "\"" : "'" + value + "'";
+		}
+
 		/// <summary>
 		///  Parsa informationen om paketet från ADDML.
 		/// </summary>
@@ -276,8 +281,8 @@ namespace Soldatec.BusinessClasses.ElArk.LeveransMetadata.Addml
 			else if (!paketet.IsFlatfilsleverans)
 				XmlErrors.Add("Elementet flatFiles hittades i en leverans som inte betraktas som en leverans av sekventiella filer");
 			
-			// The key is placed inside the XPath as a literal in single quotes.
-			XmlNode flatFileDefinitionNode = flatFileListNode.SelectSingleNode("a:flatFileDefinitions/a:flatFileDefinition[@name='" + flatFileTypeReferenceKey + "']", NamespaceManager);
+			// The key is placed inside the XPath as a literal, in double quotes when it holds an apostrophe.
+			XmlNode flatFileDefinitionNode = flatFileListNode.SelectSingleNode("a:flatFileDefinitions/a:flatFileDefinition[@name=" + GetXpathLiteral(flatFileTypeReferenceKey) + "]", NamespaceManager);
 			if (flatFileDefinitionNode == null)
 			{
 				XmlErrors.Add("flatFileDefinition " + flatFileTypeReferenceKey + " saknas för sekventiella filen: " + fil.Filnamn);
@@ -285,7 +290,7 @@ namespace Soldatec.BusinessClasses.ElArk.LeveransMetadata.Addml
 			}
 			
 			string ffTypeReference = GetString(flatFileDefinitionNode, "@typeReference", false);
-			XmlNode typeNode = flatFileListNode.SelectSingleNode("a:structureTypes/a:flatFileTypes/a:flatFileType[@name='" + ffTypeReference + "']", NamespaceManager);
+			XmlNode typeNode = flatFileListNode.SelectSingleNode("a:structureTypes/a:flatFileTypes/a:flatFileType[@name=" + GetXpathLiteral(ffTypeReference) + "]", NamespaceManager);
 			if (typeNode == null)
 			{
 				if (ffTypeReference == null)
