@@ -129,6 +129,20 @@ public class MetadataTests
         Directory.Delete(dir, true);
     }
 
+    [Fact]
+    public void EardMetsBlandatReadsTheAttachmentsOfAFileAnotherReaderHoldsOpen()
+    {
+        var dir = TempDir();
+        var xsd = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "Kontroll", "Xml", "erms.xsd");
+        var fil = Path.Combine(dir, "erms.xml");
+        File.WriteAllText(fil, File.ReadAllText(Path.Combine(Path.GetDirectoryName(xsd), "erms.xml")).Replace(" erms.xsd", " " + new Uri(xsd).AbsoluteUri));
+
+        // The other reader shares the file for reading only.
+        using (File.OpenRead(fil))
+            Assert.Equal(new[] { "bilagor/a.pdf", "bilagor/saknas.pdf" }, new EardMetsBlandat().GetBilagor(fil).Select(b => b.Lank));
+        Directory.Delete(dir, true);
+    }
+
     // ---------- ADDML ----------
 
     [Fact]

@@ -16,7 +16,7 @@ public class EardMetsBlandat : XmlParser
     {
         var bilagor = new List<Bilaga>();
 
-        using (Stream stream = new FileStream(filnamn, FileMode.Open))
+        using (Stream stream = new FileStream(filnamn, FileMode.Open, FileAccess.Read))
         {
             XmlDocument xmlDokument = LoadAndValidate(stream, null, false);
 
