@@ -223,6 +223,14 @@ public class MetadataTests
         Assert.Equal(new[] { "ID", "NAMN" }, kund.Posttyp.NyaFalt.Select(f => f.Namn));
         Assert.Equal(new int?[] { 4, 12 }, kund.Posttyp.NyaFalt.Select(f => f.Slut));
         Assert.Equal("utf-8", igen.XmlFiler.Single().Teckenuppsattning.ToLower());
+
+        // Without the prefix the ADDML namespace is the default one.
+        AddmlWriter.WriteAddmlToFile(paket, fileName, false);
+        text = File.ReadAllText(fileName).Replace("http://xml.archive.example/addml/addml.xsd", "Schemas/addml.xsd");
+        parser = new AddmlParser();
+        igen = parser.ParseAddml(Text(text), null, Pakettyp.Adb2012);
+        Assert.Empty(parser.XmlErrors);
+        Assert.Equal("KUND", igen.NyaFlatfiler.Single().Posttyp.Namn);
         Directory.Delete(dir, true);
     }
 

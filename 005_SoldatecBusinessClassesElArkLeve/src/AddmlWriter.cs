@@ -109,9 +109,9 @@ namespace Soldatec.BusinessClasses.ElArk.LeveransMetadata.Addml
             else
             {
                 addml = doc.CreateElement("addml");
-                // Without a prefix, the namespace is written through the three-argument overload,
-                // which has no namespace arguments.
-                AddAttribute(addml, addmlPrefix, addmlNS);
+                // Without a prefix, the namespace is declared as the default namespace (xmlns) on
+                // the root element, so the unprefixed children resolve against it.
+                AddAttribute(addml, "xmlns", addmlNS);
             }
 
             doc.AppendChild(addml);
