@@ -258,6 +258,16 @@ public class MetadataTests
         Assert.Equal(new[] { "KUND", "ORDER" }, fil.GamlaPosttyper.Select(p => p.Namn));
         Assert.Equal(new[] { "PTYP", "ID", "BELOPP" }, fil.GamlaPosttyper[0].GamlaFalt.Select(f => f.Namn));
         Assert.Equal("PTYP", fil.Posttypsfalt.Namn);
+
+        // A new-style flat file in a P47 package points at its definition by file name too.
+        using (var s = Data("addml_db.xml")) paket = new AddmlParser().ParseAddml(s, null, Pakettyp.Adb2012);
+        paket.Typ = Pakettyp.AdbProjekt47;
+        AddmlWriter.WriteAddmlToFile(paket, fileName);
+        var doc = new XmlDocument();
+        doc.Load(fileName);
+        var ns = new XmlNamespaceManager(doc.NameTable);
+        ns.AddNamespace("a", "http://xml.archive.example/addml");
+        Assert.Equal(doc.SelectSingleNode("//a:flatFileDefinition/@name", ns).Value, doc.SelectSingleNode("//a:flatFile/@definitionReference", ns).Value);
         Directory.Delete(dir, true);
     }
 

@@ -197,7 +197,7 @@ namespace Soldatec.BusinessClasses.ElArk.LeveransMetadata.Addml
 
             foreach (var flatfil in paket.AllaFlatfiler)
             {
-                MakeFlatFile(flatfil, flatFilesNode);
+                MakeFlatFile(paket, flatfil, flatFilesNode);
             }
 
             var flatFileDefinitionsNode = AddEmptyElement(flatFilesNode, "flatFileDefinitions");
@@ -260,17 +260,17 @@ namespace Soldatec.BusinessClasses.ElArk.LeveransMetadata.Addml
             }
         }
 
-        private static void MakeFlatFile(Flatfil flatfil, XmlNode flatFilesNode)
+        private static void MakeFlatFile(Paket paket, Flatfil flatfil, XmlNode flatFilesNode)
         {
             aktuellFlatfil = flatfil;
 
             var flatFileNode = AddEmptyElement(flatFilesNode, "flatFile");
             AddAttribute(flatFileNode, "name", flatfil.Filnamn);
 
-            // The definition reference must match the name of the flatFileDefinition. For
-            // GammalFlatfil that name is the file name, as in the P47 branch. Otherwise it is the
+            // The definition reference must match the name of the flatFileDefinition. In a P47
+            // package that name is the file name, as in the P47 branch. Otherwise it is the
             // record type name, as in the per-record-type branch.
-            if (flatfil is GammalFlatfil)
+            if (paket.Typ == Pakettyp.AdbProjekt47)
             {
                 AddAttribute(flatFileNode, "definitionReference", flatfil.Filnamn);
             }
