@@ -166,6 +166,13 @@ public class MetadataTests
         Assert.True(kund.Posttyp.NyaFalt[0].Primarnyckel);
         Assert.Equal("order.xsd", paket.XmlFiler.Single().SchemaDTD);
         Assert.Equal("Avtal", paket.AllaFiler.Single(f => f.Filnamn == "bilaga.pdf").Kommentar);
+
+        // A table name set on one file stays when another file's name is generated.
+        var order = new NyFlatfil { Filnamn = "order.txt", Paket = paket };
+        paket.AddFil(order);
+        kund.Tabellnamn = "KUNDER";
+        Assert.Equal("order.txt", order.Tabellnamn);
+        Assert.Equal("KUNDER", kund.Tabellnamn);
     }
 
     [Fact]

@@ -24,8 +24,8 @@ public abstract class Flatfil : Fil
     {
         get
         {
-            // Lazily names every flat file in the package at once, not just this one, so an
-            // explicitly set name is never overwritten later.
+            // Lazily names every unnamed flat file in the package at once, not just this one, so
+            // an explicitly set name is never overwritten later.
             if ((tabellnamn == null) && (Filnamn != null))
             {
                 GenereraTabellnamn(Paket);
@@ -54,9 +54,10 @@ public abstract class Flatfil : Fil
     public static void GenereraTabellnamn(Paket paket)
     {
         ArgumentNullException.ThrowIfNull(paket);
-        var filnamn = new HashSet<string>();
+        // Names already set are kept and taken, so a generated name never repeats one of them.
+        var filnamn = new HashSet<string>(paket.AllaFlatfiler.Where(f => f.tabellnamn != null).Select(f => f.tabellnamn));
 
-        foreach (var flatfil in paket.AllaFlatfiler)
+        foreach (var flatfil in paket.AllaFlatfiler.Where(f => f.tabellnamn == null))
         {
             // Upprepad filnamn?
             if (!filnamn.Add(flatfil.Filnamn))
