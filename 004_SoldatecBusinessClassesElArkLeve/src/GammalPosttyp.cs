@@ -139,7 +139,7 @@ public class GammalPosttyp : Posttyp
         {
             // Fields with no level count as level 1; the last top-level field's end is returned,
             // or -1 if there is none. Throws if that field has no Slut.
-            if (f.Niva.GetValueOrDefault() == 1)
+            if (f.Niva.GetValueOrDefault(1) == 1)
             {
                 nyStart = f.Slut.Value;
             }
