@@ -280,16 +280,15 @@ public class EardMetsWriter : IEardMetsWriter
         filIdDictionary.Add(fil.FilnamnMedSokvag, filId);
 
         var use = "";
-        // When Filformat is empty USE stays empty; the "Datafile" fallback inside cannot be
-        // reached because use is non-empty there.
+        // When Filformat is empty USE falls back to "Datafile".
         if (!string.IsNullOrEmpty(fil.Filformat))
         {
             use = fil.Filformat;
             if (!string.IsNullOrEmpty(fil.Version))
                 use = use + ";" + fil.Version;
-            if (string.IsNullOrEmpty(use))
-                use = "Datafile";
         }
+        if (string.IsNullOrEmpty(use))
+            use = "Datafile";
 
         XmlNode file = AddEmptyElement(parentNode, "file");
         file.AddAttribute("ID", filId);
