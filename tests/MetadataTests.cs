@@ -129,6 +129,20 @@ public class MetadataTests
         Directory.Delete(dir, true);
     }
 
+    [Fact]
+    public void EardMetsBlandatReadsTheAttachmentsOfAFileAnotherReaderHoldsOpen()
+    {
+        var dir = TempDir();
+        var xsd = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "Kontroll", "Xml", "erms.xsd");
+        var fil = Path.Combine(dir, "erms.xml");
+        File.WriteAllText(fil, File.ReadAllText(Path.Combine(Path.GetDirectoryName(xsd), "erms.xml")).Replace(" erms.xsd", " " + new Uri(xsd).AbsoluteUri));
+
+        // The other reader shares the file for reading only.
+        using (File.OpenRead(fil))
+            Assert.Equal(new[] { "bilagor/a.pdf", "bilagor/saknas.pdf" }, new EardMetsBlandat().GetBilagor(fil).Select(b => b.Lank));
+        Directory.Delete(dir, true);
+    }
+
     // ---------- ADDML ----------
 
     [Fact]
@@ -152,6 +166,13 @@ public class MetadataTests
         Assert.True(kund.Posttyp.NyaFalt[0].Primarnyckel);
         Assert.Equal("order.xsd", paket.XmlFiler.Single().SchemaDTD);
         Assert.Equal("Avtal", paket.AllaFiler.Single(f => f.Filnamn == "bilaga.pdf").Kommentar);
+
+        // A table name set on one file stays when another file's name is generated.
+        var order = new NyFlatfil { Filnamn = "order.txt", Paket = paket };
+        paket.AddFil(order);
+        kund.Tabellnamn = "KUNDER";
+        Assert.Equal("order.txt", order.Tabellnamn);
+        Assert.Equal("KUNDER", kund.Tabellnamn);
     }
 
     [Fact]
@@ -170,6 +191,12 @@ public class MetadataTests
         Assert.Equal("KUND", paket.NyaFlatfiler.Single().Posttyp.Namn);
         Assert.Equal("order.xsd", paket.XmlFiler.Single().SchemaDTD);
         Assert.Equal("Avtal", paket.AllaFiler.Single(f => f.Filnamn == "bilaga.pdf").Kommentar);
+
+        // The same parser then builds a new package of its own.
+        using (var s = Data("addml_db.xml")) paket = parser.ParseAddml(s, null, Pakettyp.Adb2012);
+        Assert.NotSame(mets, paket);
+        Assert.Equal(Pakettyp.Adb2012, paket.Typ);
+        Assert.Equal(3, paket.AllaFiler.Count);
     }
 
     [Fact]
@@ -203,6 +230,14 @@ public class MetadataTests
         Assert.Equal(new[] { "ID", "NAMN" }, kund.Posttyp.NyaFalt.Select(f => f.Namn));
         Assert.Equal(new int?[] { 4, 12 }, kund.Posttyp.NyaFalt.Select(f => f.Slut));
         Assert.Equal("utf-8", igen.XmlFiler.Single().Teckenuppsattning.ToLower());
+
+        // Without the prefix the ADDML namespace is the default one.
+        AddmlWriter.WriteAddmlToFile(paket, fileName, false);
+        text = File.ReadAllText(fileName).Replace("http://xml.archive.example/addml/addml.xsd", "Schemas/addml.xsd");
+        parser = new AddmlParser();
+        igen = parser.ParseAddml(Text(text), null, Pakettyp.Adb2012);
+        Assert.Empty(parser.XmlErrors);
+        Assert.Equal("KUND", igen.NyaFlatfiler.Single().Posttyp.Namn);
         Directory.Delete(dir, true);
     }
 
@@ -230,6 +265,16 @@ public class MetadataTests
         Assert.Equal(new[] { "KUND", "ORDER" }, fil.GamlaPosttyper.Select(p => p.Namn));
         Assert.Equal(new[] { "PTYP", "ID", "BELOPP" }, fil.GamlaPosttyper[0].GamlaFalt.Select(f => f.Namn));
         Assert.Equal("PTYP", fil.Posttypsfalt.Namn);
+
+        // A new-style flat file in a P47 package points at its definition by file name too.
+        using (var s = Data("addml_db.xml")) paket = new AddmlParser().ParseAddml(s, null, Pakettyp.Adb2012);
+        paket.Typ = Pakettyp.AdbProjekt47;
+        AddmlWriter.WriteAddmlToFile(paket, fileName);
+        var doc = new XmlDocument();
+        doc.Load(fileName);
+        var ns = new XmlNamespaceManager(doc.NameTable);
+        ns.AddNamespace("a", "http://xml.archive.example/addml");
+        Assert.Equal(doc.SelectSingleNode("//a:flatFileDefinition/@name", ns).Value, doc.SelectSingleNode("//a:flatFile/@definitionReference", ns).Value);
         Directory.Delete(dir, true);
     }
 
@@ -270,6 +315,37 @@ public class MetadataTests
         Assert.Equal("EBCDIC", paket.GamlaFlatfiler.Single().Teckenuppsattning);
     }
 
+    [Fact]
+    public void RepeatingGroupsAreLiftedPerRecordTypeWithoutRecordTypeSplitting()
+    {
+        var dir = TempDir();
+        var path = Arbetsbok(dir, Flik1(InternRubriker),
+            new[]
+            {
+                new[] { "Filnamn", "Filtyp", "Version", "Storlek", "Teckenuppsättning", "Postslutsmarkör", "Postslutsmarkörens teckenuppsättning", "Antal poster" },
+                new[] { "KUNDREG", "fixed", "", "80", "ISO-8859-1", "", "", "10" },
+            },
+            new[]
+            {
+                new[] { "Filnamn", "Posttyp", "Nytt filnamn", "Underpost till", "Fältnamn", "Fältnivå", "Datatyp", "Start", "Slut", "Längd", "Beskrivning", "Posttypsfält", "Primärnyckel", "Främmande nyckel", "Min", "Max", "Kommentar" },
+                new[] { "KUNDREG", "KUND", "", "", "PTYP", "1", "string", "1", "1", "1", "", "ja" },
+                new[] { "", "", "", "", "TEL", "1", "rep_grupp_fixed", "2", "9", "8" },
+                new[] { "", "", "", "", "NR", "2", "string", "1", "4", "4" },
+                new[] { "", "ORDER", "", "", "PTYP", "1", "string", "1", "1", "1", "", "ja" },
+                new[] { "", "", "", "", "RAD", "1", "rep_grupp_fixed", "2", "5", "4" },
+                new[] { "", "", "", "", "VARA", "2", "string", "1", "2", "2" },
+                new[] { "", "", "", "", "ONR", "1", "string", "6", "9", "4" },
+            });
+        var paket = new ExcelAnropare().LäsOchVerifiera(path);
+        Directory.Delete(dir, true);
+
+        var konverterat = Metadatakonvertering.ForkonverteraPaket(paket, new Konverteringsflaggor(false, true, false, false, false, true));
+
+        // ORDER's fields move left by its own group alone, not by KUND's too.
+        var onr = konverterat.GamlaFlatfiler.SelectMany(f => f.GamlaPosttyper).Single(p => p.Namn == "ORDER").GamlaFalt.Single(f => f.Namn == "ONR");
+        Assert.Equal((2, 5), (onr.Start, onr.Slut));
+    }
+
     // ---------- FenriZa (SCB METS) ----------
 
     [Fact]
@@ -300,6 +376,11 @@ public class MetadataTests
         Assert.Equal(FileFormatType.Separated, lon.FilFormatInfo.Type);
         Assert.Equal(";", lon.Separationstecken);
         Assert.Equal("LON", lon.Posttyp.Namn);
+
+        // Reused for a package of its own, the parser reads no LORVIRA values.
+        using (var s = Data("addml_db.xml")) paket = addmlParser.ParseAddml(s, null, Pakettyp.Adb2012);
+        Assert.Equal(PaketMetadatatyp.Unknown, paket.Metadatatyp);
+        Assert.Null(paket.ArkivbildareID);
     }
 
     // ---------- Excel ----------
