@@ -287,6 +287,13 @@ public class MetadataTests
         Assert.Contains(mets.AllaFiler, f => f.FilnamnMedSokvag == @"data\lon 2019.txt" && f.Checksumma == "ef56");
         Assert.Contains(mets.AllaFiler, f => f.FilnamnMedSokvag == "rapport.pdf");
 
+        // Only the schemas in Schemas/ are read; a schema named elsewhere is not loaded.
+        var xsd = Path.Combine(TempDir(), "METS_eARD.xsd");
+        File.Copy(Path.Combine("Schemas", "METS_eARD.xsd"), xsd);
+        var annanParser = new FenriZaParser();
+        Assert.Null(annanParser.ParseMets(Text(File.ReadAllText(DataPath("scb_mets.xml")).Replace("Schemas/METS_eARD.xsd", new Uri(xsd).AbsoluteUri))));
+        Assert.Equal("Filen kunde inte valideras.", Assert.Single(annanParser.XmlErrors));
+
         var addmlParser = new AddmlParser();
         Paket paket;
         using (var s = Data("scb_addml.xml")) paket = addmlParser.ParseAddml(s, mets);

@@ -16,6 +16,21 @@ namespace Soldatec.BusinessClasses.ElArk.LeveransMetadata.FenriZa
         const bool Obligatoriskt = true;
 
         /// <summary>
+        /// Läser bara scheman i mappen Schemas i aktuell mapp. En annan schemaLocation i METS-filen
+        /// (URL eller annan sökväg) laddas inte, och filen kan då inte valideras.
+        /// </summary>
+        private class SchemaResolver : XmlUrlResolver
+        {
+            public override object GetEntity(System.Uri absoluteUri, string role, System.Type ofObjectToReturn)
+            {
+                string schemas = Path.GetFullPath("Schemas") + Path.DirectorySeparatorChar;
+                if (!absoluteUri.IsFile || !Path.GetFullPath(absoluteUri.LocalPath).StartsWith(schemas, System.StringComparison.OrdinalIgnoreCase))
+                    throw new XmlException(absoluteUri + " ligger inte i mappen Schemas.");
+                return base.GetEntity(absoluteUri, role, ofObjectToReturn);
+            }
+        }
+
+        /// <summary>
         /// Tolkar mets.xml-filen och returnerar objekt med information.
         /// </summary>
         public Paket ParseMets(Stream metsStream)
@@ -26,7 +41,7 @@ namespace Soldatec.BusinessClasses.ElArk.LeveransMetadata.FenriZa
             {
                 ValidationType = ValidationType.Schema,
                 ValidationFlags = System.Xml.Schema.XmlSchemaValidationFlags.ProcessSchemaLocation,
-                XmlResolver = new XmlUrlResolver()
+                XmlResolver = new SchemaResolver()
             };
             settings.ValidationEventHandler += new System.Xml.Schema.ValidationEventHandler(SchemaValidationEvent);
 
