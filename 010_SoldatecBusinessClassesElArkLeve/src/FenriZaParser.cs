@@ -163,8 +163,8 @@ namespace Soldatec.BusinessClasses.ElArk.LeveransMetadata.FenriZa
                     if (slashIndex > 0)
                     {
                         fil.Sokvag = href.Substring(0, slashIndex).Replace('/', '\\');
-                        fil.Filnamn = href.Substring(slashIndex + 1);
                     }
+                    fil.Filnamn = href.Substring(slashIndex + 1);
                 }
                 else
                 {
