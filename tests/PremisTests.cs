@@ -23,6 +23,14 @@ namespace Kontroll.Tests
             return Path.Combine(dir, namn);
         }
 
+        private static MemoryStream PremisUtan(params string[] borttaget)
+        {
+            string premis = File.ReadAllText(Path.Combine(Data, "premis.xml"));
+            foreach (string monster in borttaget)
+                premis = System.Text.RegularExpressions.Regex.Replace(premis, monster, "", System.Text.RegularExpressions.RegexOptions.Singleline);
+            return new MemoryStream(System.Text.Encoding.UTF8.GetBytes(premis));
+        }
+
         private static XmlNamespaceManager Ns(XmlDocument doc)
         {
             var ns = new XmlNamespaceManager(doc.NameTable);
@@ -61,6 +69,23 @@ namespace Kontroll.Tests
             }
 
             Assert.Equal(new[] { "Filnamnet data.dat existerar inte i korresponderande ADDML-fil" }, parser.XmlErrors);
+        }
+
+        [Fact]
+        public void ParsePremisMedSaknadeElementGerFel()
+        {
+            var paket = Leveranser.P47();
+            var parser = new PremisParser();
+            using (var stream = PremisUtan("<premis:agent>.*</premis:agent>", "<premis:objectIdentifierValue>B100</premis:objectIdentifierValue>",
+                "(?<=<premis:linkingObjectIdentifierValue>)B100/data.dat"))
+            {
+                Assert.Same(paket, parser.ParsePremis(stream, paket));
+            }
+
+            Assert.Contains("a:agent saknas", parser.XmlErrors);
+            Assert.Contains("a:objectIdentifier/a:objectIdentifierValue saknas", parser.XmlErrors);
+            Assert.Contains("Premisevent har tomt linkingObjectIdentifierValue", parser.XmlErrors);
+            Assert.Contains("Agent som anges i eventet är inte deklarerad.", parser.XmlErrors);
         }
 
         [Fact]

@@ -59,7 +59,7 @@ namespace Soldatec.BusinessClasses.ElArk.LeveransMetadata.Premis
 
             XmlNode nodAgent = GetMandatoryNode(ekn, "a:agent");
             if (nodAgent == null)
-                return null;
+                return premisAgent;
 
             premisAgent.AgentIdentifierType = GetString(nodAgent, "a:agentIdentifier/a:agentIdentifierType");
             premisAgent.AgentIdentifierValue = GetString(nodAgent, "a:agentIdentifier/a:agentIdentifierValue");
@@ -93,9 +93,11 @@ namespace Soldatec.BusinessClasses.ElArk.LeveransMetadata.Premis
 
             foreach (XmlNode NodObject in nodObjects)
             {
-                // GetMandatoryNode may return null when the node is missing; reading InnerText on
-                // that null throws.
+                // GetMandatoryNode returns null and adds an error when the node is missing; that
+                // object is then skipped.
                 XmlNode nodIdentifierValue = GetMandatoryNode(NodObject, "a:objectIdentifier/a:objectIdentifierValue");
+                if (nodIdentifierValue == null)
+                    continue;
                 bool isBatch = false;
                 bool filFinns = false;
                 string identifierValue = nodIdentifierValue.InnerText;
@@ -217,7 +219,7 @@ namespace Soldatec.BusinessClasses.ElArk.LeveransMetadata.Premis
                 foreach (XmlNode linkingObjectIdentifierNode in linkingObjectIdentifierNodes)
                 {
                     string linkingObjectIdentifierValue = GetString(linkingObjectIdentifierNode, "a:linkingObjectIdentifierValue");
-                    if (string.IsNullOrEmpty(linkingObjectIdentifierValue.Trim()))
+                    if (string.IsNullOrEmpty(linkingObjectIdentifierValue?.Trim()))
                     {
                         XmlErrors.Add("Premisevent har tomt linkingObjectIdentifierValue");
                         // An empty identifier ends the loop for this event, so its later linking
