@@ -207,10 +207,8 @@ namespace Soldatec.BusinessClasses.ElArk.LeveransMetadata.Premis
                 }
 
                 XmlNode nodeEventOutcomeInformation = nodeEvent.SelectSingleNode("a:eventOutcomeInformation", NamespaceManager);
-                string lastChildName = nodeEventOutcomeInformation?.LastChild?.Name;
-                // This compares against the literal "premis:" prefix, so it only matches when the
-                // file uses that prefix.
-                if (lastChildName == "premis:eventOutcomeDetail")
+                string lastChildName = nodeEventOutcomeInformation?.LastChild?.LocalName;
+                if (lastChildName == "eventOutcomeDetail")
                 {
                     event_.EventOutcomeDetailNote = GetString(nodeEvent, "a:eventOutcomeInformation/a:eventOutcomeDetail/a:eventOutcomeDetailNote", isMandatory: false);
                 }
