@@ -104,6 +104,24 @@ namespace Kontroll.Tests
                 validator.ValideraVissaObligatoriskaTaggar(stream, true, "B999", "B101", false, true);
             }
             Assert.Equal(new[] { "contentLocationValue är ogiltigt", "relatedObjectIdentifierValue är ogiltigt" }, validator.XmlErrors);
+
+            // Missing values and a file that does not load are reported, not thrown.
+            validator = new PremisValidator();
+            using (var stream = PremisUtan("<premis:formatName>fixed</premis:formatName>", "<premis:eventDetail>KRAM;1.0</premis:eventDetail>",
+                "<premis:objectIdentifierValue>B100</premis:objectIdentifierValue>"))
+            {
+                validator.ValideraVissaObligatoriskaTaggar(stream, true, "B100", "B101", true, true);
+            }
+            Assert.Contains("premis:object/a:objectIdentifier/a:objectIdentifierValue saknas", validator.XmlErrors);
+            Assert.Contains("formatName är ogiltigt", validator.XmlErrors);
+            Assert.Contains("eventDetail ska innehålla KRAM som applikation", validator.XmlErrors);
+
+            validator = new PremisValidator();
+            using (var stream = PremisUtan("</premis:premis>"))
+            {
+                validator.ValideraVissaObligatoriskaTaggar(stream, true, "B100", "B101", true, true);
+            }
+            Assert.StartsWith("Filen kunde inte valideras.", validator.XmlErrors[0]);
         }
 
         [Fact]

@@ -29,9 +29,11 @@ namespace Soldatec.BusinessClasses.ElArk.LeveransMetadata.Premis
             bool isP47,
             bool harTjansteanteckning)
         {
-            // Unlike the parser, this method carries on after load errors, so a document that
-            // failed to load gives a null reference on the next line.
+            // Unlike the parser, this method carries on after schema errors; a document that
+            // failed to load has no root and leaves only the load errors.
             XmlDocument xmlDocument = LoadAndValidate(premisStream, felmeddelande, false);
+            if (xmlDocument.DocumentElement == null)
+                return;
             Paket paket = new Paket(PaketMetadatatyp.Unknown);
             paket.Premis = xmlDocument.OuterXml;
 
@@ -70,7 +72,7 @@ namespace Soldatec.BusinessClasses.ElArk.LeveransMetadata.Premis
             {
                 VerifieraVarde(nodObject, "a:objectIdentifier/a:objectIdentifierType", "SE/RA", "objectIdentifierType är inte SE/RA");
                 // Same rule as the parser: an identifier without '/' is a batch object.
-                bool isBatch = !GetString(nodObject, "a:objectIdentifier/a:objectIdentifierValue").Contains('/');
+                bool isBatch = !(GetString(nodObject, "a:objectIdentifier/a:objectIdentifierValue") ?? "").Contains('/');
 
                 //Kolla compositionLevel på båda till och med batch
                 VerifieraVarde(nodObject, "a:objectCharacteristics/a:compositionLevel", "0", "compositionLevel ska vara \"0\"");
@@ -101,7 +103,7 @@ namespace Soldatec.BusinessClasses.ElArk.LeveransMetadata.Premis
                 else
                 {
                     //Filnivå
-                    string formatName = GetString(nodObject, "a:objectCharacteristics/a:format/a:formatDesignation/a:formatName").ToLower();
+                    string formatName = (GetString(nodObject, "a:objectCharacteristics/a:format/a:formatDesignation/a:formatName") ?? "").ToLower();
 
                     if (nodPreservationLevel != null)
                     {
@@ -229,7 +231,7 @@ namespace Soldatec.BusinessClasses.ElArk.LeveransMetadata.Premis
             }
             else if (kollaAttBoerVardetIngarIAerVardet)
             {
-                if (!varde.Contains(boerVarde))
+                if (varde == null || !varde.Contains(boerVarde))
                 {
                     XmlErrors.Add(felmeddelande);
                 }
