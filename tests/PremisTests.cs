@@ -23,6 +23,14 @@ namespace Kontroll.Tests
             return Path.Combine(dir, namn);
         }
 
+        private static MemoryStream PremisUtan(params string[] borttaget)
+        {
+            string premis = File.ReadAllText(Path.Combine(Data, "premis.xml"));
+            foreach (string monster in borttaget)
+                premis = System.Text.RegularExpressions.Regex.Replace(premis, monster, "", System.Text.RegularExpressions.RegexOptions.Singleline);
+            return new MemoryStream(System.Text.Encoding.UTF8.GetBytes(premis));
+        }
+
         private static XmlNamespaceManager Ns(XmlDocument doc)
         {
             var ns = new XmlNamespaceManager(doc.NameTable);
@@ -64,6 +72,23 @@ namespace Kontroll.Tests
         }
 
         [Fact]
+        public void ParsePremisMedSaknadeElementGerFel()
+        {
+            var paket = Leveranser.P47();
+            var parser = new PremisParser();
+            using (var stream = PremisUtan("<premis:agent>.*</premis:agent>", "<premis:objectIdentifierValue>B100</premis:objectIdentifierValue>",
+                "(?<=<premis:linkingObjectIdentifierValue>)B100/data.dat"))
+            {
+                Assert.Same(paket, parser.ParsePremis(stream, paket));
+            }
+
+            Assert.Contains("a:agent saknas", parser.XmlErrors);
+            Assert.Contains("a:objectIdentifier/a:objectIdentifierValue saknas", parser.XmlErrors);
+            Assert.Contains("Premisevent har tomt linkingObjectIdentifierValue", parser.XmlErrors);
+            Assert.Contains("Agent som anges i eventet är inte deklarerad.", parser.XmlErrors);
+        }
+
+        [Fact]
         public void ValideraPremisfil()
         {
             var validator = new PremisValidator();
@@ -79,6 +104,24 @@ namespace Kontroll.Tests
                 validator.ValideraVissaObligatoriskaTaggar(stream, true, "B999", "B101", false, true);
             }
             Assert.Equal(new[] { "contentLocationValue är ogiltigt", "relatedObjectIdentifierValue är ogiltigt" }, validator.XmlErrors);
+
+            // Missing values and a file that does not load are reported, not thrown.
+            validator = new PremisValidator();
+            using (var stream = PremisUtan("<premis:formatName>fixed</premis:formatName>", "<premis:eventDetail>KRAM;1.0</premis:eventDetail>",
+                "<premis:objectIdentifierValue>B100</premis:objectIdentifierValue>"))
+            {
+                validator.ValideraVissaObligatoriskaTaggar(stream, true, "B100", "B101", true, true);
+            }
+            Assert.Contains("premis:object/a:objectIdentifier/a:objectIdentifierValue saknas", validator.XmlErrors);
+            Assert.Contains("formatName är ogiltigt", validator.XmlErrors);
+            Assert.Contains("eventDetail ska innehålla KRAM som applikation", validator.XmlErrors);
+
+            validator = new PremisValidator();
+            using (var stream = PremisUtan("</premis:premis>"))
+            {
+                validator.ValideraVissaObligatoriskaTaggar(stream, true, "B100", "B101", true, true);
+            }
+            Assert.StartsWith("Filen kunde inte valideras.", validator.XmlErrors[0]);
         }
 
         [Fact]
