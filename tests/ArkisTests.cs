@@ -1,5 +1,6 @@
 using System.Net;
 using System.Net.Sockets;
+using System.Threading.Tasks;
 using System.Xml.Linq;
 using ArkisApi;
 using Soldatec.BusinessClasses.ElArk.LeveransMetadata;
@@ -152,6 +153,27 @@ namespace Kontroll.Tests
             Assert.Equal(100, info.ProjektkodId);
             Assert.Equal(10, info.ProjektgruppId);
             Assert.True(ArkisDomain.Client.IsAuthorized);
+
+            // A server that keeps answering 401 while logins succeed gets one retry per call.
+            ArkisDomain.Server.RejectTokens = true;
+            try
+            {
+                Assert.Null(Svar(ArkisDomain.Client.GetAnvändare("kontroll")));
+                Assert.Null(Svar(ArkisDomain.Client.GetProjektInfo("P100")));
+                Assert.False(Svar(ArkisDomain.Client.CheckIfBatchIsImported("B-2026-1")));
+                Assert.False(Svar(ArkisDomain.Client.PostImportBundle(new ImportBundle { Originalpaket = new Arkispaket { BatchID = "B-2026-4" }, ReferenskodSystem = "SE/RA/420001" })).IsOk);
+                Assert.False(Svar(ArkisDomain.Client.PostSipCreated(new SipInfo { BatchId = "B-2026-4" })).IsOk);
+            }
+            finally
+            {
+                ArkisDomain.Server.RejectTokens = false;
+            }
         });
+
+        private static T Svar<T>(Task<T> task)
+        {
+            Assert.True(task.Wait(TimeSpan.FromSeconds(10)), "Inget svar inom 10 s");
+            return task.Result;
+        }
     }
 }

@@ -5,16 +5,17 @@ namespace Soldatec.Radar.Arkis.Client
 {
     /// <summary>
     /// Contract for the catalogue client; InitializeClient must run before the async calls, and
-    /// IsAuthorized reflects the last login attempt.
+    /// IsAuthorized reflects the last login attempt. isRetry marks the one retry after a re-login
+    /// on 401; callers leave it out.
     /// </summary>
     public interface IRadarArkisClient
     {
         bool IsAuthorized { get; }
-        Task<bool> CheckIfBatchIsImported(string batchId);
-        Task<Anvandare> GetAnvändare(string username);  
-        Task<ProjektInfo> GetProjektInfo(string projektkod);
+        Task<bool> CheckIfBatchIsImported(string batchId, bool isRetry = false);
+        Task<Anvandare> GetAnvändare(string username, bool isRetry = false);  
+        Task<ProjektInfo> GetProjektInfo(string projektkod, bool isRetry = false);
         void InitializeClient();
-        Task<ApiResult> PostImportBundle(ImportBundle importBundle);
-        Task<ApiResult> PostSipCreated(SipInfo sipInfo);
+        Task<ApiResult> PostImportBundle(ImportBundle importBundle, bool isRetry = false);
+        Task<ApiResult> PostSipCreated(SipInfo sipInfo, bool isRetry = false);
     }
 }

@@ -37,7 +37,7 @@ namespace Soldatec.Radar.Arkis.Client
             ApiLogin().Wait();
         }
 
-        public async Task<Anvandare> GetAnvändare(string username)
+        public async Task<Anvandare> GetAnvändare(string username, bool isRetry = false)
         {
 
             using (HttpResponseMessage response = await ApiClient.GetAsync("anvandare/" + username).ConfigureAwait(false))
@@ -49,11 +49,11 @@ namespace Soldatec.Radar.Arkis.Client
                 }
                 else
                 {
-                    // On 401 the call is retried once a fresh login succeeds; if login keeps
-                    // succeeding but the server keeps answering 401, this recursion does not stop.
-                    if (LoginExpiredAndReLoggedIn(response))
+                    // On 401 the call is retried once after a fresh login succeeds; a 401 on the
+                    // retry is an error.
+                    if (!isRetry && LoginExpiredAndReLoggedIn(response))
                     {
-                        return await GetAnvändare(username).ConfigureAwait(false);
+                        return await GetAnvändare(username, true).ConfigureAwait(false);
                     }
                     else
                     {
@@ -66,7 +66,7 @@ namespace Soldatec.Radar.Arkis.Client
             }
         }
 
-        public async Task<ProjektInfo> GetProjektInfo(string projektkod)
+        public async Task<ProjektInfo> GetProjektInfo(string projektkod, bool isRetry = false)
         {
             using (HttpResponseMessage response = await ApiClient.GetAsync("born-digital/project/" + projektkod).ConfigureAwait(false))
             {
@@ -77,9 +77,9 @@ namespace Soldatec.Radar.Arkis.Client
                 }
                 else
                 {
-                    if (LoginExpiredAndReLoggedIn(response))
+                    if (!isRetry && LoginExpiredAndReLoggedIn(response))
                     {
-                        return await GetProjektInfo(projektkod).ConfigureAwait(false);
+                        return await GetProjektInfo(projektkod, true).ConfigureAwait(false);
                     }
                     else
                     {
@@ -90,7 +90,7 @@ namespace Soldatec.Radar.Arkis.Client
             }
         }
 
-        public async Task<bool> CheckIfBatchIsImported(string batchId)
+        public async Task<bool> CheckIfBatchIsImported(string batchId, bool isRetry = false)
         {
             using (HttpResponseMessage response = await ApiClient.GetAsync("born-digital/batch/" + batchId).ConfigureAwait(false))
             {
@@ -101,14 +101,14 @@ namespace Soldatec.Radar.Arkis.Client
                 }
                 else
                 {
-                    // Any failure reads as not imported; the retry after re-login runs only when
-                    // the status was 401 and login succeeded.
-                    return LoginExpiredAndReLoggedIn(response) && await CheckIfBatchIsImported(batchId).ConfigureAwait(false);
+                    // Any failure reads as not imported; the one retry after re-login runs only
+                    // when the status was 401 and login succeeded.
+                    return !isRetry && LoginExpiredAndReLoggedIn(response) && await CheckIfBatchIsImported(batchId, true).ConfigureAwait(false);
                 }
             }
         }
 
-        public async Task<ApiResult> PostImportBundle(ImportBundle importBundle)
+        public async Task<ApiResult> PostImportBundle(ImportBundle importBundle, bool isRetry = false)
         {
             using (HttpResponseMessage response = await ApiClient.PostAsJsonAsync("born-digital/import", importBundle).ConfigureAwait(false))
             {
@@ -119,9 +119,9 @@ namespace Soldatec.Radar.Arkis.Client
                 }
                 else
                 {
-                    if (LoginExpiredAndReLoggedIn(response))
+                    if (!isRetry && LoginExpiredAndReLoggedIn(response))
                     {
-                        return await PostImportBundle(importBundle).ConfigureAwait(false);
+                        return await PostImportBundle(importBundle, true).ConfigureAwait(false);
                     }
                     else if (response.StatusCode == HttpStatusCode.NotFound)
                     {
@@ -141,7 +141,7 @@ namespace Soldatec.Radar.Arkis.Client
             return new ApiResult { IsOk = false, ErrorMessage = "Importen misslyckades. Kontakta IT-avdelningen för felsökning." };
         }
 
-        public async Task<ApiResult> PostSipCreated(SipInfo sipInfo)
+        public async Task<ApiResult> PostSipCreated(SipInfo sipInfo, bool isRetry = false)
         {
             using (HttpResponseMessage response = await ApiClient.PostAsJsonAsync("ingest/sip-created", sipInfo).ConfigureAwait(false))
             {
@@ -151,9 +151,9 @@ namespace Soldatec.Radar.Arkis.Client
                 }
                 else
                 {
-                    if (LoginExpiredAndReLoggedIn(response))
+                    if (!isRetry && LoginExpiredAndReLoggedIn(response))
                     {
-                        return await PostSipCreated(sipInfo).ConfigureAwait(false);
+                        return await PostSipCreated(sipInfo, true).ConfigureAwait(false);
                     }
                     else
                     {
@@ -230,7 +230,7 @@ namespace Soldatec.Radar.Arkis.Client
 
         /// <summary>
         /// Logs in again only for 401; returns true only if that new login succeeded, which callers
-        /// use as the signal to retry.
+        /// use as the signal to retry once.
         /// </summary>
         private bool LoginExpiredAndReLoggedIn(HttpResponseMessage response)
         {
