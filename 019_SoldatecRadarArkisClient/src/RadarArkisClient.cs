@@ -208,10 +208,12 @@ namespace Soldatec.Radar.Arkis.Client
             {
                 Log.Error("Kunde inte logga in med API.", hre);
             }
-
-            // Runs after both success and logged failure so later calls always send Accept
-            // application/json.
-            SetDefaultRequestHeaders(true);
+            finally
+            {
+                // Runs after success, logged failure and any other exception (e.g. a timeout), so
+                // later calls always send Accept application/json.
+                SetDefaultRequestHeaders(true);
+            }
         }
 
         private void SetDefaultRequestHeaders(bool isJson = true)
