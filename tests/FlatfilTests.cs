@@ -131,6 +131,25 @@ namespace Kontroll.Tests
         }
 
         [Fact]
+        public void BothConvertersSplitGroupsByACompositeKeyAndKeepPackedFieldsUnlessFlagged()
+        {
+            string root = Kopia("Leverans");
+            var flaggor = new Konverteringsflaggor { Ebcdic2Ascii = false, Posttypsuppdelning = true, PackadeFalt = false, Nyckelgenerering = true, RepeterandeGrupper = true, Metadatakonvertering = false };
+            new Flatfilskonverterare(KontrollLeveranser.Grupper(root), root, Path.Combine(root, "ny"), flaggor).Konvertera();
+            new Konvertering(KontrollLeveranser.Grupper(root), root, Path.Combine(root, "gammal"), flaggor).Konvertera();
+
+            foreach (string ut in new[] { "ny", "gammal" })
+            {
+                // the variable group follows a fixed one that is already cut out; row 2 ends where it starts
+                Assert.Equal(new[] { "A0102pp", "A0304qq" }, File.ReadAllLines(Path.Combine(root, ut, "grupp.dat.A")));
+                Assert.Equal(new[] { "01021ab", "01022cd", "03041ef", "03042gh" }, File.ReadAllLines(Path.Combine(root, ut, "grupp.dat.A.f")));
+                Assert.Equal(new[] { "01021xyz", "01022123" }, File.ReadAllLines(Path.Combine(root, ut, "grupp.dat.A.v")));
+                // PackadeFalt off: the filler is blanked, the packed fields stay as they are
+                Assert.Equal(new[] { "P12   " }, File.ReadAllLines(Path.Combine(root, ut, "grupp.dat.P")));
+            }
+        }
+
+        [Fact]
         public void FaltavskiljarersattningReplacesSeparatorsOutsideQuotes()
         {
             string root = Kopia("Leverans");

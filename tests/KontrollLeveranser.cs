@@ -111,6 +111,31 @@ namespace Kontroll.Tests
             return paket;
         }
 
+        /// <summary>
+        /// grupp.dat (ISO-8859-1, CR+LF, written here): record type A (key k1+k2, a packed field, a
+        /// fixed group of two packed 2-byte fields, then a variable group of 3-byte fields) and P
+        /// (packed belopp, filler). The packed bytes are letters, read only if unpacked.
+        /// </summary>
+        public static Paket Grupper(string root)
+        {
+            File.WriteAllText(Path.Combine(root, "grupp.dat"), "A0102ppabcdxyz123\r\nA0304qqefgh\r\nP12zzz\r\n");
+            var paket = new Paket(PaketMetadatatyp.Excel) { Typ = Pakettyp.AdbProjekt47, Projektkod = "p1" };
+            var fil = NyFil<GammalFlatfil>(paket, null, "grupp.dat", "fixed", "ISO-8859-1", 40);
+            fil.Postslutsmarkor = "CR+LF";
+            fil.AntalPoster = 3;
+            var a = GammalPosttyp(paket, fil, "A", ("typ", "string", 1), ("k1", "integer", 2), ("k2", "integer", 2), ("p", "packed_dec", 2));
+            a.GamlaFalt.ElementAt(2).Primarnyckel = true;
+            var fast = new RepeterandeGrupp(a, Datatyper.REP_GRUPP_FIXED) { Namn = "f", Datatyp = Datatyper.REP_GRUPP_FIXED, Start = 8, Langd = 4, Slut = 11, AntalRepetitioner = 2, Niva = 1 };
+            fast.IngaendeFalt.Add(new GammaltFalt { Namn = "a", Datatyp = "packed_dec", Start = 1, Langd = 2, Slut = 2, Niva = 2, RepeterandeGrupp = fast });
+            var variabel = new RepeterandeGrupp(a, Datatyper.REP_GRUPP_VAR) { Namn = "v", Datatyp = Datatyper.REP_GRUPP_VAR, Start = 12, Langd = 3, Slut = 14, AntalRepetitioner = 1, Niva = 1, FlestAntalVariablaRepetitioner = 2 };
+            variabel.IngaendeFalt.Add(new GammaltFalt { Namn = "b", Datatyp = "string", Start = 1, Langd = 3, Slut = 3, Niva = 2, RepeterandeGrupp = variabel });
+            a.GamlaFalt.Add(fast);
+            a.GamlaFalt.Add(variabel);
+            GammalPosttyp(paket, fil, "P", ("typ", "string", 1), ("belopp", "packed_dec", 2), ("fyll", "filler", 3));
+            paket.DeriveMembers();
+            return paket;
+        }
+
         static GammalPosttyp GammalPosttyp(Paket paket, GammalFlatfil fil, string namn, params (string namn, string typ, int langd)[] faltlista)
         {
             var posttyp = new GammalPosttyp { Namn = namn, Paket = paket, Flatfil = fil };

@@ -299,10 +299,11 @@ public class Flatfilskonverterare
         }
         else if (aktuellPosttyp.HarFillerFalt)
         {
+            // Only fillers are blanked here, so the row keeps its length.
             rad = PackaUppFaltOchBlankaFiller(
                 aktuellPosttyp.GamlaFalt,
                 rad,
-                aktuellPosttyp.BeraknaNyRadlangd(rad.Length),
+                rad.Length,
                 0
             );
         }
@@ -429,10 +430,11 @@ public class Flatfilskonverterare
         int nyRadPos = 0;
 
         // Fields must be in ascending start order. Bytes between the fields being replaced are
-        // copied unchanged, and each replaced field can change length.
+        // copied unchanged, and each replaced field can change length. Packed fields are
+        // replaced only when the PackadeFalt flag is on.
         foreach (GammaltFalt falt in faltLista)
         {
-            if (falt.IsPackatFalt || falt.IsFillerFalt)
+            if ((falt.IsPackatFalt && Konverteringsflaggor.PackadeFalt) || falt.IsFillerFalt)
             {
                 // Kopiera t.o.m. innan start på falt + Eventuellt fält som utkommenterats har kopiera med
                 int i = falt.Start.Value - 1 - packadRadPos;
@@ -790,7 +792,8 @@ public class Flatfilskonverterare
         {
             if (field is RepeterandeGrupp repGrupp)
             {
-                repPositionsforflyttning = repGrupp.PositionsforflyttningFramTillDettaFalt;
+                // Earlier fields grew only if packed fields were unpacked.
+                repPositionsforflyttning = Konverteringsflaggor.PackadeFalt ? repGrupp.PositionsforflyttningFramTillDettaFalt : 0;
                 int repetitionCount = 0;
 
                 int antalRepetitioner = repGrupp.AntalRepetitioner.Value;
@@ -799,11 +802,12 @@ public class Flatfilskonverterare
 
                 // A configured count of exactly 1 marks a variable group: its length is whatever
                 // remains before the generated key bytes appended at the end of the row. Example:
-                // row 120 bytes, 10 generated, start 31 gives 120-10-31+1 = 80 bytes.
+                // row 120 bytes, 10 generated, start 31 gives 120-10-31+1 = 80 bytes. The start
+                // is moved back by the bytes of groups already cut out of the row.
                 if (antalRepetitioner == 1) //Antal repetitioner är variabelt
                 {
                     int startPosRepGrupp =
-                        repGrupp.Start.Value + repGrupp.PositionsforflyttningFramTillDettaFalt;
+                        repGrupp.Start.Value + repPositionsforflyttning - antalFaltBorttagna;
                     repLangd =
                         rad.Length
                         - antalGenTeckenIAktuellRad //Primärnyckel och Underliggande posttypers primärnyckel
@@ -836,7 +840,8 @@ public class Flatfilskonverterare
 
                 System.Array.Copy(rad, repStart, totRepGruppBytes, 0, repLangd);
 
-                int repetitionsLangd = repLangd / antalRepetitioner;
+                // A variable group with no bytes left has no repetitions.
+                int repetitionsLangd = antalRepetitioner == 0 ? 0 : repLangd / antalRepetitioner;
 
                 for (int i = 0; i < antalRepetitioner; i++)
                 {
@@ -855,7 +860,7 @@ public class Flatfilskonverterare
                     // repetitionsLangd.
                     if (repGrupp.HarPackadeFalt || repGrupp.HarFillerFalt)
                     {
-                        nyRepLangd = repGrupp.BeraknaNyGruppPostlangd(repetitionsLangd);
+                        nyRepLangd = Konverteringsflaggor.PackadeFalt ? repGrupp.BeraknaNyGruppPostlangd(repetitionsLangd) : repetitionsLangd;
                         repetitionsBytes = PackaUppFaltOchBlankaFiller(
                             repGrupp.IngaendeFalt,
                             repetitionsBytes,

@@ -294,10 +294,10 @@ namespace Soldatec.Text.Flatfiler.Konvertering
             }
 
             // && binds tighter than ||, so filler fields are blanked even when the PackadeFalt
-            // flag is off.
+            // flag is off; packed fields then stay packed and the row keeps its length.
             if (Konverteringsflaggor.PackadeFalt && aktuellPosttyp.GamlaFalt.Count > 0 && aktuellPosttyp.HarPackadeFalt || aktuellPosttyp.HarFillerFalt)
             {
-                rad = PackaUppFaltOchBlankaFiller(aktuellPosttyp.GamlaFalt, rad, aktuellPosttyp.BeraknaNyRadlangd(rad.Length), 0);
+                rad = PackaUppFaltOchBlankaFiller(aktuellPosttyp.GamlaFalt, rad, Konverteringsflaggor.PackadeFalt ? aktuellPosttyp.BeraknaNyRadlangd(rad.Length) : rad.Length, 0);
             }
 
             if (Konverteringsflaggor.RepeterandeGrupper)
@@ -345,11 +345,12 @@ namespace Soldatec.Text.Flatfiler.Konvertering
                 if (aktuellPosttyp.HarPrimarnyckel)
                 {
                     aktuellPost.Primarnyckel = new byte[aktuellPosttyp.PrimarnyckelFaltLangd];
-                    // Every key field is copied to index 0 of the key. With more than one key
-                    // field, each one overwrites the last rather than adding to it.
+                    // The key fields are copied one after another into the key.
+                    int nyckelPos = 0;
                     foreach (Falt faltet in aktuellPosttyp.PrimarnyckelFalt)
                     {
-                        Array.Copy(rad, faltet.Start.Value - 1, aktuellPost.Primarnyckel, 0, (int)faltet.Langd);
+                        Array.Copy(rad, faltet.Start.Value - 1, aktuellPost.Primarnyckel, nyckelPos, (int)faltet.Langd);
+                        nyckelPos += (int)faltet.Langd;
                     }
                 }
                 else
@@ -390,7 +391,8 @@ namespace Soldatec.Text.Flatfiler.Konvertering
         }
 
         /// <summary>
-        /// Copies the row and swaps each packed or filler field for its unpacked or blanked form.
+        /// Copies the row and swaps each packed (only with the PackadeFalt flag) or filler field
+        /// for its unpacked or blanked form.
         /// Start is 1-based and Slut is 1-based and inclusive, so after a field sourceIndex = Slut
         /// is the 0-based index just past it. Fields must come in rising Start order without
         /// overlap, or the negative gap length makes Array.Copy throw. nyRadLangd must equal the
@@ -405,7 +407,7 @@ namespace Soldatec.Text.Flatfiler.Konvertering
 
             foreach (GammaltFalt falt in faltLista)
             {
-                if (falt.IsPackatFalt || falt.IsFillerFalt)
+                if ((falt.IsPackatFalt && Konverteringsflaggor.PackadeFalt) || falt.IsFillerFalt)
                 {
                     lengthOfAreaToCopy = falt.Start.Value - 1 - sourceIndex;
                     Array.Copy(packadRad, sourceIndex, output, destinationIndex, lengthOfAreaToCopy);
@@ -769,7 +771,8 @@ namespace Soldatec.Text.Flatfiler.Konvertering
                 {
                     RepeterandeGrupp repGrupp = falt as RepeterandeGrupp;
 
-                    flyttaFramtill = repGrupp.PositionsforflyttningFramTillDettaFalt;
+                    // Earlier fields grew only if packed fields were unpacked.
+                    flyttaFramtill = Konverteringsflaggor.PackadeFalt ? repGrupp.PositionsforflyttningFramTillDettaFalt : 0;
 
                     int antalFunna = 0;
 
@@ -782,7 +785,7 @@ namespace Soldatec.Text.Flatfiler.Konvertering
                     // evenly throws.
                     if (aktReps == 1)
                     {
-                        int start = repGrupp.Start.Value + repGrupp.PositionsforflyttningFramTillDettaFalt;
+                        int start = repGrupp.Start.Value + flyttaFramtill - antalBakatForskjuteTecken;
                         aktFaltlängd = rad.Length - antalGenTeckenIAktuellRad - start + 1;
                         int adderadGrupplängd = repGrupp.AdderaIngaendeFaltlangder(repGrupp.Niva.Value);
                         if (aktFaltlängd % adderadGrupplängd != 0)
@@ -800,7 +803,8 @@ namespace Soldatec.Text.Flatfiler.Konvertering
                     faltslut = faltstart + aktFaltlängd - 1;
                     Array.Copy(rad, faltstart, bytesForFaltet, 0, aktFaltlängd);
 
-                    int langdPerGrupp = aktFaltlängd / aktReps;
+                    // A variable group with no bytes left has no repeats.
+                    int langdPerGrupp = aktReps == 0 ? 0 : aktFaltlängd / aktReps;
                     
                     for (int i = 0; i < aktReps; i++)
                     {
@@ -809,7 +813,7 @@ namespace Soldatec.Text.Flatfiler.Konvertering
                         Array.Copy(bytesForFaltet, langdPerGrupp * i, inganppar, 0, langdPerGrupp);
                         if (repGrupp.HarPackadeFalt || repGrupp.HarFillerFalt)
                         {
-                            aktRadpostlangd = repGrupp.BeraknaNyGruppPostlangd(langdPerGrupp);
+                            aktRadpostlangd = Konverteringsflaggor.PackadeFalt ? repGrupp.BeraknaNyGruppPostlangd(langdPerGrupp) : langdPerGrupp;
                             inganppar = PackaUppFaltOchBlankaFiller(repGrupp.IngaendeFalt, inganppar, aktRadpostlangd, repGrupp.Start.Value + i * langdPerGrupp);
                         }
 
