@@ -17,6 +17,7 @@ namespace Soldatec.Xml {
 		public XmlDocument XmlDokument { get; private set; }
 
 		public static XmlValidator ValidateWithoutSchemaName(string fileName, string teckenuppsättning, int maxNoOfErrors = 20) {
+			fileName = Path.GetFullPath(fileName);
 			var oldWorkingDirectory = SetCurrentDirFromFileName(fileName);
 			try {
 				var result = new XmlValidator();
