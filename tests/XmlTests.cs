@@ -58,6 +58,28 @@ namespace Kontroll.Tests
         }
 
         [Fact]
+        public void XmlValidatorOpensARelativeFileNameAndFindsItsSchemaBesideIt()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "xmlval" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(Path.Combine(dir, "d"));
+            File.Copy(Schema, Path.Combine(dir, "d", "enkel.xsd"));
+            File.WriteAllText(Path.Combine(dir, "d", "s.xml"), "<?xml version=\"1.0\" encoding=\"UTF-8\"?><rot xmlns=\"urn:test:enkel\" xmlns:xsi=\"http://www.w3.org/2001/XMLSchema-instance\" xsi:schemaLocation=\"urn:test:enkel enkel.xsd\"><namn>a</namn><antal>1</antal></rot>");
+            File.WriteAllText(Path.Combine(dir, "d", "t.dtd"), "<!ELEMENT rot (#PCDATA)>");
+            File.WriteAllText(Path.Combine(dir, "d", "t.xml"), "<!DOCTYPE rot SYSTEM \"t.dtd\"><rot>a</rot>");
+            string old = Directory.GetCurrentDirectory();
+            Directory.SetCurrentDirectory(dir);
+            try
+            {
+                Assert.Equal(0, XmlValidator.ValidateWithoutSchemaName(Path.Combine("d", "s.xml"), "UTF-8").ErrorCount);
+                Assert.Equal(0, XmlValidator.ValidateWithoutDtdName(Path.Combine("d", "t.xml")).ErrorCount);
+            }
+            finally
+            {
+                Directory.SetCurrentDirectory(old);
+            }
+        }
+
+        [Fact]
         public void FileTraceListenerWritesTheDaysTraceFile()
         {
             string dir = Path.Combine(Path.GetTempPath(), "trace" + Guid.NewGuid().ToString("N"));

@@ -39,6 +39,7 @@ namespace Soldatec.Xml {
 		}
 
 		public static XmlValidator ValidateWithoutDtdName(string fileName, int maxNoOfErrors = 20) {
+			fileName = Path.GetFullPath(fileName);
 			var oldWorkingDirectory = SetCurrentDirFromFileName(fileName);
 			try {
 				var result = new XmlValidator();
