@@ -80,6 +80,17 @@ namespace Kontroll.Tests
         }
 
         [Fact]
+        public void InsertEmptyElementAfterPutsTheElementBesideANestedReference()
+        {
+            var doc = new XmlDocument();
+            doc.LoadXml("<rot><a><b/><c/></a></rot>");
+            XmlNode b = doc.DocumentElement.FirstChild.FirstChild;
+            b.InsertEmptyElementAfter("ny");
+            b.InsertEmptyElementAfter("ns", "p", "urn:p");
+            Assert.Equal("<rot><a><b /><p:ns xmlns:p=\"urn:p\" /><ny /><c /></a></rot>", doc.OuterXml);
+        }
+
+        [Fact]
         public void FileTraceListenerWritesTheDaysTraceFile()
         {
             string dir = Path.Combine(Path.GetTempPath(), "trace" + Guid.NewGuid().ToString("N"));

@@ -12,13 +12,13 @@ namespace Soldatec.Xml {
 			 parent.AppendChild(parent.OwnerDocument.CreateElement(prefix, nodeName, namespaceUri));
 
 		public static XmlNode InsertEmptyElementAfter(this XmlNode refChild, string nodeName) =>
-			 refChild.OwnerDocument.DocumentElement.InsertAfter(refChild.OwnerDocument.CreateElement(nodeName), refChild);
+			 refChild.ParentNode.InsertAfter(refChild.OwnerDocument.CreateElement(nodeName), refChild);
 
 		public static XmlNode InsertEmptyElementAfter(this XmlNode refChild, string nodeName, string namespaceUri) =>
-			 refChild.OwnerDocument.DocumentElement.InsertAfter(refChild.OwnerDocument.CreateElement(nodeName, namespaceUri), refChild);
+			 refChild.ParentNode.InsertAfter(refChild.OwnerDocument.CreateElement(nodeName, namespaceUri), refChild);
 
 		public static XmlNode InsertEmptyElementAfter(this XmlNode refChild, string nodeName, string prefix, string namespaceUri) =>
-			 refChild.OwnerDocument.DocumentElement.InsertAfter(refChild.OwnerDocument.CreateElement(prefix, nodeName, namespaceUri), refChild);
+			 refChild.ParentNode.InsertAfter(refChild.OwnerDocument.CreateElement(prefix, nodeName, namespaceUri), refChild);
 
 		public static XmlNode AddSimpleElement(this XmlNode parent, string nodeName, string value) {
 			var el = AddEmptyElement(parent, nodeName);
