@@ -11,10 +11,10 @@ namespace Kontroll.Tests
     {
         static readonly string Schema = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "Xml", "enkel.xsd");
 
-        static Stream Doc(string body, bool withLocation = true)
+        static Stream Doc(string body, bool withLocation = true, string encoding = "UTF-8")
         {
             string loc = withLocation ? $" xmlns:xsi=\"http://www.w3.org/2001/XMLSchema-instance\" xsi:schemaLocation=\"urn:test:enkel {new Uri(Schema).AbsoluteUri}\"" : "";
-            return new MemoryStream(Encoding.UTF8.GetBytes($"<?xml version=\"1.0\" encoding=\"UTF-8\"?><rot xmlns=\"urn:test:enkel\"{loc}>{body}</rot>"));
+            return new MemoryStream(Encoding.GetEncoding(encoding).GetBytes($"<?xml version=\"1.0\" encoding=\"{encoding}\"?><rot xmlns=\"urn:test:enkel\"{loc}>{body}</rot>"));
         }
 
         [Fact]
@@ -40,6 +40,11 @@ namespace Kontroll.Tests
             var noSchema = new XmlParser();
             noSchema.LoadAndValidate(Doc("<namn>Kalle</namn><antal>1</antal>", false));
             Assert.StartsWith("Filen kunde inte valideras", noSchema.XmlErrors[0]);
+
+            var cleaned = new XmlParser();
+            XmlDocument latin1 = cleaned.LoadAndValidate(Doc("<namn>Kålle</namn><antal>1</antal>", true, "ISO-8859-1"), null, true);
+            Assert.Empty(cleaned.XmlErrors);
+            Assert.Equal("Kålle", latin1.DocumentElement.FirstChild.InnerText);
         }
 
         [Fact]

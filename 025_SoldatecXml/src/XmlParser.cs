@@ -35,7 +35,9 @@ namespace Soldatec.Xml {
 		}
 
 		Stream GetTvättadStream(Stream xmlStream) {
-			using (StreamReader r = new StreamReader(xmlStream, Encoding.UTF8, true, 1024, true)) {
+			// ISO-8859-1 reads each byte as one character and writes it back as the same byte, so the
+			// file keeps the encoding it declares.
+			using (StreamReader r = new StreamReader(xmlStream, Encoding.GetEncoding("ISO-8859-1"), false, 1024, true)) {
 				var xmlcontent = r.ReadToEnd();
 				xmlcontent = xmlcontent.Replace(@"xlink:href=""file:", @"xlink:href=""");
 				return GenerateStreamFromString(xmlcontent);
@@ -44,7 +46,7 @@ namespace Soldatec.Xml {
 
 		Stream GenerateStreamFromString(string s) {
 			var stream = new MemoryStream();
-			var writer = new StreamWriter(stream);
+			var writer = new StreamWriter(stream, Encoding.GetEncoding("ISO-8859-1"));
 			writer.Write(s);
 			writer.Flush();
 			stream.Position = 0;
