@@ -70,7 +70,7 @@ namespace Soldatec.Xml
       if (nsIndex > 0)
       {
         // grab the index of the end tag 
-        int endTag = xmlString.IndexOf("\"", (nsIndex + xmlnsStart.Length + 1));
+        int endTag = xmlString.IndexOf("\"", (nsIndex + xmlnsStart.Length));
 
         // make sure we have a legit namespace (tag)
         if (endTag > 0)

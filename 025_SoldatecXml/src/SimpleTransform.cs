@@ -35,7 +35,7 @@ namespace Soldatec.Xml {
 			string marker = @"xmlns=""";
 			int index = xmlString.IndexOf(marker);
 			if (index > 0) {
-				int endIndex = xmlString.IndexOf(@"""", index + marker.Length + 1); //Index of " that ends the default namespace
+				int endIndex = xmlString.IndexOf(@"""", index + marker.Length); //Index of " that ends the default namespace
 				if (endIndex > 0) {
 					return xmlString.Remove(index, endIndex - index + 1);
 				}
