@@ -8,7 +8,7 @@ using System.Xml.Schema;
 namespace Soldatec.Xml {
 	public class XmlValidator {
 		public readonly List<XmlError> FirstErrors = new List<XmlError>();
-		public int MaxNoOfErrors { get; set; }
+		public int MaxNoOfErrors { get; set; } = 20;
 		public int ErrorCount { get; private set; }
 
 		/// <summary>
