@@ -65,16 +65,15 @@ namespace Soldatec.Windows.Applications.Kontrollramverk
         public static bool IsLoggedInUserInGroup(string groupName)
         {
             Log.Information("Före PrincipalContext");
-            var context = new PrincipalContext(ContextType.Domain, Constants.DomainName);
+            using var context = new PrincipalContext(ContextType.Domain, Constants.DomainName);
             Log.Information("Context: " + context.Name);
             Log.Information("Före group");
             // A missing group throws instead of returning false, so the caller sees an exception
             // rather than an ErrorMessage.
-            var elArkGroup = GroupPrincipal.FindByIdentity(context, groupName) ?? throw new SecurityException("Hittar inte gruppen " + groupName);
+            using var elArkGroup = GroupPrincipal.FindByIdentity(context, groupName) ?? throw new SecurityException("Hittar inte gruppen " + groupName);
             Log.Information("Group: " + elArkGroup.Name);
             Log.Information("Före IsMemberOf");
             var isMemberOf = Principal.IsMemberOf(elArkGroup);
-            context.Dispose();
             return isMemberOf;
         }
         

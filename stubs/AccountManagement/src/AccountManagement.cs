@@ -27,7 +27,7 @@ namespace System.DirectoryServices.AccountManagement
         }
     }
 
-    public abstract class Principal
+    public abstract class Principal : IDisposable
     {
         public ContextType ContextType { get; protected set; }
 
@@ -38,6 +38,10 @@ namespace System.DirectoryServices.AccountManagement
         public bool IsMemberOf(GroupPrincipal group)
         {
             return group.Members.Contains(SamAccountName, StringComparer.OrdinalIgnoreCase);
+        }
+
+        public void Dispose()
+        {
         }
     }
 
