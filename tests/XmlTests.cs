@@ -11,10 +11,10 @@ namespace Kontroll.Tests
     {
         static readonly string Schema = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "Xml", "enkel.xsd");
 
-        static Stream Doc(string body, bool withLocation = true)
+        static Stream Doc(string body, bool withLocation = true, string encoding = "UTF-8")
         {
             string loc = withLocation ? $" xmlns:xsi=\"http://www.w3.org/2001/XMLSchema-instance\" xsi:schemaLocation=\"urn:test:enkel {new Uri(Schema).AbsoluteUri}\"" : "";
-            return new MemoryStream(Encoding.UTF8.GetBytes($"<?xml version=\"1.0\" encoding=\"UTF-8\"?><rot xmlns=\"urn:test:enkel\"{loc}>{body}</rot>"));
+            return new MemoryStream(Encoding.GetEncoding(encoding).GetBytes($"<?xml version=\"1.0\" encoding=\"{encoding}\"?><rot xmlns=\"urn:test:enkel\"{loc}>{body}</rot>"));
         }
 
         [Fact]
@@ -40,6 +40,11 @@ namespace Kontroll.Tests
             var noSchema = new XmlParser();
             noSchema.LoadAndValidate(Doc("<namn>Kalle</namn><antal>1</antal>", false));
             Assert.StartsWith("Filen kunde inte valideras", noSchema.XmlErrors[0]);
+
+            var cleaned = new XmlParser();
+            XmlDocument latin1 = cleaned.LoadAndValidate(Doc("<namn>Kålle</namn><antal>1</antal>", true, "ISO-8859-1"), null, true);
+            Assert.Empty(cleaned.XmlErrors);
+            Assert.Equal("Kålle", latin1.DocumentElement.FirstChild.InnerText);
         }
 
         [Fact]
@@ -55,6 +60,39 @@ namespace Kontroll.Tests
             var wrongEncoding = new XmlValidator();
             Assert.True(wrongEncoding.ValidateWithoutSchemaName(Doc("<namn>a</namn><antal>1</antal>"), "ISO-8859-1"));
             Assert.Equal(1, wrongEncoding.ErrorCount);
+        }
+
+        [Fact]
+        public void XmlValidatorOpensARelativeFileNameAndFindsItsSchemaBesideIt()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "xmlval" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(Path.Combine(dir, "d"));
+            File.Copy(Schema, Path.Combine(dir, "d", "enkel.xsd"));
+            File.WriteAllText(Path.Combine(dir, "d", "s.xml"), "<?xml version=\"1.0\" encoding=\"UTF-8\"?><rot xmlns=\"urn:test:enkel\" xmlns:xsi=\"http://www.w3.org/2001/XMLSchema-instance\" xsi:schemaLocation=\"urn:test:enkel enkel.xsd\"><namn>a</namn><antal>1</antal></rot>");
+            File.WriteAllText(Path.Combine(dir, "d", "t.dtd"), "<!ELEMENT rot (#PCDATA)>");
+            File.WriteAllText(Path.Combine(dir, "d", "t.xml"), "<!DOCTYPE rot SYSTEM \"t.dtd\"><rot>a</rot>");
+            string old = Directory.GetCurrentDirectory();
+            Directory.SetCurrentDirectory(dir);
+            try
+            {
+                Assert.Equal(0, XmlValidator.ValidateWithoutSchemaName(Path.Combine("d", "s.xml"), "UTF-8").ErrorCount);
+                Assert.Equal(0, XmlValidator.ValidateWithoutDtdName(Path.Combine("d", "t.xml")).ErrorCount);
+            }
+            finally
+            {
+                Directory.SetCurrentDirectory(old);
+            }
+        }
+
+        [Fact]
+        public void InsertEmptyElementAfterPutsTheElementBesideANestedReference()
+        {
+            var doc = new XmlDocument();
+            doc.LoadXml("<rot><a><b/><c/></a></rot>");
+            XmlNode b = doc.DocumentElement.FirstChild.FirstChild;
+            b.InsertEmptyElementAfter("ny");
+            b.InsertEmptyElementAfter("ns", "p", "urn:p");
+            Assert.Equal("<rot><a><b /><p:ns xmlns:p=\"urn:p\" /><ny /><c /></a></rot>", doc.OuterXml);
         }
 
         [Fact]

@@ -8,7 +8,7 @@ using System.Xml.Schema;
 namespace Soldatec.Xml {
 	public class XmlValidator {
 		public readonly List<XmlError> FirstErrors = new List<XmlError>();
-		public int MaxNoOfErrors { get; set; }
+		public int MaxNoOfErrors { get; set; } = 20;
 		public int ErrorCount { get; private set; }
 
 		/// <summary>
@@ -17,6 +17,7 @@ namespace Soldatec.Xml {
 		public XmlDocument XmlDokument { get; private set; }
 
 		public static XmlValidator ValidateWithoutSchemaName(string fileName, string teckenuppsättning, int maxNoOfErrors = 20) {
+			fileName = Path.GetFullPath(fileName);
 			var oldWorkingDirectory = SetCurrentDirFromFileName(fileName);
 			try {
 				var result = new XmlValidator();
@@ -38,6 +39,7 @@ namespace Soldatec.Xml {
 		}
 
 		public static XmlValidator ValidateWithoutDtdName(string fileName, int maxNoOfErrors = 20) {
+			fileName = Path.GetFullPath(fileName);
 			var oldWorkingDirectory = SetCurrentDirFromFileName(fileName);
 			try {
 				var result = new XmlValidator();
