@@ -98,6 +98,21 @@ namespace Kontroll.Tests
         }
 
         [Fact]
+        public void ImportsIntoTheNewDatabaseWhereverTheConnectionStringNamesIt()
+        {
+            var settings = Settings();
+            var server = Path.Combine(root, "server");
+            foreach (var (databas, connectionString) in new[] { ("Leverans_2", "Data Source=" + server + ";database=master"), ("Leverans_3", "Data Source=" + server + ";Database=master;"), ("Leverans_4", "Initial Catalog=master;Data Source=" + server) })
+            {
+                settings.ConnectionString = connectionString;
+                settings.DatabaseName = databas;
+                Assert.True(new DbImport().SkapaDatabas(settings));
+                Assert.True(new DbImport().ImporteraTextfilerTillDatabas(settings, Leverans()));
+                Assert.Equal(6, File.ReadAllLines(Path.Combine(server, databas, "statements.sql")).Count(l => l == "GO"));
+            }
+        }
+
+        [Fact]
         public void AnExistingDatabaseIsRefused()
         {
             var settings = Settings();

@@ -447,15 +447,14 @@ namespace Soldatec.Kram.DatabaseImport
         //Returnerar en ny connectionstring med ersatt databasnamn innehållande catalog
         private static string ErsattDatabasIConnectionString(string conStr, string databasnamn)
         {
-            int i, x;
             ArgumentNullException.ThrowIfNull(conStr);
 
-            i = conStr.IndexOf(";database=", StringComparison.Ordinal);
-            var foreStr = conStr.Substring(0, i + 10);
-            x = conStr.IndexOf(';', i + 1);
-            var efterStr = conStr.Substring(x);
+            // Keys match in any case and place; an "Initial Catalog" key is replaced, else
+            // "Database" is set.
+            var builder = new System.Data.Common.DbConnectionStringBuilder { ConnectionString = conStr };
+            builder[builder.ContainsKey("Initial Catalog") ? "Initial Catalog" : "Database"] = databasnamn;
 
-            return foreStr + databasnamn + efterStr;
+            return builder.ConnectionString;
         }
 
         //Denna metoden returnerar bcp-kolumntypen för de datatyper vi vet om.
