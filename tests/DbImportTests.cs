@@ -95,6 +95,15 @@ namespace Kontroll.Tests
             var orter = XDocument.Load(Path.Combine(root, "format", "orter.txt.xml")).Descendants().Where(e => e.Name.LocalName == "FIELD")
                 .Select(e => (string)e.Attribute("ID") + " " + (string)e.Attribute(xsi + "type") + " " + (string)e.Attribute("TERMINATOR"));
             Assert.Equal(new[] { "postnr CharFixed ", "ort CharFixed ", @"TerminatorField CharTerm \n" }, orter);
+
+            // an old separated file whose description ends with a level-2 field (not a column)
+            var paket = new Paket(PaketMetadatatyp.Excel) { Typ = Pakettyp.Adb2012 };
+            var gammal = new GammalFlatfil { Paket = paket, Filnamn = "g.txt", Filformat = "separated", Separationstecken = ";", Postslutsmarkor = "LF" };
+            var posttyp = new GammalPosttyp { Namn = "g", Paket = paket, Flatfil = gammal };
+            gammal.GamlaPosttyper.Add(posttyp);
+            posttyp.GamlaFalt.Add(new GammaltFalt { Namn = "id", Datatyp = "integer", Langd = 3 });
+            posttyp.GamlaFalt.Add(new GammaltFalt { Namn = "del", Datatyp = "string", Langd = 2, Niva = 2 });
+            Assert.Contains(@"<FIELD ID=""id"" xsi:type=""CharTerm"" TERMINATOR=""\n""", DbImport.SkapaFormatfil(gammal, false, false, false));
         }
 
         [Fact]

@@ -255,8 +255,8 @@ namespace Soldatec.Kram.DatabaseImport
                 if (flatfil.FilFormatInfo.Type == FileFormatType.Separated)
                 {
                     string fieldTerminator = System.Security.SecurityElement.Escape(flatfil.Separationstecken.Replace("\t", "\\t"));
-                    //Om detta är det sista fältet så använder vi poststutsmarkören
-                    if (flatfil.Posttyper.First().Falts.Last() == falt)
+                    //Om detta är det sista fältet som skrivs så använder vi poststutsmarkören
+                    if (flatfil.Posttyper.First().Falts.Last(f => !(f is GammaltFalt && (f as GammaltFalt).Niva != 1)) == falt)
                     {
                         fieldTerminator = postslutsmarkor;
                     }
