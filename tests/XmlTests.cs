@@ -83,5 +83,29 @@ namespace Kontroll.Tests
             Assert.Contains("orsak", text);
             Assert.Throws<ApplicationException>(() => new FileTraceListener(Path.Combine(dir, "utanpunkt")));
         }
+
+        [Fact]
+        public void ListenersWithoutAFilterTraceEveryMessage()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "trace" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            var fil = new FileTraceListener(Path.Combine(dir, "trace.log"));
+            fil.TraceEvent(new TraceEventCache(), "test", TraceEventType.Information, 0, "utan filter");
+            fil.TraceEvent(new TraceEventCache(), "test", TraceEventType.Error, 0, "fel", new ApplicationException("orsak"));
+            fil.Close();
+            string text = File.ReadAllText(Directory.GetFiles(dir).Single());
+            Assert.Contains("INF: utan filter", text);
+            Assert.Contains("ERR: fel System.ApplicationException: orsak", text);
+
+            // No mail server runs here, so sending may fail, but only in the send itself.
+            var mejl = new MailTraceListener("kontroll@example.com");
+            foreach (Action traceEvent in new Action[] {
+                () => mejl.TraceEvent(new TraceEventCache(), "test", TraceEventType.Error, 0, "fel"),
+                () => mejl.TraceEvent(new TraceEventCache(), "test", TraceEventType.Error, 0, "fel", new ApplicationException("orsak")) })
+            {
+                var fel = Record.Exception(traceEvent);
+                Assert.True(fel is null or System.Net.Mail.SmtpException, fel?.ToString());
+            }
+        }
     }
 }

@@ -167,7 +167,7 @@ namespace Soldatec.Diagnostics.Logging
 
         public override void TraceEvent(TraceEventCache eventCache, string source, TraceEventType eventType, int id, string message)
         {
-            if (!Filter.ShouldTrace(eventCache, source, eventType, id, message, null, null, null))
+            if (Filter != null && !Filter.ShouldTrace(eventCache, source, eventType, id, message, null, null, null))
             {
                 return;
             }
@@ -184,7 +184,7 @@ namespace Soldatec.Diagnostics.Logging
 
         public override void TraceEvent(TraceEventCache eventCache, string source, TraceEventType eventType, int id, string format, params object[] args)
         {
-            if (!Filter.ShouldTrace(eventCache, source, eventType, id, format, null, null, null))
+            if (Filter != null && !Filter.ShouldTrace(eventCache, source, eventType, id, format, null, null, null))
             {
                 return;
             }
