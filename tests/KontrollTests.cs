@@ -63,6 +63,8 @@ namespace Kontroll.Tests
             var paket = XmlPaket(root);
             NyFil<Fil>(paket, "bilagor", "a.pdf", "pdf", null, 9);
             NyGrundkontroll().KontrolleraMappOchFiler(paket, new GrundkontrollInput { RootPath = root, ShouldGenerateChecksums = false });
+            // metadata without a size still has the file checked
+            paket.AllaFiler.Single(f => f.Filnamn == "ok.xml").Storlek = null;
 
             var kontroll = new XmlKontroll { AntalInformationsenheter = 1000, UpdateProgress = v => { } };
             kontroll.Kontrollera(paket);

@@ -82,7 +82,7 @@ public class XmlKontroll : Baskontroll
             // Skips zero-sized files and files never matched on disk, which have no full path.
             if (fil.Storlek != 0 && !string.IsNullOrWhiteSpace(fil.FilnamnMedTotalSokvag))
             {
-                totalFilstorlek += fil.Storlek.Value;
+                totalFilstorlek += fil.Storlek ?? 0;
                 // Progress is the cumulative XML bytes divided by the breakpoint; it stays 0 when
                 // the breakpoint was never set.
                 int varde = informationsbrytpunkt > 0 ? (int)(totalFilstorlek / informationsbrytpunkt) : 0;
