@@ -15,5 +15,14 @@ namespace Kontroll.Tests
             Assert.Equal("x", Reader.SafeConfigString("Saknas", "Text", "x"));
             Assert.Throws<ApplicationException>(() => Reader.GetString("TestSettings", "Saknas"));
         }
+
+        [Fact]
+        public void KeyValueMappingReadsAFileWithComments()
+        {
+            string fil = Path.GetTempFileName();
+            File.WriteAllText(fil, "<mappning><!-- koder --><add key=\"a\" value=\"1\" /><add key=\"b\" value=\"2\" /></mappning>");
+            Assert.Equal(new[] { "a=1", "b=2" }, KeyValueMapping.CreateFromFile(fil).Select(p => p.Key + "=" + p.Value));
+            File.Delete(fil);
+        }
     }
 }

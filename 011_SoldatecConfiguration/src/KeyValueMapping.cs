@@ -11,9 +11,9 @@ namespace Soldatec.Configuration
 			doc.Load(fileName);
 			string k;
 			string v;
-			foreach(XmlNode mapping in doc.DocumentElement.ChildNodes)
+			foreach(XmlNode mapping in doc.DocumentElement.SelectNodes("*"))
 			{
-				// Every child node must carry both key and value attributes, and a duplicate key
+				// Every child element must carry both key and value attributes, and a duplicate key
 				// makes Add throw, so one bad entry aborts the whole load.
 				k = mapping.Attributes["key"].InnerText;
 				v = mapping.Attributes["value"].InnerText;

@@ -15,9 +15,9 @@ namespace Soldatec.Configuration
             doc.Load(fileName);
             var docElem = doc.DocumentElement;
 
-            // Every child node must carry "key" and "value" attributes; a comment or text node, or
-            // a missing attribute, throws NullReferenceException.
-            foreach (XmlNode node in docElem.ChildNodes)
+            // Every child element must carry "key" and "value" attributes; comments are skipped, and
+            // a missing attribute throws NullReferenceException.
+            foreach (XmlNode node in docElem.SelectNodes("*"))
             {
                 var key = node.Attributes["key"].InnerText;
                 var value = node.Attributes["value"].InnerText;
