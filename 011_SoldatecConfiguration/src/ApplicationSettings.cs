@@ -56,7 +56,7 @@ namespace Soldatec.Configuration
 			}
 		}
 
-		private static string hostName = null;
+		private static volatile string hostName = null;
 		private static string appIp = null;
 
 		/*
@@ -143,17 +143,18 @@ namespace Soldatec.Configuration
 			}
 		}
 		/// <summary>
-		/// The lookup runs only once, when hostName is still null; later calls reuse the cached
-		/// values. Nothing guards concurrent first calls, so two threads may both resolve.
+		/// The lookup runs while hostName is still null, which it stays until a lookup succeeds; later
+		/// calls reuse the cached values. Nothing guards concurrent first calls, so two threads may
+		/// both resolve.
 		/// </summary>
 		private static void SetHostNameAndAppIp()
 		{
 			if (hostName == null)
 			{
-				hostName = Dns.GetHostName();
-				IPHostEntry ipEntry = Dns.GetHostEntry(hostName);
+				string namn = Dns.GetHostName();
+				IPHostEntry ipEntry = Dns.GetHostEntry(namn);
 				// Only the first IPv4 address is kept; with none, appIp stays null while hostName
-				// is already set, so no later call retries.
+				// is set, so no later call retries.
 				foreach (IPAddress addr in ipEntry.AddressList)
 				{
 					if (addr.AddressFamily ==  AddressFamily.InterNetwork)
@@ -162,6 +163,7 @@ namespace Soldatec.Configuration
 						break;
 					}
 				}
+				hostName = namn;
 			}
 		}
 	}

@@ -12,7 +12,7 @@ namespace Soldatec.Configuration
     /// </summary>
     public static class ApplicationSettings
     {
-        private static string hostName;
+        private static volatile string hostName;
         private static string appIp;
 
         public static string SectionName
@@ -91,8 +91,8 @@ namespace Soldatec.Configuration
         }
 
         /// <summary>
-        /// Runs only once, because hostName is set before the lookup; if no IPv4 address is found,
-        /// appIp stays null for good.
+        /// Runs until a lookup succeeds, because hostName is set only after it, so no caller sees the
+        /// name before the address; if no IPv4 address is found, appIp stays null for good.
         /// </summary>
         private static void SetHostNameAndAppIp()
         {
@@ -102,8 +102,8 @@ namespace Soldatec.Configuration
 				return;
 			}
 
-            hostName = Dns.GetHostName();
-            var addresses = Dns.GetHostEntry(hostName).AddressList;
+            var name = Dns.GetHostName();
+            var addresses = Dns.GetHostEntry(name).AddressList;
 
             foreach (var ip in addresses)
             {
@@ -112,9 +112,11 @@ namespace Soldatec.Configuration
                 {
                     appIp = ip.ToString();
 
-                    return;
+                    break;
                 }
             }
+
+            hostName = name;
         }
 
         public static string HostName
