@@ -957,21 +957,18 @@ namespace Soldatec.Kram.Arbetslogg
                 }
                 if (flfslogg.AntalTeckenanalysfel > 0)
                 {
-                    // Here "Fel:" is itself passed as an error, so it takes number 1 and adds to
-                    // totaltAntalFel. The file and row errors below it are written as plain lines
-                    // and do not count.
-                    SkrivIndenterat(2, "Fel:", true);
+                    SkrivIndenterat(2, "Fel:");
                 }
                 foreach (string fil in flfslogg.Teckenanalysfilfel)
                 {
-                    SkrivIndenterat(3, fil);
+                    SkrivIndenterat(3, fil, true);
                 }
                 foreach (Feltyplogg ftyp in flfslogg.TeckenanalysRadfel)
                 {
                     SkrivIndenterat(3, $"Typ av fel: {ftyp.Feltyp}  Antal: {ftyp.Antal}");
                     foreach (Radlogg rad in ftyp.Radlogg)
                     {
-                        SkrivIndenterat(4, SkapaMeddelande(rad.Radnr, rad.Kolumn, rad.Posttypsnamn, rad.Beskrivning));
+                        SkrivIndenterat(4, SkapaMeddelande(rad.Radnr, rad.Kolumn, rad.Posttypsnamn, rad.Beskrivning), true);
                     }
                 }
                 if (flfslogg.Teckenfel.Count > 0)
@@ -1048,8 +1045,8 @@ namespace Soldatec.Kram.Arbetslogg
                     SkrivIndenterat(3, $"Typ av fel: {ftyp.Feltyp}  Antal: {ftyp.Antal}");
                     foreach (Radlogg rad in ftyp.Radlogg)
                     {
-                        // In the health check every row error is numbered and counted, unlike in
-                        // the character analysis above.
+                        // Every row error is numbered and counted, as in the character analysis
+                        // above.
                         SkrivIndenterat(4, SkapaMeddelande(rad.Radnr, rad.Kolumn, rad.Posttypsnamn, rad.Beskrivning), true);
                     }
                 }
