@@ -30,7 +30,16 @@ namespace Soldatec.Kram.DatabaseImport
                 SqlConnection conn = new SqlConnection(connectionString);
                 cmd.Connection = conn;
                 conn.Open();
-                return cmd.ExecuteReader(System.Data.CommandBehavior.CloseConnection);
+                try
+                {
+                    return cmd.ExecuteReader(System.Data.CommandBehavior.CloseConnection);
+                }
+                catch
+                {
+                    // Without a reader nothing else would close the opened connection.
+                    conn.Dispose();
+                    throw;
+                }
             }
         }
 
