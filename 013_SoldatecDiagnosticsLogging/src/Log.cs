@@ -43,7 +43,7 @@ namespace Soldatec.Diagnostics.Logging
             if (_flushTimer == null)
             {
                 // System.Timers.Timer raises Elapsed on a thread pool thread, so Flush can run
-                // concurrently with writes and with AddWriterToFlush.
+                // concurrently with writes; the writer list is locked against AddWriterToFlush.
                 _flushTimer = new Timer(LogFlushInterval);
                 _flushTimer.Elapsed += DoFlush;
                 _flushTimer.AutoReset = true;
@@ -97,23 +97,32 @@ namespace Soldatec.Diagnostics.Logging
         {
             Trace.Flush();
 
-            if (_writersToFlush.Any())
+            lock (_writersToFlush)
             {
-                foreach (StreamWriter writer in _writersToFlush)
+                if (_writersToFlush.Any())
                 {
-                    writer.Flush();
+                    foreach (StreamWriter writer in _writersToFlush)
+                    {
+                        writer.Flush();
+                    }
                 }
             }
         }
 
         public static void AddWriterToFlush(StreamWriter writer)
         {
-            _writersToFlush.Add(writer);
+            lock (_writersToFlush)
+            {
+                _writersToFlush.Add(writer);
+            }
         }
 
         public static void RemoveWriterToFlush(StreamWriter writer)
         {
-            _writersToFlush.Remove(writer);
+            lock (_writersToFlush)
+            {
+                _writersToFlush.Remove(writer);
+            }
             // Flushes once more after removal so the writer's buffered text is written before the
             // caller disposes it.
             writer.Flush();
