@@ -34,20 +34,7 @@ namespace Kontroll.Tests
                 string upptagen = Kopia("lika.txt");
                 bool visad = false;
                 using (new FileStream(upptagen, FileMode.Open, FileAccess.Read, FileShare.None))
-                using (var timer = new Timer { Interval = 200 })
-                {
-                    timer.Tick += (s, e) =>
-                    {
-                        Form dialog = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Namespace == "System.Windows.Forms");
-                        if (dialog == null)
-                            return;
-                        timer.Stop();
-                        visad = true;
-                        dialog.Close();
-                    };
-                    timer.Start();
-                    Assert.Null(uc.HittaFaltavskiljare(upptagen));
-                }
+                    MedDialog(dialog => { visad = true; dialog.Close(); }, () => Assert.Null(uc.HittaFaltavskiljare(upptagen)));
                 Assert.True(visad);
 
                 // picked with "..." as a user does: a file without separator after one with
@@ -60,6 +47,19 @@ namespace Kontroll.Tests
 
         private static void Valj(Control uc, string fil)
         {
+            MedDialog(dialog =>
+            {
+                var alla = new List<Control> { dialog };
+                for (int i = 0; i < alla.Count; i++)
+                    alla.AddRange(alla[i].Controls.Cast<Control>());
+                alla.OfType<ComboBox>().First(c => c.DropDownStyle == ComboBoxStyle.DropDown).Text = fil;
+                alla.OfType<Button>().First(b => b.Text == "Open").PerformClick();
+            }, () => uc.GetType().GetMethod("btnHamtaFil_Click", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(uc, new object[] { null, EventArgs.Empty }));
+        }
+
+        // Runs handling while a timer answers the first dialog that it opens.
+        private static void MedDialog(Action<Form> iDialogen, Action handling)
+        {
             using (var timer = new Timer { Interval = 200 })
             {
                 timer.Tick += (s, e) =>
@@ -68,14 +68,10 @@ namespace Kontroll.Tests
                     if (dialog == null)
                         return;
                     timer.Stop();
-                    var alla = new List<Control> { dialog };
-                    for (int i = 0; i < alla.Count; i++)
-                        alla.AddRange(alla[i].Controls.Cast<Control>());
-                    alla.OfType<ComboBox>().First(c => c.DropDownStyle == ComboBoxStyle.DropDown).Text = fil;
-                    alla.OfType<Button>().First(b => b.Text == "Open").PerformClick();
+                    iDialogen(dialog);
                 };
                 timer.Start();
-                uc.GetType().GetMethod("btnHamtaFil_Click", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(uc, new object[] { null, EventArgs.Empty });
+                handling();
             }
         }
 
