@@ -292,7 +292,7 @@ namespace Kontroll.Tests
                 Set(form, "pbTextBox", Data("saknas.xls"));
                 Assert.Equal("Kan inte hitta Excelfilen!\r\n", show(Data("kunder.txt")));
                 Set(form, "pbTextBox", Data("kunder.txt"));
-                Assert.Equal("Filen saknar tre blad. Den ska innehålla bladen 'Allmänt', 'Filer' och 'Postbeskrivning'.", show(Data("kunder.txt")));
+                Assert.StartsWith("Excelfilen kunde inte läsas: Invalid file", show(Data("kunder.txt")));
                 Set(form, "pbTextBox", Data("postbeskrivning.xls"));
                 Assert.Equal("Filnamnet VARLEN.TXT finns inte i postbeskrivningen.", show(Data("varlen.txt")));
                 Set(form, "chooseLineTextBox", "1");

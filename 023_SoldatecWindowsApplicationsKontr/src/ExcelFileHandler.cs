@@ -33,8 +33,9 @@ namespace Soldatec.Windows.Applications.Kontrollverktyg.Presentation
 			/// <returns></returns>
 			public bool ReadExcelFile(string pbPath, ref string errorMessage, ref string[] sheets)
 			{
-				// GetSheets swallows every exception and leaves sheets unchanged, so a read
-				// failure only shows here as sheets still being null.
+				// GetSheets catches every exception, leaves sheets unchanged and gives the
+				// exception's message in errorMessage, so a read failure shows here as sheets
+				// still being null.
 				GetSheets(pbPath, ref sheets, ref errorMessage);		
 	
 				if (sheets != null)
@@ -52,7 +53,7 @@ namespace Soldatec.Windows.Applications.Kontrollverktyg.Presentation
 				{
 					// Reached only when no sheet names could be read at all, not when the file
 					// merely has fewer than three sheets.
-					errorMessage = "Filen saknar tre blad. Den ska innehålla bladen 'Allmänt', 'Filer' och 'Postbeskrivning'.";
+					errorMessage = "Excelfilen kunde inte läsas: " + errorMessage;
 
 					return false;
 				}
@@ -60,7 +61,7 @@ namespace Soldatec.Windows.Applications.Kontrollverktyg.Presentation
 
 			/// <summary>
 			/// The boolean result is ignored by the caller; failure is signalled through sheets
-			/// staying as it was.
+			/// staying as it was, with the exception's message in errorMessage.
 			/// </summary>
 			private bool GetSheets(String excelFile, ref string[] sheets, ref string errorMessage)
 			{
@@ -71,8 +72,9 @@ namespace Soldatec.Windows.Applications.Kontrollverktyg.Presentation
 					sheets = this.excelReader.GetExcelSheetNames();
 					return true;
 				}
-				catch (Exception)
+				catch (Exception ex)
 				{
+					errorMessage = ex.Message;
 					return false;
 				}
 
