@@ -13,16 +13,13 @@ namespace Soldatec.Configuration
         public static NameValueCollection SafeConfigSection(string configSection)
         {
             // Returns null when the section is missing or is not a NameValueCollection.
-            var section = ConfigurationManager.GetSection(configSection) as NameValueCollection;
-            return section;
+            return ConfigurationManager.GetSection(configSection) as NameValueCollection;
         }
 
         public static ConfigurationSection GetSection(string configSection)
         {
             // Returns null if the section is missing or is a key/value section.
-            var section = ConfigurationManager.GetSection(configSection) as ConfigurationSection;
-            
-            return section;
+            return ConfigurationManager.GetSection(configSection) as ConfigurationSection;
         }
 
         public static string GetString(string configSection, string configKey)
