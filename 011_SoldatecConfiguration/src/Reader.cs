@@ -57,8 +57,7 @@ namespace Soldatec.Configuration
 				{
 					// A missing key gives null, and int.Parse then throws, which lands in the
 					// catch below and yields the default, as does any non-numeric text.
-					int retVal = int.Parse(sectionValues[configKey]);
-					return retVal;
+					return int.Parse(sectionValues[configKey]);
 				}
 				catch	
 				{
@@ -83,8 +82,7 @@ namespace Soldatec.Configuration
 					// bool.Parse takes only "True" or "False" in any letter case, with surrounding
 					// spaces allowed; anything else, including a missing key, falls back to the
 					// default.
-					bool retVal = bool.Parse(sectionValues[configKey]);
-					return retVal;
+					return bool.Parse(sectionValues[configKey]);
 				}
 				catch	
 				{
