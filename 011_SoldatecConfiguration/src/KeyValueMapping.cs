@@ -9,15 +9,15 @@ namespace Soldatec.Configuration
 			KeyValueMapping map = new KeyValueMapping();
 			XmlDocument doc = new XmlDocument();
 			doc.Load(fileName);
-			string k;
-			string v;
+			string key;
+			string value;
 			foreach(XmlNode mapping in doc.DocumentElement.SelectNodes("*"))
 			{
 				// Every child element must carry both key and value attributes, and a duplicate key
 				// makes Add throw, so one bad entry aborts the whole load.
-				k = mapping.Attributes["key"].InnerText;
-				v = mapping.Attributes["value"].InnerText;
-				map.Add(k,v);
+				key = mapping.Attributes["key"].InnerText;
+				value = mapping.Attributes["value"].InnerText;
+				map.Add(key,value);
 			}
 			return map;
 		}
