@@ -128,15 +128,15 @@ namespace Soldatec.Xml {
 		}
 
 		public long? GetLong(XmlNode parentNode, string xpath, bool isMandatory, string parentID) {
-			string s = GetString(parentNode, xpath, isMandatory, parentID);
-			if (s == null)
+			string xmlValue = GetString(parentNode, xpath, isMandatory, parentID);
+			if (xmlValue == null)
 				return null;
 
-			long n = long.MinValue;
-			if (!long.TryParse(s, out n))
-				AddError(parentID, parentNode.Name + "/" + xpath + " är inte ett giltigt heltal '" + s + "'");
+			long value = long.MinValue;
+			if (!long.TryParse(xmlValue, out value))
+				AddError(parentID, parentNode.Name + "/" + xpath + " är inte ett giltigt heltal '" + xmlValue + "'");
 
-			return n;
+			return value;
 		}
 
 		public int? GetInt(XmlNode parentNode, string xpath) {
@@ -148,16 +148,16 @@ namespace Soldatec.Xml {
 		}
 
 		public int? GetInt(XmlNode parentNode, string xpath, bool isMandatory, string parentID) {
-			string s = GetString(parentNode, xpath, isMandatory, parentID);
-			if (s == null)
+			string xmlValue = GetString(parentNode, xpath, isMandatory, parentID);
+			if (xmlValue == null)
 				return null;
 
-			int n = int.MinValue;
-			if (!int.TryParse(s, out n)) {
-				AddError(parentID, parentNode.Name + "/" + xpath + " är inte ett giltigt heltal '" + s + "'");
+			int value = int.MinValue;
+			if (!int.TryParse(xmlValue, out value)) {
+				AddError(parentID, parentNode.Name + "/" + xpath + " är inte ett giltigt heltal '" + xmlValue + "'");
 				return null;
 			}
-			return n;
+			return value;
 		}
 
 		public DateTime? GetDateTime(XmlNode parentNode, string xpath) {
@@ -169,15 +169,15 @@ namespace Soldatec.Xml {
 		}
 
 		public DateTime? GetDateTime(XmlNode parentNode, string xpath, bool isMandatory, string parentID) {
-			var s = GetString(parentNode, xpath, isMandatory, parentID);
-			if (s == null || s == "")
+			var xmlValue = GetString(parentNode, xpath, isMandatory, parentID);
+			if (xmlValue == null || xmlValue == "")
 				return null;
 
-			var d = DateTime.MinValue;
-			if (!DateTime.TryParse(s, Culture, DateTimeStyles.AssumeLocal, out d))
-				AddError(parentID, parentNode.Name + "/" + xpath + " har ogiltigt datumformat '" + s + "'");
+			var value = DateTime.MinValue;
+			if (!DateTime.TryParse(xmlValue, Culture, DateTimeStyles.AssumeLocal, out value))
+				AddError(parentID, parentNode.Name + "/" + xpath + " har ogiltigt datumformat '" + xmlValue + "'");
 
-			return d;
+			return value;
 		}
 
 		public XmlNode GetMandatoryNode(XmlNode parentNode, string xpath) {
