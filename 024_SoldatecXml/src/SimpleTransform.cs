@@ -41,9 +41,9 @@ namespace Soldatec.Xml
       {
         settings.ConformanceLevel = ConformanceLevel.Fragment;
       }
-      XmlWriter x = XmlWriter.Create(result, settings);
+      XmlWriter writer = XmlWriter.Create(result, settings);
 
-      transformation.Transform(myXPathDoc, x);
+      transformation.Transform(myXPathDoc, writer);
       // The writer is never flushed or closed here, so any output it still buffers is not in the
       // returned text.
       return result.ToString();
