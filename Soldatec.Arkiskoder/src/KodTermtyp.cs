@@ -164,31 +164,31 @@ public static class KodTermtyp
     /// Returns the Swedish definite singular name for a topography term type. Non-topographic
     /// types, 999 and unknown codes give an empty string, never null.
     /// </summary>
-    public static string GetSingular(int auktoritetTyp)
+    public static string GetSingular(int termTyp)
     {
-        switch (auktoritetTyp)
+        switch (termTyp)
         {
-            case (int)KodTermtyp.TopografiLand: return "landet";
-            case (int)KodTermtyp.TopografiLan: return "länet";
-            case (int)KodTermtyp.TopografiFogderiStad: return "fögderiet / staden";
-            case (int)KodTermtyp.TopografiSockenForsamling: return "socknen / församlingen";
-            case (int)KodTermtyp.TopografiKommunStadKoping: return "kommunen / staden / köpingen";
-            case (int)KodTermtyp.TopografiStift: return "stiftet";
-            case (int)KodTermtyp.TopografiKontrakt: return "kontraktet";
-            case (int)KodTermtyp.TopografiPastorat: return "pastoratet";
-            case (int)KodTermtyp.TopografiHovratt: return "hovrätten";
-            case (int)KodTermtyp.TopografiDomsagaRadhustratt: return "domsagan / rådhusrätten";
-            case (int)KodTermtyp.TopografiHaradStadSkeppslag: return "häraden / staden / skeppslaget";
-            case (int)KodTermtyp.TopografiTingsratt: return "tingsrätten";
-            case (int)KodTermtyp.TopografiMilitarIndelning: return "den militära indelningen";
-            case (int)KodTermtyp.TopografiOrtnamn: return "ortnamnet";
-            case (int)KodTermtyp.TopografiLandskap: return "landskapet";
-            case (int)KodTermtyp.TopografiFolkland: return "folklandet";
-            case (int)KodTermtyp.TopografiBebyggelseenhet: return "bebyggelseenheten";
-            case (int)KodTermtyp.TopografiSockendelSkate: return "sockendelen / skaten";
-            case (int)KodTermtyp.Inskrivningsmyndighet2001_2008: return "IM-kontoret 2001-2008";
-            case (int)KodTermtyp.Inskrivningsmyndighet1971_2001: return "IM-kontoret 1971-2001";
-            case (int)KodTermtyp.TopografiAmnesordTopografiArkis1: return "ämnesordet topografi Arkis 1";
+            case KodTermtyp.TopografiLand: return "landet";
+            case KodTermtyp.TopografiLan: return "länet";
+            case KodTermtyp.TopografiFogderiStad: return "fögderiet / staden";
+            case KodTermtyp.TopografiSockenForsamling: return "socknen / församlingen";
+            case KodTermtyp.TopografiKommunStadKoping: return "kommunen / staden / köpingen";
+            case KodTermtyp.TopografiStift: return "stiftet";
+            case KodTermtyp.TopografiKontrakt: return "kontraktet";
+            case KodTermtyp.TopografiPastorat: return "pastoratet";
+            case KodTermtyp.TopografiHovratt: return "hovrätten";
+            case KodTermtyp.TopografiDomsagaRadhustratt: return "domsagan / rådhusrätten";
+            case KodTermtyp.TopografiHaradStadSkeppslag: return "häraden / staden / skeppslaget";
+            case KodTermtyp.TopografiTingsratt: return "tingsrätten";
+            case KodTermtyp.TopografiMilitarIndelning: return "den militära indelningen";
+            case KodTermtyp.TopografiOrtnamn: return "ortnamnet";
+            case KodTermtyp.TopografiLandskap: return "landskapet";
+            case KodTermtyp.TopografiFolkland: return "folklandet";
+            case KodTermtyp.TopografiBebyggelseenhet: return "bebyggelseenheten";
+            case KodTermtyp.TopografiSockendelSkate: return "sockendelen / skaten";
+            case KodTermtyp.Inskrivningsmyndighet2001_2008: return "IM-kontoret 2001-2008";
+            case KodTermtyp.Inskrivningsmyndighet1971_2001: return "IM-kontoret 1971-2001";
+            case KodTermtyp.TopografiAmnesordTopografiArkis1: return "ämnesordet topografi Arkis 1";
             default: return string.Empty;
         }
     }
