@@ -17,7 +17,7 @@ namespace Soldatec.Arkiskoder
                 {
                     {
                         "Person (släkt)",
-                        3
+                        KodHuvudkategori.PersonSlaktSamlare
                     }
                 }
             }

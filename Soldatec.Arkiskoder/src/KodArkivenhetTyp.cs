@@ -46,24 +46,24 @@ namespace Soldatec.Arkiskoder
         {
             switch (arkivenhetTyp)
             {
-                case 1: return "Arkiv";
-                case 2: return "Serier";
-                case 3: return "Dossier-akter";
-                case 4: return "Dokument";
-                case 5: return "Volymer";
-                case 6: return "Kartor / ritningar";
-                case 7: return "Mikrofilmer";
-                case 8: return "Mikrofilmkopior";
-                case 9: return "ADB-upptagningar (filer)";
-                case 10: return "Filkopior";
-                case 11: return "ADB-upptagningar (bildfiler)";
-                case 12: return "Bildfilskopior";
-                case 13: return "Databärare för ADB";
-                case 14: return "Fotografier";
-                case 15: return "Ljudupptagningar";
-                case 16: return "Video / spelfilmer";
-                case 17: return "Komponenter";
-                case 999: return "Alla arkivenhetstyper";
+                case Arkiv: return "Arkiv";
+                case Serie: return "Serier";
+                case DossierAkt: return "Dossier-akter";
+                case Dokument: return "Dokument";
+                case Volym: return "Volymer";
+                case Karta: return "Kartor / ritningar";
+                case Mikrofilm: return "Mikrofilmer";
+                case Mikrofilmskopia: return "Mikrofilmkopior";
+                case AdbUpptagningFil: return "ADB-upptagningar (filer)";
+                case Filkopia: return "Filkopior";
+                case AdbUpptagningBildfil: return "ADB-upptagningar (bildfiler)";
+                case Bildfilskopia: return "Bildfilskopior";
+                case DatabarareForAdb: return "Databärare för ADB";
+                case Fotografi: return "Fotografier";
+                case Ljudupptagning: return "Ljudupptagningar";
+                case RörligBild: return "Video / spelfilmer";
+                case Komponent: return "Komponenter";
+                case Alla: return "Alla arkivenhetstyper";
                 default: return string.Empty;
             }
         }
@@ -76,24 +76,24 @@ namespace Soldatec.Arkiskoder
         {
             switch (arkivenhetTyp)
             {
-                case 1: return "arkivet";
-                case 2: return "serien";
-                case 3: return "dossier-akten";
-                case 4: return "dokumentet";
-                case 5: return "volymen";
-                case 6: return "kartan / ritningen";
-                case 7: return "mikrofilmen";
-                case 8: return "mikrofilmkopian";
-                case 9: return "ADB-upptagningen (fil)";
-                case 10: return "filkopian";
-                case 11: return "ADB-upptagningen (bildfil)";
-                case 12: return "bildfilskopian";
-                case 13: return "databäraren för ADB";
-                case 14: return "fotografiet";
-                case 15: return "ljudupptagningen";
-                case 16: return "videon / spelfilmen";
-                case 17: return "komponenten";
-                case 999: return "alla arkivenhetstyper";
+                case Arkiv: return "arkivet";
+                case Serie: return "serien";
+                case DossierAkt: return "dossier-akten";
+                case Dokument: return "dokumentet";
+                case Volym: return "volymen";
+                case Karta: return "kartan / ritningen";
+                case Mikrofilm: return "mikrofilmen";
+                case Mikrofilmskopia: return "mikrofilmkopian";
+                case AdbUpptagningFil: return "ADB-upptagningen (fil)";
+                case Filkopia: return "filkopian";
+                case AdbUpptagningBildfil: return "ADB-upptagningen (bildfil)";
+                case Bildfilskopia: return "bildfilskopian";
+                case DatabarareForAdb: return "databäraren för ADB";
+                case Fotografi: return "fotografiet";
+                case Ljudupptagning: return "ljudupptagningen";
+                case RörligBild: return "videon / spelfilmen";
+                case Komponent: return "komponenten";
+                case Alla: return "alla arkivenhetstyper";
                 default: return string.Empty;
             }
         }
@@ -104,24 +104,24 @@ namespace Soldatec.Arkiskoder
         {
             switch (arkivenhetTyp)
             {
-                case 1: return "Fonds";
-                case 2: return "Series";
-                case 3: return "File";
-                case 4: return "Item";
-                case 5: return "Box";
-                case 6: return "Map/plan/drawing";
-                case 7: return "Microfilm";
-                case 8: return "Microfilm copy";
-                case 9: return "Computer file";
-                case 10: return "File copy";
-                case 11: return "Image file";
-                case 12: return "Image file copy";
-                case 13: return "Data carrier";
-                case 14: return "Photograph";
-                case 15: return "Recorded sound";
-                case 16: return "Video/film";
-                case 17: return "Component";
-                case 999: return "All types";
+                case Arkiv: return "Fonds";
+                case Serie: return "Series";
+                case DossierAkt: return "File";
+                case Dokument: return "Item";
+                case Volym: return "Box";
+                case Karta: return "Map/plan/drawing";
+                case Mikrofilm: return "Microfilm";
+                case Mikrofilmskopia: return "Microfilm copy";
+                case AdbUpptagningFil: return "Computer file";
+                case Filkopia: return "File copy";
+                case AdbUpptagningBildfil: return "Image file";
+                case Bildfilskopia: return "Image file copy";
+                case DatabarareForAdb: return "Data carrier";
+                case Fotografi: return "Photograph";
+                case Ljudupptagning: return "Recorded sound";
+                case RörligBild: return "Video/film";
+                case Komponent: return "Component";
+                case Alla: return "All types";
                 default: return string.Empty;
             }
         }
@@ -135,23 +135,23 @@ namespace Soldatec.Arkiskoder
         {
             switch (arkivenhetTyp)
             {
-                case 1: return "Arkiv32.gif";
-                case 2: return "Serie32.gif";
-                case 3: return "Akt32.gif";
-                case 4: return "Dokument32.gif";
-                case 5: return "Volym32.gif";
-                case 6: return "Karta32.gif";
-                case 7: return "Mikrofilm32.gif";
-                case 8: return "Mikrofilm32.gif";
-                case 9: return "Fil32.gif";
-                case 10: return "Fil32.gif";
-                case 11: return "Bildfil32.gif";
-                case 12: return "Bildfil32.gif";
-                case 13: return "Databärare32.gif";
-                case 14: return "Foto32.gif";
-                case 15: return "Ljud32.gif";
-                case 16: return "Video32.gif";
-                case 17: return "Dokument32.gif";
+                case Arkiv: return "Arkiv32.gif";
+                case Serie: return "Serie32.gif";
+                case DossierAkt: return "Akt32.gif";
+                case Dokument: return "Dokument32.gif";
+                case Volym: return "Volym32.gif";
+                case Karta: return "Karta32.gif";
+                case Mikrofilm: return "Mikrofilm32.gif";
+                case Mikrofilmskopia: return "Mikrofilm32.gif";
+                case AdbUpptagningFil: return "Fil32.gif";
+                case Filkopia: return "Fil32.gif";
+                case AdbUpptagningBildfil: return "Bildfil32.gif";
+                case Bildfilskopia: return "Bildfil32.gif";
+                case DatabarareForAdb: return "Databärare32.gif";
+                case Fotografi: return "Foto32.gif";
+                case Ljudupptagning: return "Ljud32.gif";
+                case RörligBild: return "Video32.gif";
+                case Komponent: return "Dokument32.gif";
                 default: return "Dokument32.gif";
             }
         }
@@ -164,23 +164,23 @@ namespace Soldatec.Arkiskoder
         {
             switch (arkivenhetTyp)
             {
-                case 1: return "Arkiv16.gif";
-                case 2: return "Serie16.gif";
-                case 3: return "Akt16.gif";
-                case 4: return "Dokument16.gif";
-                case 5: return "Volym16.gif";
-                case 6: return "Karta16.gif";
-                case 7: return "Mikrofilm16.gif";
-                case 8: return "Mikrofilm16.gif";
-                case 9: return "Fil16.gif";
-                case 10: return "Fil16.gif";
-                case 11: return "Bildfil16.gif";
-                case 12: return "Bildfil16.gif";
-                case 13: return "Databärare16.gif";
-                case 14: return "Foto16.gif";
-                case 15: return "Ljud16.gif";
-                case 16: return "Video16.gif";
-                case 17: return "Dokument16.gif";
+                case Arkiv: return "Arkiv16.gif";
+                case Serie: return "Serie16.gif";
+                case DossierAkt: return "Akt16.gif";
+                case Dokument: return "Dokument16.gif";
+                case Volym: return "Volym16.gif";
+                case Karta: return "Karta16.gif";
+                case Mikrofilm: return "Mikrofilm16.gif";
+                case Mikrofilmskopia: return "Mikrofilm16.gif";
+                case AdbUpptagningFil: return "Fil16.gif";
+                case Filkopia: return "Fil16.gif";
+                case AdbUpptagningBildfil: return "Bildfil16.gif";
+                case Bildfilskopia: return "Bildfil16.gif";
+                case DatabarareForAdb: return "Databärare16.gif";
+                case Fotografi: return "Foto16.gif";
+                case Ljudupptagning: return "Ljud16.gif";
+                case RörligBild: return "Video16.gif";
+                case Komponent: return "Dokument16.gif";
                 default: return "Dokument16.gif";
             }
         }

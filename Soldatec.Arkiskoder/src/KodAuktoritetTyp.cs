@@ -49,26 +49,26 @@ namespace Soldatec.Arkiskoder
         {
             switch (auktoritetTyp)
             {
-                case 1: return "myndigheten";
-                case 2: return "myndigheten";
-                case 3: return "arkivinstitutionen";
-                case 4: return "enheten inom myndigheten";
-                case 5: return "enheten inom myndigheten";
+                case MyndighetUpphord: return "myndigheten";
+                case Myndighet: return "myndigheten";
+                case Arkivinstitution: return "arkivinstitutionen";
+                case EnhetInomMyndighetUpphord: return "enheten inom myndigheten";
+                case EnhetInomMyndighet: return "enheten inom myndigheten";
 
-                case 6: return "depån";
+                case Depa: return "depån";
 
-                case 7: return "organisationen";
-                case 8: return "organisationen";
-                case 9: return "den organisatoriska enheten";
-                case 10: return "den organisatoriska enheten";
-                case 11: return "personen";
-                case 12: return "personen";
-                case 13: return "familjen";
-                case 14: return "systemauktoriteten";
-                case 15: return "kongressen";
-                case 16: return "organet med offentligt uppdrag";
-                case 17: return "organet med offentligt uppdrag";
-                case 902: return "den lokala upphovsmannen (Kartia)";
+                case OrganisationUpphord: return "organisationen";
+                case Organisation: return "organisationen";
+                case OrganisatoriskEnhetUpphord: return "den organisatoriska enheten";
+                case OrganisatoriskEnhet: return "den organisatoriska enheten";
+                case Person: return "personen";
+                case PersonOidentifierad: return "personen";
+                case Familj: return "familjen";
+                case Systemauktoritet: return "systemauktoriteten";
+                case Kongress: return "kongressen";
+                case OrganMedOffentligtUppdragUpphord: return "organet med offentligt uppdrag";
+                case OrganMedOffentligtUppdrag: return "organet med offentligt uppdrag";
+                case LokalUpphovsmanKartia: return "den lokala upphovsmannen (Kartia)";
                 default: return string.Empty;
             }
         }
