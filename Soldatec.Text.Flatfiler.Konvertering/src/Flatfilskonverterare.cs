@@ -196,11 +196,11 @@ public class Flatfilskonverterare
         }
     }
 
-    private void TilldelaRattAntalPosterOchPostlangd(AktuellFilInfo aktuellFileStream)
+    private void TilldelaRattAntalPosterOchPostlangd(AktuellFilInfo aktuellFilInfo)
     {
-        Flatfil fil = konverteratPaket.FindFlatfilByFilnamn(aktuellFileStream.Filnamn);
-        fil.AntalPoster = aktuellFileStream.AntalPoster;
-        fil.Storlek = aktuellFileStream.FileStream.Length;
+        Flatfil fil = konverteratPaket.FindFlatfilByFilnamn(aktuellFilInfo.Filnamn);
+        fil.AntalPoster = aktuellFilInfo.AntalPoster;
+        fil.Storlek = aktuellFilInfo.FileStream.Length;
     }
 
     private GammalPosttyp HamtaPosttypOchLaddaAktuellPost(byte[] rad)
@@ -231,15 +231,15 @@ public class Flatfilskonverterare
 
     private void SkrivUtRad(byte[] rad, string filnamn, RepeterandeGrupp repGrupp)
     {
-        AktuellFilInfo fileStr;
-        if (!outputStreams.TryGetValue(filnamn, out AktuellFilInfo str))
+        AktuellFilInfo filInfo;
+        if (!outputStreams.TryGetValue(filnamn, out AktuellFilInfo befintligFilInfo))
         {
             string filnamnForPaket = System.IO.Path.Combine(OutputPath, filnamn);
-            fileStr = new AktuellFilInfo(filnamn)
+            filInfo = new AktuellFilInfo(filnamn)
             {
                 FileStream = System.IO.File.Open(filnamnForPaket, System.IO.FileMode.Create)
             };
-            outputStreams.Add(filnamn, fileStr);
+            outputStreams.Add(filnamn, filInfo);
 
             if (repGrupp != null)
             {
@@ -260,14 +260,14 @@ public class Flatfilskonverterare
         }
         else
         {
-            fileStr = str;
+            filInfo = befintligFilInfo;
         }
 
-        fileStr.AntalPoster++;
-        fileStr.Filstorlek += rad.Length;
+        filInfo.AntalPoster++;
+        filInfo.Filstorlek += rad.Length;
 
-        fileStr.FileStream.Write(rad, 0, rad.Length);
-        fileStr.FileStream.Write(aktuelltRadslut, 0, aktuelltRadslut.Length);
+        filInfo.FileStream.Write(rad, 0, rad.Length);
+        filInfo.FileStream.Write(aktuelltRadslut, 0, aktuelltRadslut.Length);
     }
 
     private void KonverteraRad(byte[] rad)
@@ -372,11 +372,11 @@ public class Flatfilskonverterare
                 // the row. Its width is the digit count of the file's record count. Example: 5000
                 // records gives width 4 and key "  12".
                 aktuellPost.Lopnummer++;
-                int postlangd = GetIntegerStringLength(
+                int lopnummerLangd = GetIntegerStringLength(
                     aktuellPosttyp.Flatfil.AntalPoster.GetValueOrDefault()
                 );
                 string lopnummer = string.Format(
-                    "{0," + postlangd.ToString() + "}",
+                    "{0," + lopnummerLangd.ToString() + "}",
                     aktuellPost.Lopnummer
                 );
                 aktuellPost.Primarnyckel = System.Text.Encoding.ASCII.GetBytes(lopnummer);
@@ -388,7 +388,7 @@ public class Flatfilskonverterare
 
                 // Counts bytes appended after the original data so DelaUppRepeterandeGrupper can
                 // exclude them when measuring a variable group.
-                antalGenTeckenIAktuellRad = postlangd;
+                antalGenTeckenIAktuellRad = lopnummerLangd;
             }
         }
 
@@ -437,11 +437,11 @@ public class Flatfilskonverterare
             if ((falt.IsPackatFalt && Konverteringsflaggor.PackadeFalt) || falt.IsFillerFalt)
             {
                 // Kopiera t.o.m. innan start på falt + Eventuellt fält som utkommenterats har kopiera med
-                int i = falt.Start.Value - 1 - packadRadPos;
+                int langdForeFaltet = falt.Start.Value - 1 - packadRadPos;
 
-                System.Array.Copy(packadRad, packadRadPos, nyRad, nyRadPos, i);
-                packadRadPos += i;
-                nyRadPos = nyRadPos + i;
+                System.Array.Copy(packadRad, packadRadPos, nyRad, nyRadPos, langdForeFaltet);
+                packadRadPos += langdForeFaltet;
+                nyRadPos = nyRadPos + langdForeFaltet;
 
                 byte[] nyttFalt;
 
@@ -628,7 +628,7 @@ public class Flatfilskonverterare
     /// </summary>
     private byte[] PackaUppPackedDecimal(byte[] packatFalt, int offset)
     {
-        string str = "";
+        string uppackatVarde = "";
 
         for (int i = 0; i < packatFalt.Length; i++)
         {
@@ -643,9 +643,9 @@ public class Flatfilskonverterare
                 );
             }
 
-            if (firstHalfByte > 0 || !string.IsNullOrEmpty(str))
+            if (firstHalfByte > 0 || !string.IsNullOrEmpty(uppackatVarde))
             {
-                str += firstHalfByte.ToString();
+                uppackatVarde += firstHalfByte.ToString();
             }
 
             if (i < packatFalt.Length - 1)
@@ -657,9 +657,9 @@ public class Flatfilskonverterare
                     );
                 }
 
-                if (!string.IsNullOrEmpty(str) || lastHalfByte > 0)
+                if (!string.IsNullOrEmpty(uppackatVarde) || lastHalfByte > 0)
                 {
-                    str += lastHalfByte.ToString();
+                    uppackatVarde += lastHalfByte.ToString();
                 }
             }
             else
@@ -673,18 +673,18 @@ public class Flatfilskonverterare
 
                 if (lastHalfByte == 11 || lastHalfByte == 13)
                 {
-                    str = "-" + str;
+                    uppackatVarde = "-" + uppackatVarde;
                 }
             }
         }
-        if (string.IsNullOrEmpty(str))
+        if (string.IsNullOrEmpty(uppackatVarde))
         {
-            str = "0";
+            uppackatVarde = "0";
         }
 
         // The result is right-aligned to twice the byte count, leaving room for digits plus sign.
         // Example: bytes 0x12 0x3D give "  -123".
-        string paddedStr = string.Format("{0," + (packatFalt.Length * 2).ToString() + "}", str);
+        string paddedStr = string.Format("{0," + (packatFalt.Length * 2).ToString() + "}", uppackatVarde);
         return System.Text.Encoding.ASCII.GetBytes(paddedStr);
     }
 
@@ -887,11 +887,11 @@ public class Flatfilskonverterare
                         // Output row layout is the owning record's key, then the repetition
                         // number, then the repetition data; this requires GenereraNycklar to have
                         // set Primarnyckel for this record.
-                        var newPrimaryKeyBytes = new byte[
+                        var repetitionsRad = new byte[
                             aktuellPost.Primarnyckel.Length + antalStallenFor0 + nyRepLangd
                         ];
                         byte[] aktuellPosttypPk = aktuellPost.Primarnyckel;
-                        aktuellPosttypPk.CopyTo(newPrimaryKeyBytes, 0);
+                        aktuellPosttypPk.CopyTo(repetitionsRad, 0);
 
                         repetitionCount++;
                         string repNummer = string.Format(
@@ -899,10 +899,10 @@ public class Flatfilskonverterare
                             repetitionCount
                         );
                         byte[] repNrBytes = System.Text.Encoding.ASCII.GetBytes(repNummer);
-                        repNrBytes.CopyTo(newPrimaryKeyBytes, aktuellPosttypPk.Length);
+                        repNrBytes.CopyTo(repetitionsRad, aktuellPosttypPk.Length);
 
                         repetitionsBytes.CopyTo(
-                            newPrimaryKeyBytes,
+                            repetitionsRad,
                             aktuellPosttypPk.Length + repNrBytes.Length
                         );
 
@@ -911,7 +911,7 @@ public class Flatfilskonverterare
                             Konverteringsflaggor.Ebcdic2Ascii,
                             repGrupp.Namn
                         );
-                        SkrivUtRad(newPrimaryKeyBytes, filnamn, repGrupp);
+                        SkrivUtRad(repetitionsRad, filnamn, repGrupp);
                     }
                 }
 
