@@ -423,9 +423,9 @@ namespace Soldatec.Text.Flatfiler.Konvertering
                     {
                         uppackatFalt = BlankaFillerFaltOchLogga(falt);
                     }
-                    Array.Copy(uppackatFalt, 0, output, destinationIndex, (int)uppackatFalt.Length);
+                    Array.Copy(uppackatFalt, 0, output, destinationIndex, uppackatFalt.Length);
                     sourceIndex = falt.Slut.Value;
-                    destinationIndex += (int)uppackatFalt.Length;
+                    destinationIndex += uppackatFalt.Length;
                 }
             }
             // Copies the bytes after the last converted field unchanged. Keys appended by
@@ -475,7 +475,7 @@ namespace Soldatec.Text.Flatfiler.Konvertering
             {
                 // radstartpos + Start is used only as the column in error messages. Inside
                 // repeating groups it holds the group's position.
-                uppackatFalt = PackaUppEnskiltFalt(falt.Datatyp, packatFalt, radensTeckenuppsattning, radstartpos + (int)falt.Start.Value);
+                uppackatFalt = PackaUppEnskiltFalt(falt.Datatyp, packatFalt, radensTeckenuppsattning, radstartpos + falt.Start.Value);
                 konvLoggPackatFalt.AntalUppackade += 1;
             }
             else
@@ -808,18 +808,18 @@ namespace Soldatec.Text.Flatfiler.Konvertering
                     
                     for (int i = 0; i < aktReps; i++)
                     {
-                        byte[] inganppar = new byte[langdPerGrupp];
+                        byte[] repetitionsbytes = new byte[langdPerGrupp];
                         int aktRadpostlangd = langdPerGrupp;
-                        Array.Copy(bytesForFaltet, langdPerGrupp * i, inganppar, 0, langdPerGrupp);
+                        Array.Copy(bytesForFaltet, langdPerGrupp * i, repetitionsbytes, 0, langdPerGrupp);
                         if (repGrupp.HarPackadeFalt || repGrupp.HarFillerFalt)
                         {
                             aktRadpostlangd = Konverteringsflaggor.PackadeFalt ? repGrupp.BeraknaNyGruppPostlangd(langdPerGrupp) : langdPerGrupp;
-                            inganppar = PackaUppFaltOchBlankaFiller(repGrupp.IngaendeFalt, inganppar, aktRadpostlangd, repGrupp.Start.Value + i * langdPerGrupp);
+                            repetitionsbytes = PackaUppFaltOchBlankaFiller(repGrupp.IngaendeFalt, repetitionsbytes, aktRadpostlangd, repGrupp.Start.Value + i * langdPerGrupp);
                         }
 
                         // Blank repeats are skipped, and antalFunna counts only the written ones.
                         // So the numbers stay 1, 2, 3... with no gaps.
-                        if (!IsArrayFylldMedBlankaTecken(inganppar))
+                        if (!IsArrayFylldMedBlankaTecken(repetitionsbytes))
                         {
                             // The repeat number is right-aligned to the digit count of the largest
                             // possible count, which keeps rows in one file the same width.
@@ -833,15 +833,15 @@ namespace Soldatec.Text.Flatfiler.Konvertering
                             // needs key generation to have run for this record type.
                             byte[] nyRad = new byte[aktuellPost.Primarnyckel.Length + lopnummerLangd + aktRadpostlangd];
 
-                            byte[] primaryKeyClone = aktuellPost.Primarnyckel;
-                            primaryKeyClone.CopyTo(nyRad, 0);
+                            byte[] primarnyckel = aktuellPost.Primarnyckel;
+                            primarnyckel.CopyTo(nyRad, 0);
                             antalFunna++;
                             
-                            var lopnummerAsStringFormat1 = string.Format("{0," + lopnummerLangd +"}", antalFunna);
-                            byte[] antalGenTecken = Encoding.ASCII.GetBytes(lopnummerAsStringFormat1);
-                            antalGenTecken.CopyTo(nyRad, primaryKeyClone.Length);
+                            var lopnummerAsStringFormat = string.Format("{0," + lopnummerLangd +"}", antalFunna);
+                            byte[] lopnummerBytes = Encoding.ASCII.GetBytes(lopnummerAsStringFormat);
+                            lopnummerBytes.CopyTo(nyRad, primarnyckel.Length);
 
-                            inganppar.CopyTo(nyRad, primaryKeyClone.Length + antalGenTecken.Length);
+                            repetitionsbytes.CopyTo(nyRad, primarnyckel.Length + lopnummerBytes.Length);
                             
                             string nyttFilnamn = aktuellPosttyp.FilnamnRepeterandeGrupp(Konverteringsflaggor.Posttypsuppdelning, Konverteringsflaggor.Ebcdic2Ascii, repGrupp.Namn);
                             SkrivUtRad(nyRad, nyttFilnamn, repGrupp);
