@@ -69,14 +69,14 @@ namespace Soldatec.Text.Flatfiler.Konvertering
                 // takes precedence.
                 file = new System.IO.StreamReader(filnamnSource, System.Text.Encoding.GetEncoding(1252), true);
                 wrfile = new System.IO.StreamWriter(filnamnDestnation, true, System.Text.Encoding.UTF8);
-                int intAntalTraffarTot = 0;
+                int radlangd = 0;
                 // Peek returns -1 only at the end of the stream, so every line, including an empty
                 // last one, is written.
                 while (file.Peek() >= 0)
                 {
                     rad = file.ReadLine();
-                    intAntalTraffarTot = rad.Length;
-                    Raden = new char[intAntalTraffarTot + 10];
+                    radlangd = rad.Length;
+                    Raden = new char[radlangd + 10];
                     string omvandladrad = ErsattaTecken(rad);
                     wrfile.WriteLine(omvandladrad);
                 }
