@@ -16,7 +16,7 @@ namespace Soldatec.Radar.Arkis.Client
       // Throws before any mapping, so a null package never yields a half-filled Arkispaket.
       ArgumentNullException.ThrowIfNull(paket);
 
-      var arkispaket = new Arkispaket
+      return new Arkispaket
       {
         BatchID = paket.BatchIDAktuell,
         Beskrivning = paket.Beskrivning,
@@ -29,7 +29,6 @@ namespace Soldatec.Radar.Arkis.Client
         AntalFiler = paket.AllaFiler.Count,
         Leveranstyp = paket.Leveranstyp
       };
-      return arkispaket;
     }
 
 

@@ -44,8 +44,7 @@ namespace Soldatec.Radar.Arkis.Client
             {
                 if (response.IsSuccessStatusCode)
                 {
-                    Anvandare anvandare = await response.Content.ReadAsAsync<Anvandare>().ConfigureAwait(false);
-                    return anvandare;
+                    return await response.Content.ReadAsAsync<Anvandare>().ConfigureAwait(false);
                 }
                 else
                 {
@@ -72,8 +71,7 @@ namespace Soldatec.Radar.Arkis.Client
             {
                 if (response.IsSuccessStatusCode)
                 {
-                    ProjektInfo projektInfo = await response.Content.ReadAsAsync<ProjektInfo>().ConfigureAwait(false);
-                    return projektInfo;
+                    return await response.Content.ReadAsAsync<ProjektInfo>().ConfigureAwait(false);
                 }
                 else
                 {
