@@ -73,8 +73,7 @@ namespace Soldatec.Windows.Applications.Kontrollramverk
             using var elArkGroup = GroupPrincipal.FindByIdentity(context, groupName) ?? throw new SecurityException("Hittar inte gruppen " + groupName);
             Log.Information("Group: " + elArkGroup.Name);
             Log.Information("Före IsMemberOf");
-            var isMemberOf = Principal.IsMemberOf(elArkGroup);
-            return isMemberOf;
+            return Principal.IsMemberOf(elArkGroup);
         }
         
         private static bool HämtaAnvändardataFrånArkis()

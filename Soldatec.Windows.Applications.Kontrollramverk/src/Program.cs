@@ -32,9 +32,7 @@ internal static class Program
 				// A false result means the folder structure under Constants.RootPath could not be
 				// created, and the message below tells the user how to point the paths at another
 				// disk.
-				var result = Engine.SkapakatalogstrukturMyndighet();
-
-				if (!result)
+				if (!Engine.SkapakatalogstrukturMyndighet())
 				{
 					MessageBox.Show("Det går inte att skapa " + Constants.RootPath + ". Kontrollera att disken finns. För att arbeta mot en annan disk ska du gå till katalogen där RALF installerades och öppna konfigurationsfilen 'RALF.dll.config'. Under <appSettings> ska DeliveryPath ha värdet 'Önskad disk':\\RALF\\Lev och LogPath ska ha värdet 'Önskad disk':\\RALF\\Log.");
 				}

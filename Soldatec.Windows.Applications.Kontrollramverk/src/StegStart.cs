@@ -53,7 +53,7 @@ namespace Soldatec.Windows.Applications.Kontrollramverk {
         void LoadLeveransmappar() {
             // The selection is kept across the reload and restored only if that folder still
             // exists.
-            object tmp = cbxLeveransmapp.SelectedItem;
+            object valdMapp = cbxLeveransmapp.SelectedItem;
             cbxLeveransmapp.Items.Clear();
             // The leading empty item lets the selection be blank, which btnNextStep_Click refuses.
             cbxLeveransmapp.Items.Add("");
@@ -65,8 +65,8 @@ namespace Soldatec.Windows.Applications.Kontrollramverk {
                 cbxLeveransmapp.Items.Add(dirShort);
             }
 
-            if (tmp != null && cbxLeveransmapp.Items.Contains(tmp))
-                cbxLeveransmapp.SelectedItem = tmp;
+            if (valdMapp != null && cbxLeveransmapp.Items.Contains(valdMapp))
+                cbxLeveransmapp.SelectedItem = valdMapp;
         }
 
         private void StegStart_Load(object sender, EventArgs e) {
