@@ -200,9 +200,9 @@ namespace Soldatec.Kram.DatabaseImport
         private static void SkapaOchSparaFormatfil(string filSokvag, Flatfil flatfil, bool radbrytning, bool nvarErsattning, bool rubrik)
         {
             // Open the stream and write to it.   
-            using (StreamWriter sr = new StreamWriter(File.Open(filSokvag, FileMode.Create)))
+            using (StreamWriter writer = new StreamWriter(File.Open(filSokvag, FileMode.Create)))
             {
-                sr.Write(SkapaFormatfil(flatfil, radbrytning, nvarErsattning, rubrik));
+                writer.Write(SkapaFormatfil(flatfil, radbrytning, nvarErsattning, rubrik));
             }
         }
 
