@@ -89,7 +89,7 @@ namespace Soldatec.Windows.Applications.Kontrollramverk {
             }
         }
 
-        private void StegInmatningMetadata_Load(object sender, System.EventArgs e) {
+        private void StegKompletteraMetadata_Load(object sender, System.EventArgs e) {
             // The designer sets the description box to 266 pixels, so this leaves 86 and makes
             // room for the four input rows, which start at y=101. Load runs once, so the reduction
             // is applied only once.
@@ -225,7 +225,7 @@ namespace Soldatec.Windows.Applications.Kontrollramverk {
             this.Controls.Add(this.label2);
             this.Controls.Add(this.txtProjektkod);
             this.Name = "StegKompletteraMetadata";
-            this.Load += new System.EventHandler(this.StegInmatningMetadata_Load);
+            this.Load += new System.EventHandler(this.StegKompletteraMetadata_Load);
             this.Controls.SetChildIndex(this.richStegbeskrivning, 0);
             this.Controls.SetChildIndex(this.txtProjektkod, 0);
             this.Controls.SetChildIndex(this.label2, 0);
