@@ -55,9 +55,9 @@ namespace Soldatec.BusinessClasses.ElArk.LeveransMetadata.Premis
 
         private PremisAgent ParseAgent(XmlDocument premisDocument, PremisAgent premisAgent)
         {
-            XmlNode ekn = premisDocument.DocumentElement;
+            XmlNode rotnod = premisDocument.DocumentElement;
 
-            XmlNode nodAgent = GetMandatoryNode(ekn, "a:agent");
+            XmlNode nodAgent = GetMandatoryNode(rotnod, "a:agent");
             if (nodAgent == null)
                 return premisAgent;
 
@@ -263,10 +263,10 @@ namespace Soldatec.BusinessClasses.ElArk.LeveransMetadata.Premis
                     {
                         foreach (Fil fil in paket.AllaFiler)
                         {
-                            string jsonFilnamn = fil.Filnamn;
+                            string filnamn = fil.Filnamn;
                             if (isHierarkiskLeverans)
-                                jsonFilnamn = fil.HarSokvag ? fil.Sokvag.Replace("\\", "/") + "/" + jsonFilnamn : jsonFilnamn;
-                            if (jsonFilnamn.Equals(filInfo, StringComparison.OrdinalIgnoreCase))
+                                filnamn = fil.HarSokvag ? fil.Sokvag.Replace("\\", "/") + "/" + filnamn : filnamn;
+                            if (filnamn.Equals(filInfo, StringComparison.OrdinalIgnoreCase))
                             {
                                 fil.PremisEventList.Add(event_);
                                 // Only the first matching file gets the event.

@@ -47,18 +47,18 @@ namespace Soldatec.BusinessClasses.ElArk.LeveransMetadata.Premis
         }
 
         /// <summary>
-        /// isP47OriginalBatch receives the caller's isOriginalBatch. Only a P47 batch that is not
+        /// Only a P47 batch that is not
         /// the original gets derived-batch rules, with newBatchId for location and oldBatchId as
         /// source.
         /// </summary>
-        private void ValidateFiler(XmlDocument premisDocument, Paket paket, bool isP47OriginalBatch, string oldBatchId, string newBatchId, bool isP47)
+        private void ValidateFiler(XmlDocument premisDocument, Paket paket, bool isOriginalBatch, string oldBatchId, string newBatchId, bool isP47)
         {
             ArgumentNullException.ThrowIfNull(premisDocument, nameof(premisDocument));
             ArgumentNullException.ThrowIfNull(paket, nameof(paket));
 
             XmlNodeList nodObjects = premisDocument.DocumentElement.SelectNodes("a:object", NamespaceManager);
 
-            bool isP47Leverans = isP47 && !isP47OriginalBatch;
+            bool isP47Leverans = isP47 && !isOriginalBatch;
 
             //Misslyckas om objektId saknas
             if (nodObjects.Count < 1)

@@ -232,18 +232,18 @@ namespace Soldatec.BusinessClasses.ElArk.LeveransMetadata.Premis
                         if (posttyp is GammalPosttyp)
                         {
                             //Varje ny flatfil har en posttyp.
-                            var ursFlatfil = posttyp as GammalPosttyp;
+                            var gammalPosttyp = posttyp as GammalPosttyp;
 
                             // The file name after conversion depends on both flags. It must match
                             // the name used in the normalised package, or the size, checksum and
                             // file lookups below fail.
-                            kortFilname = ursFlatfil.FilnamnEfterKonverteringar(KonvFlaggor.Posttypsuppdelning,
+                            kortFilname = gammalPosttyp.FilnamnEfterKonverteringar(KonvFlaggor.Posttypsuppdelning,
                                 KonvFlaggor.Ebcdic2Ascii);
 
                             // Backslashes become forward slashes so that identifiers use the same
                             // separator as the batch-id prefix, for example "B1" plus "dir/file".
-                            var sokvag = ursFlatfil.Flatfil.Sokvag.Replace('\\', '/');
-                            repFilname = ursFlatfil.Flatfil.HarSokvag ? sokvag + "/" + kortFilname : kortFilname;
+                            var sokvag = gammalPosttyp.Flatfil.Sokvag.Replace('\\', '/');
+                            repFilname = gammalPosttyp.Flatfil.HarSokvag ? sokvag + "/" + kortFilname : kortFilname;
                         }
                         else
                         {
@@ -402,7 +402,7 @@ namespace Soldatec.BusinessClasses.ElArk.LeveransMetadata.Premis
 
             var id = GetBatchId(isRALF);
 
-            var senaste = id + "/" + filen.PremisFilnamnMedSokvag;
+            var ident = id + "/" + filen.PremisFilnamnMedSokvag;
 
             string formatNamn;
 
@@ -424,7 +424,7 @@ namespace Soldatec.BusinessClasses.ElArk.LeveransMetadata.Premis
             // The register variant of XML is reported simply as xml.
             if (formatNamn == "xml-register") formatNamn = "xml";
 
-            var file = SkapaNyttFilObjekt(senaste, id,
+            var file = SkapaNyttFilObjekt(ident, id,
                 formatNamn, filen.Storlek.ToString(),
                 filen.Checksumma);
 
@@ -433,7 +433,7 @@ namespace Soldatec.BusinessClasses.ElArk.LeveransMetadata.Premis
             PremisRelationship relationship = SkapaNyRelationship("structural", "is part of", id);
             file.relationships.Add(relationship);
 
-            var premisEvent = SkapaChecksummaEvent(senaste, filen.Checksumma);
+            var premisEvent = SkapaChecksummaEvent(ident, filen.Checksumma);
 
             if (isOriginalBatch || filen == addmlfil)
             {
@@ -912,18 +912,18 @@ namespace Soldatec.BusinessClasses.ElArk.LeveransMetadata.Premis
             if (!File.Exists(tjansteanteckningPath))
                 throw new TjansteanteckningException("Tjänsteanteckningsfilen kan inte hittas.");
 
-            string namnIXhtmlString = null;
+            string tjansteanteckningXhtml = null;
 
             try
             {
                 using (var stream = new StreamReader(tjansteanteckningPath))
                 {
-                    namnIXhtmlString = stream.ReadToEnd();
+                    tjansteanteckningXhtml = stream.ReadToEnd();
                 }
 
-                namnIXhtmlString = TaBortXmlDeklarationOchDocType(namnIXhtmlString);
+                tjansteanteckningXhtml = TaBortXmlDeklarationOchDocType(tjansteanteckningXhtml);
 
-                if (namnIXhtmlString == null)
+                if (tjansteanteckningXhtml == null)
                     throw new TjansteanteckningException("Tjänsteanteckningsfilen kunde inte laddas.");
             }
             catch (IOException)
@@ -931,7 +931,7 @@ namespace Soldatec.BusinessClasses.ElArk.LeveransMetadata.Premis
                 throw new TjansteanteckningException("Tjänsteanteckningsfilen kunde inte laddas (I/O-fel).");
             }
 
-            return namnIXhtmlString;
+            return tjansteanteckningXhtml;
         }
 
         private XmlDocument ConvertTjansteanteckningFromStringToXmlDocument(string tjansteanteckning)
@@ -957,14 +957,14 @@ namespace Soldatec.BusinessClasses.ElArk.LeveransMetadata.Premis
         /// </summary>
         private string HamtaFilstorlekFranDetNormaliseradePaketet(string filnamn)
         {
-            Fil originalFile = NormaliseratPaket.FindFlatfilByFilnamn(filnamn);
-            return originalFile.Storlek.ToString();
+            Fil normaliseradFil = NormaliseratPaket.FindFlatfilByFilnamn(filnamn);
+            return normaliseradFil.Storlek.ToString();
         }
 
         private string HamtaChecksummaFranDetNormaliseradePaketet(string filnamn)
         {
-            Fil originalFile = NormaliseratPaket.FindFlatfilByFilnamn(filnamn);
-            return originalFile.Checksumma;
+            Fil normaliseradFil = NormaliseratPaket.FindFlatfilByFilnamn(filnamn);
+            return normaliseradFil.Checksumma;
         }
 
         private static string HamtaApplikationsnamnOchVersionnummer()
