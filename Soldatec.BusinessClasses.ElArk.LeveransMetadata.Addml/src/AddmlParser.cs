@@ -212,17 +212,17 @@ namespace Soldatec.BusinessClasses.ElArk.LeveransMetadata.Addml
 						Fil fil;
 						// Other is only a default so that the type switch has a value. It does not
 						// describe the file.
-						FileFormatType sammaFiltyp = FileFormatType.Other; //Bara för att styra till rätt typ av fil-objekt. Är inget filformat.
+						FileFormatType filformatTyp = FileFormatType.Other; //Bara för att styra till rätt typ av fil-objekt. Är inget filformat.
 						if (filtyp == null)
 							base.AddMissingError(filtyp, "filtyp till fil " + filnamn);
 						else
 						{
 							// The format type decides which file class is created: XML schema and
 							// DTD, audio-visual media, or plain file.
-							sammaFiltyp = FileFormat.GetType(paket, filtyp);
-							if (sammaFiltyp == FileFormatType.XmlRegister || sammaFiltyp == FileFormatType.Xml)
+							filformatTyp = FileFormat.GetType(paket, filtyp);
+							if (filformatTyp == FileFormatType.XmlRegister || filformatTyp == FileFormatType.Xml)
 								fil = HittaEllerSkapaFil<XmlFil>(paket, sokvag, filnamn);
-							else if (sammaFiltyp == FileFormatType.AudioVideo)
+							else if (filformatTyp == FileFormatType.AudioVideo)
 								fil = HittaEllerSkapaFil<AudioVisuellFil>(paket, sokvag, filnamn);
 							else
 								fil = HittaEllerSkapaFil<Fil>(paket, sokvag, filnamn);
@@ -349,7 +349,7 @@ namespace Soldatec.BusinessClasses.ElArk.LeveransMetadata.Addml
 						{
 							GammaltFalt matchandeFalt = (posttyp as GammalPosttyp).GamlaFalt.FirstOrDefault(f => f.Namn == posttypsfaltnamn);
 							if (matchandeFalt != null)
-								(matchandeFalt as GammaltFalt).IsPosttypFalt = true;
+								matchandeFalt.IsPosttypFalt = true;
 							else
 								XmlErrors.Add("Posttypsnamnet '" + posttypsfaltnamn + "' kan inte hittas.");
 						}
@@ -432,12 +432,12 @@ namespace Soldatec.BusinessClasses.ElArk.LeveransMetadata.Addml
 					string namn = null;
 					if (paketet.Typ == Pakettyp.AdbProjekt47)
 					{
-						string namnPaRelateradFilen2 = namnPaRelateradFilen;
+						string relateradFilnamn = namnPaRelateradFilen;
 						namnPaRelateradFilen = GetString(keyNode, "a:foreignKey/a:flatFileDefinitionReference/a:recordDefinitionReferences/a:recordDefinitionReference/@name", false);
 						matchandeFalt = (posttyp as GammalPosttyp).GamlaFalt.FirstOrDefault(f => f.Namn == faltNamn);
 						// Old-style references are stored as file.record.field, for example
 						// KUND.POST1.ID. New-style references are file.field, for example KUND.ID.
-						namn = namnPaRelateradFilen2 + "." + namnPaRelateradFilen + "." + faltNamnPaRelateradFilen;
+						namn = relateradFilnamn + "." + namnPaRelateradFilen + "." + faltNamnPaRelateradFilen;
 					}
 					else
 					{
@@ -481,11 +481,11 @@ namespace Soldatec.BusinessClasses.ElArk.LeveransMetadata.Addml
 				falt.Start = GetInt(fieldNode, "a:startPos", false);
 				falt.Slut = GetInt(fieldNode, "a:endPos", false);
 				falt.Langd = GetInt(fieldNode, "a:fixedLength", false);
-				int? langd2 = GetInt(fieldNode, "a:maxLength", false);
+				int? maxLangd = GetInt(fieldNode, "a:maxLength", false);
 				// maxLength is used only when fixedLength is absent. For example, maxLength 40
 				// with no fixedLength gives Langd 40.
-				if (falt.Langd == null && langd2 != null)
-					falt.Langd = langd2;
+				if (falt.Langd == null && maxLangd != null)
+					falt.Langd = maxLangd;
 				falt.MinvardeFil = GetString(fieldNode, "a:properties/a:property[@name='minvarde']", false);
 				falt.MaxvardeFil = GetString(fieldNode, "a:properties/a:property[@name='maxvarde']", false);
 				falt.Kommentar = GetString(fieldNode, "a:properties/a:property[@name='kommentar']", false);

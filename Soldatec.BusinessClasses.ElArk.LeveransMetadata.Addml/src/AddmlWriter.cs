@@ -507,11 +507,11 @@ namespace Soldatec.BusinessClasses.ElArk.LeveransMetadata.Addml
             // The relation type is a fixed placeholder value that is always written.
             AddSimpleElement(foreignKeyNode, "relationType", "DUMMY");
 
-            var fieldDefinitionReferencesNode2 = AddEmptyElement(keyNode, "fieldDefinitionReferences");
+            var keyFieldDefinitionReferencesNode = AddEmptyElement(keyNode, "fieldDefinitionReferences");
 
-            var fieldDefinitionReferenceNode2 = AddEmptyElement(fieldDefinitionReferencesNode2, "fieldDefinitionReference");
+            var keyFieldDefinitionReferenceNode = AddEmptyElement(keyFieldDefinitionReferencesNode, "fieldDefinitionReference");
 
-            AddAttribute(fieldDefinitionReferenceNode2, "name", frammandeNyckel.Namn);
+            AddAttribute(keyFieldDefinitionReferenceNode, "name", frammandeNyckel.Namn);
         }
 
         private static void AddFieldDefinitions(Posttyp posttyp, XmlNode recordDefinitionNode)
@@ -714,9 +714,9 @@ namespace Soldatec.BusinessClasses.ElArk.LeveransMetadata.Addml
                 return;
             }
 
-            var aElement = AddEmptyElement(parent, "additionalElement");
-            AddAttribute(aElement, "name", elementName);
-            AddSimpleElement(aElement, "value", value);
+            var additionalElementNode = AddEmptyElement(parent, "additionalElement");
+            AddAttribute(additionalElementNode, "name", elementName);
+            AddSimpleElement(additionalElementNode, "value", value);
         }
 
         /// <summary>
