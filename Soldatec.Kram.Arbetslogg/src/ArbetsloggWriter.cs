@@ -261,9 +261,9 @@ namespace Soldatec.Kram.Arbetslogg
                 {
                     if (IsDetaljeradArbetslogg)
                     {
-                        foreach (KonvLoggPosttypsuppdelning cp in konverteringslogg.Posttypsuppdelningar)
+                        foreach (KonvLoggPosttypsuppdelning posttypsuppdelning in konverteringslogg.Posttypsuppdelningar)
                         {
-                            string utLog = $"{cp.Posttyp.Flatfil.Filnamn}, posttyp '{cp.Posttyp.Namn}' blir fil {cp.NyttFilnamn}";
+                            string utLog = $"{posttypsuppdelning.Posttyp.Flatfil.Filnamn}, posttyp '{posttypsuppdelning.Posttyp.Namn}' blir fil {posttypsuppdelning.NyttFilnamn}";
                             SkrivIndenterat(1, utLog);
                         }
                     }
@@ -286,9 +286,9 @@ namespace Soldatec.Kram.Arbetslogg
                 {
                     if (IsDetaljeradArbetslogg)
                     {
-                        foreach (KonvLoggRepeterandeGrupp crrv in konverteringslogg.RepeterandeGrupper)
+                        foreach (KonvLoggRepeterandeGrupp repGruppLogg in konverteringslogg.RepeterandeGrupper)
                         {
-                            string utLog = $"Repeterande grupp '{crrv.RepGrupp.Namn}' i fil '{crrv.RepGrupp.GammalPosttyp.Flatfil.Filnamn}', posttyp '{crrv.RepGrupp.Posttyp.Namn}' blir fil {crrv.NyttFilnamn}";
+                            string utLog = $"Repeterande grupp '{repGruppLogg.RepGrupp.Namn}' i fil '{repGruppLogg.RepGrupp.GammalPosttyp.Flatfil.Filnamn}', posttyp '{repGruppLogg.RepGrupp.Posttyp.Namn}' blir fil {repGruppLogg.NyttFilnamn}";
                             SkrivIndenterat(1, utLog);
                         }
                     }
@@ -329,15 +329,15 @@ namespace Soldatec.Kram.Arbetslogg
             }
             if (IsDetaljeradArbetslogg)
             {
-                foreach (KonvLoggPackatFalt cl in pfLoggar)
+                foreach (KonvLoggPackatFalt packatFaltLogg in pfLoggar)
                 {
-                    GammaltFalt pf = cl.PackatFalt;
-                    string utLog = $"Fältet '{pf.Namn}' i filen '{pf.GammalPosttyp.Flatfil.Filnamn}', posttyp '{pf.Posttyp.Namn}' packades upp {cl.AntalUppackade} ggr.";
+                    GammaltFalt packatFalt = packatFaltLogg.PackatFalt;
+                    string utLog = $"Fältet '{packatFalt.Namn}' i filen '{packatFalt.GammalPosttyp.Flatfil.Filnamn}', posttyp '{packatFalt.Posttyp.Namn}' packades upp {packatFaltLogg.AntalUppackade} ggr.";
                     SkrivIndenterat(1, utLog);
                     // The counts for zeroed fields show only in detailed mode, per field.
-                    if (cl.FinnsNollade)
+                    if (packatFaltLogg.FinnsNollade)
                     {
-                        utLog = $"OBS! Fältet nollades {cl.AntalNollade} ggr p.g.a korrupta packade fält. {cl.AntalKorruptaBlanka} av dessa var 'blanka korrupta' och {cl.AntalKorruptaÖvriga} var 'övriga korrupta'.";
+                        utLog = $"OBS! Fältet nollades {packatFaltLogg.AntalNollade} ggr p.g.a korrupta packade fält. {packatFaltLogg.AntalKorruptaBlanka} av dessa var 'blanka korrupta' och {packatFaltLogg.AntalKorruptaÖvriga} var 'övriga korrupta'.";
                         SkrivIndenterat(2, utLog);
                     }
                 }
@@ -515,9 +515,9 @@ namespace Soldatec.Kram.Arbetslogg
                     SkrivIndenterat(1, "");
                 }
 
-                List<GammalPosttyp> posttypslistaRepUppdelning = [];
-                List<RepeterandeGrupp> repgruppslistaRemRepgr = [];
-                List<GammaltFalt> faltslistaUppTrekantFalt = [];
+                List<GammalPosttyp> posttypslistaPosttypsuppdelning = [];
+                List<RepeterandeGrupp> repgruppslistaUppdelningRepgr = [];
+                List<GammaltFalt> faltslistaUppackningPackadeFalt = [];
                 List<GammaltFalt> faltslistaBlankningFillerFalt = [];
                 foreach (GammalFlatfil flatfil in originalPaket.GamlaFlatfiler)
                 {
@@ -525,13 +525,13 @@ namespace Soldatec.Kram.Arbetslogg
                     {
                         if (flatfil.HarFleraPosttyper)
                         {
-                            posttypslistaRepUppdelning.Add(posttyp);
+                            posttypslistaPosttypsuppdelning.Add(posttyp);
                         }
                         foreach (GammaltFalt falt in posttyp.GamlaFalt)
                         {
                             if (falt.IsPackatFalt)
                             {
-                                faltslistaUppTrekantFalt.Add(falt);
+                                faltslistaUppackningPackadeFalt.Add(falt);
                             }
                             if (falt.IsFillerFalt)
                             {
@@ -540,12 +540,12 @@ namespace Soldatec.Kram.Arbetslogg
                             if (falt is RepeterandeGrupp)
                             {
                                 RepeterandeGrupp repGrupp = (falt as RepeterandeGrupp)!;
-                                repgruppslistaRemRepgr.Add(repGrupp);
+                                repgruppslistaUppdelningRepgr.Add(repGrupp);
                                 foreach (GammaltFalt ingGFalt in repGrupp.IngaendeFalt)
                                 {
                                     if (ingGFalt.IsPackatFalt)
                                     {
-                                        faltslistaUppTrekantFalt.Add(ingGFalt);
+                                        faltslistaUppackningPackadeFalt.Add(ingGFalt);
                                     }
                                     if (ingGFalt.IsFillerFalt)
                                     {
@@ -573,7 +573,7 @@ namespace Soldatec.Kram.Arbetslogg
                 if (originalPaket.SkaPosttypKonverteras)
                 {
                     SkrivIndenterat(1, "Posttypsuppdelning");
-                    foreach (GammalPosttyp pt in posttypslistaRepUppdelning)
+                    foreach (GammalPosttyp pt in posttypslistaPosttypsuppdelning)
                     {
                         SkrivIndenterat(2, $"Posttyp '{pt.Namn}' i filen '{pt.Flatfil.Filnamn}'");
                     }
@@ -581,7 +581,7 @@ namespace Soldatec.Kram.Arbetslogg
                 if (originalPaket.SkaRepeterandeGrupperKonverteras)
                 {
                     SkrivIndenterat(1, "Uppdelning av repeterande grupper");
-                    foreach (RepeterandeGrupp rgr in repgruppslistaRemRepgr)
+                    foreach (RepeterandeGrupp rgr in repgruppslistaUppdelningRepgr)
                     {
                         SkrivIndenterat(2, $"Repeterande grupp '{rgr.Namn}', posttyp '{rgr.Posttyp.Namn}', fil '{rgr.GammalPosttyp.Flatfil.Filnamn}'");
                     }
@@ -589,9 +589,9 @@ namespace Soldatec.Kram.Arbetslogg
                 if (originalPaket.SkaPackadeFaltKonverteras)
                 {
                     SkrivIndenterat(1, "Uppackning av packade fält");
-                    foreach (GammaltFalt tfalt in faltslistaUppTrekantFalt)
+                    foreach (GammaltFalt packatFalt in faltslistaUppackningPackadeFalt)
                     {
-                        SkrivIndenterat(2, $"Packat fält '{tfalt.Namn}', posttyp '{tfalt.Posttyp.Namn}', fil '{tfalt.GammalPosttyp.Flatfil.Filnamn}'");
+                        SkrivIndenterat(2, $"Packat fält '{packatFalt.Namn}', posttyp '{packatFalt.Posttyp.Namn}', fil '{packatFalt.GammalPosttyp.Flatfil.Filnamn}'");
                     }
                 }
                 if (originalPaket.SkaFillerFaltBlankas)
@@ -841,7 +841,7 @@ namespace Soldatec.Kram.Arbetslogg
         private void SkrivPosttypslogg(MetadataPosttypslogg posttypslogg, int indentStart)
         {
             int antalFelPosttypNiva = 0;
-            int antalVarningarPosttypNiva = 0;
+            int antalFelFaltNiva = 0;
             if (IsDetaljeradArbetslogg || (posttypslogg.AntalFel + posttypslogg.AntalVarningar) > 0)
             {
                 SkrivIndenterat(indentStart, $"Posttypsnamn: " + posttypslogg.Posttyp.Namn);
@@ -879,7 +879,7 @@ namespace Soldatec.Kram.Arbetslogg
             {
                 // This counter is reset per field and is only ever incremented; nothing reads it.
                 // It does not affect the error numbers, which come from felnummer.
-                antalVarningarPosttypNiva = 0;
+                antalFelFaltNiva = 0;
                 if (IsDetaljeradArbetslogg || (faltlogg.AntalFel + faltlogg.AntalVarningar) > 0)
                 {
                     string utStrang = "Fältnamn: " + faltlogg.Falt.Namn
@@ -914,7 +914,7 @@ namespace Soldatec.Kram.Arbetslogg
                 }
                 foreach (string fel in faltlogg.EnklaFel)
                 {
-                    antalVarningarPosttypNiva++;
+                    antalFelFaltNiva++;
                     SkrivIndenterat(indentStart + 3, fel, true);
                 }
                 if (faltlogg.AntalVarningar > 0)
@@ -1090,23 +1090,23 @@ namespace Soldatec.Kram.Arbetslogg
             {
                 teckenRubrik = "Tecken '" + tecken + "'";
             }
-            string meningUtifall = "fel";
+            string avvikelsetypSomText = "fel";
             if (isVarning)
             {
-                meningUtifall = "varningar";
+                avvikelsetypSomText = "varningar";
             }
             if (teckenlogg.Fillogg.Flatfil.Teckenuppsattning == "UTF-8")
             {
                 string hexTeckenUtf32 = teckenlogg.TeckenIDecimalform.ToString("X8");
                 string hexTeckenUtf8 = GetHexUtf8Tecken(teckenlogg.TeckenIDecimalform);
-                SkrivIndenterat(4, $"{teckenRubrik} (Hexadecimalt U+{hexTeckenUtf32}, UTF-8 '{hexTeckenUtf8}') -  Antal {meningUtifall}: {teckenlogg.AntalRadfel}");
+                SkrivIndenterat(4, $"{teckenRubrik} (Hexadecimalt U+{hexTeckenUtf32}, UTF-8 '{hexTeckenUtf8}') -  Antal {avvikelsetypSomText}: {teckenlogg.AntalRadfel}");
             }
             else
             {
                 // "X2" means "at least two digits", so a value above 0xFF would still be written
                 // in full.
                 string hexTeckenUtf32 = teckenlogg.TeckenIDecimalform.ToString("X2");
-                SkrivIndenterat(4, $"{teckenRubrik} " + $"(Hexadecimalt {hexTeckenUtf32}) -  Antal {meningUtifall}: {teckenlogg.AntalRadfel}");
+                SkrivIndenterat(4, $"{teckenRubrik} " + $"(Hexadecimalt {hexTeckenUtf32}) -  Antal {avvikelsetypSomText}: {teckenlogg.AntalRadfel}");
             }
             foreach (Radlogg rad in teckenlogg.Radlogg)
             {
@@ -1344,8 +1344,8 @@ namespace Soldatec.Kram.Arbetslogg
             // FileMode.Append creates the file if it is missing and places the position at its
             // end, so earlier sections are never overwritten. The encoding is looked up by name on
             // every open, so an unknown EncodingName throws here, before anything is written.
-            var fileStreamWriter = fileSystem.File.Open(LoggFilnamn, FileMode.Append);
-            LoggWriter = new StreamWriter(fileStreamWriter, Encoding.GetEncoding(EncodingName));
+            var fileStream = fileSystem.File.Open(LoggFilnamn, FileMode.Append);
+            LoggWriter = new StreamWriter(fileStream, Encoding.GetEncoding(EncodingName));
             return LoggWriter;
         }
 
