@@ -259,11 +259,10 @@ namespace Soldatec.BusinessClasses.ElArk.LeveransMetadata.Premis
                         // package, not from the original flat file.
                         var size = HamtaFilstorlekFranDetNormaliseradePaketet(kortFilname);
                         var checksumma = HamtaChecksummaFranDetNormaliseradePaketet(kortFilname);
-                        var ident = derivedIdent;
 
                         Fil filen = NormaliseratPaket.FindFlatfilByFilnamn(kortFilname);
 
-                        PremisFileObject file = SkapaNyttFilObjekt(ident,
+                        PremisFileObject file = SkapaNyttFilObjekt(derivedIdent,
                             Paket.BatchIDNy, "fixed",
                             size,
                             checksumma);
@@ -278,9 +277,6 @@ namespace Soldatec.BusinessClasses.ElArk.LeveransMetadata.Premis
                         file.relationships.Add(relationship);
                         premisPaket.BatchFileObjects.Add(file);
 
-                        var sourceRef = identOriginal;
-                        var derivedRef = derivedIdent;
-
                         // A split event is logged only when the original file held more than one
                         // record type. A single-type file keeps its content layout.
                         if (flatfil is GammalFlatfil && (flatfil as GammalFlatfil).HarFleraPosttyper)
@@ -289,7 +285,7 @@ namespace Soldatec.BusinessClasses.ElArk.LeveransMetadata.Premis
 
                             PremisEvent eventetPosttypsupp = SkapaKonverteringsEvent(flatfil,
                                 "Posttypsuppdelning",
-                                sourceRef, derivedRef,
+                                identOriginal, derivedIdent,
                                 eventDetailNote);
 
                             LaggTillBatchEvent(eventetPosttypsupp, filen);
@@ -303,14 +299,14 @@ namespace Soldatec.BusinessClasses.ElArk.LeveransMetadata.Premis
 
                             PremisEvent eventetEbcdic = SkapaKonverteringsEvent(flatfil,
                                 "EBCDICkonvertering",
-                                sourceRef,
-                                derivedRef,
+                                identOriginal,
+                                derivedIdent,
                                 eventDetailNote);
 
                             LaggTillBatchEvent(eventetEbcdic, filen);
                         }
 
-                        var premisEvent = SkapaChecksummaEvent(ident, checksumma);
+                        var premisEvent = SkapaChecksummaEvent(derivedIdent, checksumma);
 
                         LaggTillBatchEvent(premisEvent, filen);
 
@@ -355,9 +351,7 @@ namespace Soldatec.BusinessClasses.ElArk.LeveransMetadata.Premis
 
             var identOriginal = Paket.BatchIDOriginal + "/" + flatfil.PremisFilnamnMedSokvag;
 
-            var ident = derivedIdent;
-
-            PremisFileObject file = SkapaNyttFilObjekt(ident,
+            PremisFileObject file = SkapaNyttFilObjekt(derivedIdent,
                 Paket.BatchIDNy, "fixed",
                 size,
                 checksumma);
@@ -370,9 +364,6 @@ namespace Soldatec.BusinessClasses.ElArk.LeveransMetadata.Premis
             relationship = SkapaNyRelationship("structural", "is part of", Paket.BatchIDNy);
             file.relationships.Add(relationship);
 
-            var sourceRef = identOriginal;
-            var derivedRef = derivedIdent;
-
             Fil filen = NormaliseratPaket.FindFlatfilByFilnamn(kortFilname);
 
             string eventDetailNote = $"Ursprunglig fil: {flatfil.Filnamn} " +
@@ -380,12 +371,12 @@ namespace Soldatec.BusinessClasses.ElArk.LeveransMetadata.Premis
                                      $"Repeterande grupp: {repGrupp.Namn}";
 
             var eventet = SkapaKonverteringsEvent(flatfil, "Uppdelning av repeterande grupper",
-                sourceRef, derivedRef,
+                identOriginal, derivedIdent,
                 eventDetailNote);
 
             LaggTillBatchEvent(eventet, filen);
 
-            eventet = SkapaChecksummaEvent(ident, checksumma);
+            eventet = SkapaChecksummaEvent(derivedIdent, checksumma);
 
             LaggTillBatchEvent(eventet, filen);
 
@@ -989,12 +980,11 @@ namespace Soldatec.BusinessClasses.ElArk.LeveransMetadata.Premis
         private static PremisLinkingObjectIdentifier SkapaNyttPremisLinkingObjectIdentifier(string linkingObjectRole,
             string linkingObjectIdentifierValue)
         {
-            var nyttPremisLinkingObjectIdentifier = new PremisLinkingObjectIdentifier
+            return new PremisLinkingObjectIdentifier
             {
                 LinkingObjectIdentifierValue = linkingObjectIdentifierValue,
                 LinkingObjectRole = linkingObjectRole
             };
-            return nyttPremisLinkingObjectIdentifier;
         }
 
         private static PremisLinkingObjectIdentifier SkapaNyttSourcePremisLinkingObjectIdentifier(
@@ -1140,14 +1130,12 @@ namespace Soldatec.BusinessClasses.ElArk.LeveransMetadata.Premis
 
         private static PremisRelationship SkapaNyRelationship(string relationshipType, string relationshipSubType, string relatedObjectIdentifierValue)
         {
-            var nytt = new PremisRelationship
+            return new PremisRelationship
             {
                 RelationshipType = relationshipType,
                 RelationshipSubType = relationshipSubType,
                 RelatedObjectIdentifierValue = relatedObjectIdentifierValue
             };
-
-            return nytt;
         }
 
         /// <summary>
@@ -1157,7 +1145,7 @@ namespace Soldatec.BusinessClasses.ElArk.LeveransMetadata.Premis
         private static PremisFileObject SkapaNyttFilObjekt(string objectIdentifierValue, string contentLocationValue,
             string formatName, string size, string checksumma)
         {
-            var nytt = new PremisFileObject
+            return new PremisFileObject
             {
                 // Normal Objekt
                 ObjectIdentifierValue = objectIdentifierValue,
@@ -1169,8 +1157,6 @@ namespace Soldatec.BusinessClasses.ElArk.LeveransMetadata.Premis
                 Size = size,
                 PreservationLevelValue = null
             };
-
-            return nytt;
         }
 
 
