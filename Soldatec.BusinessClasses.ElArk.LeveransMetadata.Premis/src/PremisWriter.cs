@@ -232,18 +232,18 @@ namespace Soldatec.BusinessClasses.ElArk.LeveransMetadata.Premis
                         if (posttyp is GammalPosttyp)
                         {
                             //Varje ny flatfil har en posttyp.
-                            var ursFlatfil = posttyp as GammalPosttyp;
+                            var gammalPosttyp = posttyp as GammalPosttyp;
 
                             // The file name after conversion depends on both flags. It must match
                             // the name used in the normalised package, or the size, checksum and
                             // file lookups below fail.
-                            kortFilname = ursFlatfil.FilnamnEfterKonverteringar(KonvFlaggor.Posttypsuppdelning,
+                            kortFilname = gammalPosttyp.FilnamnEfterKonverteringar(KonvFlaggor.Posttypsuppdelning,
                                 KonvFlaggor.Ebcdic2Ascii);
 
                             // Backslashes become forward slashes so that identifiers use the same
                             // separator as the batch-id prefix, for example "B1" plus "dir/file".
-                            var sokvag = ursFlatfil.Flatfil.Sokvag.Replace('\\', '/');
-                            repFilname = ursFlatfil.Flatfil.HarSokvag ? sokvag + "/" + kortFilname : kortFilname;
+                            var sokvag = gammalPosttyp.Flatfil.Sokvag.Replace('\\', '/');
+                            repFilname = gammalPosttyp.Flatfil.HarSokvag ? sokvag + "/" + kortFilname : kortFilname;
                         }
                         else
                         {
@@ -259,11 +259,10 @@ namespace Soldatec.BusinessClasses.ElArk.LeveransMetadata.Premis
                         // package, not from the original flat file.
                         var size = HamtaFilstorlekFranDetNormaliseradePaketet(kortFilname);
                         var checksumma = HamtaChecksummaFranDetNormaliseradePaketet(kortFilname);
-                        var ident = derivedIdent;
 
                         Fil filen = NormaliseratPaket.FindFlatfilByFilnamn(kortFilname);
 
-                        PremisFileObject file = SkapaNyttFilObjekt(ident,
+                        PremisFileObject file = SkapaNyttFilObjekt(derivedIdent,
                             Paket.BatchIDNy, "fixed",
                             size,
                             checksumma);
@@ -278,9 +277,6 @@ namespace Soldatec.BusinessClasses.ElArk.LeveransMetadata.Premis
                         file.relationships.Add(relationship);
                         premisPaket.BatchFileObjects.Add(file);
 
-                        var sourceRef = identOriginal;
-                        var derivedRef = derivedIdent;
-
                         // A split event is logged only when the original file held more than one
                         // record type. A single-type file keeps its content layout.
                         if (flatfil is GammalFlatfil && (flatfil as GammalFlatfil).HarFleraPosttyper)
@@ -289,7 +285,7 @@ namespace Soldatec.BusinessClasses.ElArk.LeveransMetadata.Premis
 
                             PremisEvent eventetPosttypsupp = SkapaKonverteringsEvent(flatfil,
                                 "Posttypsuppdelning",
-                                sourceRef, derivedRef,
+                                identOriginal, derivedIdent,
                                 eventDetailNote);
 
                             LaggTillBatchEvent(eventetPosttypsupp, filen);
@@ -303,14 +299,14 @@ namespace Soldatec.BusinessClasses.ElArk.LeveransMetadata.Premis
 
                             PremisEvent eventetEbcdic = SkapaKonverteringsEvent(flatfil,
                                 "EBCDICkonvertering",
-                                sourceRef,
-                                derivedRef,
+                                identOriginal,
+                                derivedIdent,
                                 eventDetailNote);
 
                             LaggTillBatchEvent(eventetEbcdic, filen);
                         }
 
-                        var premisEvent = SkapaChecksummaEvent(ident, checksumma);
+                        var premisEvent = SkapaChecksummaEvent(derivedIdent, checksumma);
 
                         LaggTillBatchEvent(premisEvent, filen);
 
@@ -355,9 +351,7 @@ namespace Soldatec.BusinessClasses.ElArk.LeveransMetadata.Premis
 
             var identOriginal = Paket.BatchIDOriginal + "/" + flatfil.PremisFilnamnMedSokvag;
 
-            var ident = derivedIdent;
-
-            PremisFileObject file = SkapaNyttFilObjekt(ident,
+            PremisFileObject file = SkapaNyttFilObjekt(derivedIdent,
                 Paket.BatchIDNy, "fixed",
                 size,
                 checksumma);
@@ -370,9 +364,6 @@ namespace Soldatec.BusinessClasses.ElArk.LeveransMetadata.Premis
             relationship = SkapaNyRelationship("structural", "is part of", Paket.BatchIDNy);
             file.relationships.Add(relationship);
 
-            var sourceRef = identOriginal;
-            var derivedRef = derivedIdent;
-
             Fil filen = NormaliseratPaket.FindFlatfilByFilnamn(kortFilname);
 
             string eventDetailNote = $"Ursprunglig fil: {flatfil.Filnamn} " +
@@ -380,12 +371,12 @@ namespace Soldatec.BusinessClasses.ElArk.LeveransMetadata.Premis
                                      $"Repeterande grupp: {repGrupp.Namn}";
 
             var eventet = SkapaKonverteringsEvent(flatfil, "Uppdelning av repeterande grupper",
-                sourceRef, derivedRef,
+                identOriginal, derivedIdent,
                 eventDetailNote);
 
             LaggTillBatchEvent(eventet, filen);
 
-            eventet = SkapaChecksummaEvent(ident, checksumma);
+            eventet = SkapaChecksummaEvent(derivedIdent, checksumma);
 
             LaggTillBatchEvent(eventet, filen);
 
@@ -402,7 +393,7 @@ namespace Soldatec.BusinessClasses.ElArk.LeveransMetadata.Premis
 
             var id = GetBatchId(isRALF);
 
-            var senaste = id + "/" + filen.PremisFilnamnMedSokvag;
+            var ident = id + "/" + filen.PremisFilnamnMedSokvag;
 
             string formatNamn;
 
@@ -424,7 +415,7 @@ namespace Soldatec.BusinessClasses.ElArk.LeveransMetadata.Premis
             // The register variant of XML is reported simply as xml.
             if (formatNamn == "xml-register") formatNamn = "xml";
 
-            var file = SkapaNyttFilObjekt(senaste, id,
+            var file = SkapaNyttFilObjekt(ident, id,
                 formatNamn, filen.Storlek.ToString(),
                 filen.Checksumma);
 
@@ -433,7 +424,7 @@ namespace Soldatec.BusinessClasses.ElArk.LeveransMetadata.Premis
             PremisRelationship relationship = SkapaNyRelationship("structural", "is part of", id);
             file.relationships.Add(relationship);
 
-            var premisEvent = SkapaChecksummaEvent(senaste, filen.Checksumma);
+            var premisEvent = SkapaChecksummaEvent(ident, filen.Checksumma);
 
             if (isOriginalBatch || filen == addmlfil)
             {
@@ -912,18 +903,18 @@ namespace Soldatec.BusinessClasses.ElArk.LeveransMetadata.Premis
             if (!File.Exists(tjansteanteckningPath))
                 throw new TjansteanteckningException("Tjänsteanteckningsfilen kan inte hittas.");
 
-            string namnIXhtmlString = null;
+            string tjansteanteckningXhtml = null;
 
             try
             {
                 using (var stream = new StreamReader(tjansteanteckningPath))
                 {
-                    namnIXhtmlString = stream.ReadToEnd();
+                    tjansteanteckningXhtml = stream.ReadToEnd();
                 }
 
-                namnIXhtmlString = TaBortXmlDeklarationOchDocType(namnIXhtmlString);
+                tjansteanteckningXhtml = TaBortXmlDeklarationOchDocType(tjansteanteckningXhtml);
 
-                if (namnIXhtmlString == null)
+                if (tjansteanteckningXhtml == null)
                     throw new TjansteanteckningException("Tjänsteanteckningsfilen kunde inte laddas.");
             }
             catch (IOException)
@@ -931,7 +922,7 @@ namespace Soldatec.BusinessClasses.ElArk.LeveransMetadata.Premis
                 throw new TjansteanteckningException("Tjänsteanteckningsfilen kunde inte laddas (I/O-fel).");
             }
 
-            return namnIXhtmlString;
+            return tjansteanteckningXhtml;
         }
 
         private XmlDocument ConvertTjansteanteckningFromStringToXmlDocument(string tjansteanteckning)
@@ -957,14 +948,14 @@ namespace Soldatec.BusinessClasses.ElArk.LeveransMetadata.Premis
         /// </summary>
         private string HamtaFilstorlekFranDetNormaliseradePaketet(string filnamn)
         {
-            Fil originalFile = NormaliseratPaket.FindFlatfilByFilnamn(filnamn);
-            return originalFile.Storlek.ToString();
+            Fil normaliseradFil = NormaliseratPaket.FindFlatfilByFilnamn(filnamn);
+            return normaliseradFil.Storlek.ToString();
         }
 
         private string HamtaChecksummaFranDetNormaliseradePaketet(string filnamn)
         {
-            Fil originalFile = NormaliseratPaket.FindFlatfilByFilnamn(filnamn);
-            return originalFile.Checksumma;
+            Fil normaliseradFil = NormaliseratPaket.FindFlatfilByFilnamn(filnamn);
+            return normaliseradFil.Checksumma;
         }
 
         private static string HamtaApplikationsnamnOchVersionnummer()
@@ -989,12 +980,11 @@ namespace Soldatec.BusinessClasses.ElArk.LeveransMetadata.Premis
         private static PremisLinkingObjectIdentifier SkapaNyttPremisLinkingObjectIdentifier(string linkingObjectRole,
             string linkingObjectIdentifierValue)
         {
-            var nyttPremisLinkingObjectIdentifier = new PremisLinkingObjectIdentifier
+            return new PremisLinkingObjectIdentifier
             {
                 LinkingObjectIdentifierValue = linkingObjectIdentifierValue,
                 LinkingObjectRole = linkingObjectRole
             };
-            return nyttPremisLinkingObjectIdentifier;
         }
 
         private static PremisLinkingObjectIdentifier SkapaNyttSourcePremisLinkingObjectIdentifier(
@@ -1140,14 +1130,12 @@ namespace Soldatec.BusinessClasses.ElArk.LeveransMetadata.Premis
 
         private static PremisRelationship SkapaNyRelationship(string relationshipType, string relationshipSubType, string relatedObjectIdentifierValue)
         {
-            var nytt = new PremisRelationship
+            return new PremisRelationship
             {
                 RelationshipType = relationshipType,
                 RelationshipSubType = relationshipSubType,
                 RelatedObjectIdentifierValue = relatedObjectIdentifierValue
             };
-
-            return nytt;
         }
 
         /// <summary>
@@ -1157,7 +1145,7 @@ namespace Soldatec.BusinessClasses.ElArk.LeveransMetadata.Premis
         private static PremisFileObject SkapaNyttFilObjekt(string objectIdentifierValue, string contentLocationValue,
             string formatName, string size, string checksumma)
         {
-            var nytt = new PremisFileObject
+            return new PremisFileObject
             {
                 // Normal Objekt
                 ObjectIdentifierValue = objectIdentifierValue,
@@ -1169,8 +1157,6 @@ namespace Soldatec.BusinessClasses.ElArk.LeveransMetadata.Premis
                 Size = size,
                 PreservationLevelValue = null
             };
-
-            return nytt;
         }
 
 
