@@ -387,14 +387,14 @@ public partial class MetadataValidering : IMetadataValidering
     /// </summary>
     private void ValideraFilnamnsUnikalitetIFlik3()
     {
-        foreach (string str1 in paket.FilerIFlik3)
+        foreach (string filnamn in paket.FilerIFlik3)
         {
-            if (!String.IsNullOrWhiteSpace(str1))
+            if (!String.IsNullOrWhiteSpace(filnamn))
             {
                 bool first = true;
-                foreach (string str2 in paket.FilerIFlik3)
+                foreach (string annatFilnamn in paket.FilerIFlik3)
                 {
-                    if (str1 == str2)
+                    if (filnamn == annatFilnamn)
                     {
                         if (first)
                         {
@@ -405,9 +405,9 @@ public partial class MetadataValidering : IMetadataValidering
                             // Without this Contains check the outer loop would add the name again
                             // for every other copy. The break is inside the if, so when the name
                             // is already logged the inner loop keeps scanning without effect.
-                            if (!Paketlogg.FilDubbletterIFlik3.FelLista.Contains(str1))
+                            if (!Paketlogg.FilDubbletterIFlik3.FelLista.Contains(filnamn))
                             {
-                                Paketlogg.FilDubbletterIFlik3.FelLista.Add(str1);
+                                Paketlogg.FilDubbletterIFlik3.FelLista.Add(filnamn);
                                 break;
                             }
                         }
@@ -740,10 +740,10 @@ public partial class MetadataValidering : IMetadataValidering
                 // Recommended separators per character set: ISO-8859-1 allows £ µ # ¤ |, UTF-8
                 // allows $ ^ # ~ |. Character sets other than these two exact spellings never
                 // reach the warning branch.
-                bool isContainsLatinSeperator1 = (separationsTeckenChar == '£' || separationsTeckenChar == 'µ' || separationsTeckenChar == '#' || separationsTeckenChar == '¤' || separationsTeckenChar == '|');
-                bool isContainsLatinSeperator2 = (separationsTeckenChar == '$' || separationsTeckenChar == '^' || separationsTeckenChar == '#' || separationsTeckenChar == '~' || separationsTeckenChar == '|');
+                bool isRecommendedForIso88591 = (separationsTeckenChar == '£' || separationsTeckenChar == 'µ' || separationsTeckenChar == '#' || separationsTeckenChar == '¤' || separationsTeckenChar == '|');
+                bool isRecommendedForUtf8 = (separationsTeckenChar == '$' || separationsTeckenChar == '^' || separationsTeckenChar == '#' || separationsTeckenChar == '~' || separationsTeckenChar == '|');
 
-                if ((!isContainsLatinSeperator1 && flatfil.Teckenuppsattning == "ISO-8859-1") || (!isContainsLatinSeperator2 && flatfil.Teckenuppsattning == "UTF-8"))
+                if ((!isRecommendedForIso88591 && flatfil.Teckenuppsattning == "ISO-8859-1") || (!isRecommendedForUtf8 && flatfil.Teckenuppsattning == "UTF-8"))
                 {
                     // 65–90 are A–Z, 97–122 are a–z and 1–31 are control characters; these are
                     // errors. Anything else outside the recommended set, such as ';' (59), is a
@@ -789,11 +789,11 @@ public partial class MetadataValidering : IMetadataValidering
                         {
                             if (aktuellFillogg.NyaFilnamnsDubbletter.FelDictionary.TryAdd(gammalPosttyp.NyttFilnamn, felLista))
                             {
-                                foreach (GammalPosttyp posttyp2 in flatfil.GamlaPosttyper)
+                                foreach (GammalPosttyp dubblett in flatfil.GamlaPosttyper)
                                 {
-                                    if (posttyp2.NyttFilnamn == gammalPosttyp.NyttFilnamn)
+                                    if (dubblett.NyttFilnamn == gammalPosttyp.NyttFilnamn)
                                     {
-                                        felLista.Add(posttyp2);
+                                        felLista.Add(dubblett);
                                     }
                                 }
                                 break;
@@ -829,9 +829,9 @@ public partial class MetadataValidering : IMetadataValidering
             if (!string.IsNullOrWhiteSpace(posttyp.Namn))
             {
                 bool first = true;
-                foreach (Posttyp posttyp2 in flatfil.Posttyper)
+                foreach (Posttyp annanPosttyp in flatfil.Posttyper)
                 {
-                    if (posttyp.Namn == posttyp2.Namn)
+                    if (posttyp.Namn == annanPosttyp.Namn)
                     {
                         if (first)
                         {
@@ -841,11 +841,11 @@ public partial class MetadataValidering : IMetadataValidering
                         {
                             if (aktuellFillogg.PosttypsDubbletter.FelDictionary.TryAdd(posttyp.Namn, felLista))
                             {
-                                foreach (Posttyp posttyp3 in flatfil.Posttyper)
+                                foreach (Posttyp dubblett in flatfil.Posttyper)
                                 {
-                                    if (posttyp3.Namn == posttyp.Namn)
+                                    if (dubblett.Namn == posttyp.Namn)
                                     {
-                                        felLista.Add(posttyp3);
+                                        felLista.Add(dubblett);
                                     }
                                 }
                                 break;
@@ -1012,9 +1012,9 @@ public partial class MetadataValidering : IMetadataValidering
         // group.
         repeterandeGruppForegoendeStart = 1;
         repeterandeGruppForegoendeSlut = 1;
-        foreach (GammaltFalt IE in repGrp.IngaendeFalt)
+        foreach (GammaltFalt ingaendeFalt in repGrp.IngaendeFalt)
         {
-            ValideraFalt(IE);
+            ValideraFalt(ingaendeFalt);
         }
     }
 
@@ -1027,14 +1027,14 @@ public partial class MetadataValidering : IMetadataValidering
         ArgumentNullException.ThrowIfNull(posttyp, nameof(posttyp));
 
         bool first = true;
-        bool fault = false;
+        bool posttypsfaltAngivet = false;
         MetadataGammalPosttypslogg posttypslogg = aktuellPosttypslogg as MetadataGammalPosttypslogg;
 
         foreach (GammaltFalt falt in posttyp.GamlaFalt)
         {
             if (!string.IsNullOrWhiteSpace(falt.ArPosttypsfaltVarde))
             {
-                fault = true;
+                posttypsfaltAngivet = true;
 
                 if (!first)
                 {
@@ -1049,7 +1049,7 @@ public partial class MetadataValidering : IMetadataValidering
             }
         }
 
-        if (posttyp.Flatfil.HarFleraPosttyper && fault == false)
+        if (posttyp.Flatfil.HarFleraPosttyper && posttypsfaltAngivet == false)
         {
             posttypslogg.ArPosttypsfaltExistens.IsFel = true;
         }
@@ -1099,9 +1099,9 @@ public partial class MetadataValidering : IMetadataValidering
             if (!string.IsNullOrWhiteSpace(falt.Namn))
             {
                 bool first = true;
-                foreach (Falt falt2 in posttyp.Falts)
+                foreach (Falt annatFalt in posttyp.Falts)
                 {
-                    if (falt.Namn == falt2.Namn)
+                    if (falt.Namn == annatFalt.Namn)
                     {
                         if (first)
                         {
@@ -1111,11 +1111,11 @@ public partial class MetadataValidering : IMetadataValidering
                         {
                             if (aktuellPosttypslogg.Faltnamnskolumn.FelDictionary.TryAdd(falt.Namn, felLista))
                             {
-                                foreach (Falt falt3 in posttyp.Falts)
+                                foreach (Falt dubblett in posttyp.Falts)
                                 {
-                                    if (falt3.Namn == falt.Namn)
+                                    if (dubblett.Namn == falt.Namn)
                                     {
-                                        felLista.Add(falt3);
+                                        felLista.Add(dubblett);
                                     }
                                 }
                                 break;
@@ -1394,18 +1394,18 @@ public partial class MetadataValidering : IMetadataValidering
         // candidates. Column-format packages only need the field name to match.
         foreach (string nyckel in falt.FrammandeNycklar)
         {
-            bool test = false;
+            bool harGiltigForm = false;
 
             if (falt is GammaltFalt)
             {
-                test = GammaltFalt.GetFrammandeNyckeldelar(nyckel, out filnamn, out postnamn, out faltnamn);
+                harGiltigForm = GammaltFalt.GetFrammandeNyckeldelar(nyckel, out filnamn, out postnamn, out faltnamn);
             }
             else
             {
-                test = NyttFalt.GetFrammandeNyckeldelar(nyckel, out postnamn, out faltnamn);
+                harGiltigForm = NyttFalt.GetFrammandeNyckeldelar(nyckel, out postnamn, out faltnamn);
             }
 
-            if (!test)
+            if (!harGiltigForm)
             {
                 aktuellFaltlogg.FrammandeNyckelTillatetVarde.IsFel = true;
             }
@@ -1462,11 +1462,11 @@ public partial class MetadataValidering : IMetadataValidering
         // Letters such as 'å' fail.
         if (extraAllowedChars == null)
         {
-            return str.All(b => (b >= 48 && b <= 57) || (b >= 65 && b <= 90) || (b == 95) || (b >= 97 && b <= 122));
+            return str.All(tecken => (tecken >= 48 && tecken <= 57) || (tecken >= 65 && tecken <= 90) || (tecken == 95) || (tecken >= 97 && tecken <= 122));
         }
         else
         {
-            return str.All(b => (b >= 48 && b <= 57) || (b >= 65 && b <= 90) || (b == 95) || (b >= 97 && b <= 122) || extraAllowedChars.Contains(b));
+            return str.All(tecken => (tecken >= 48 && tecken <= 57) || (tecken >= 65 && tecken <= 90) || (tecken == 95) || (tecken >= 97 && tecken <= 122) || extraAllowedChars.Contains(tecken));
         }
     }
 
