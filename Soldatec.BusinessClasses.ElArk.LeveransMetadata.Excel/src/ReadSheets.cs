@@ -241,9 +241,9 @@ public class ReadSheets
         {
             fil.FilstorlekSaknas = true;
         }
-        else if (long.TryParse(filstorlek, out var parsedAlready))
+        else if (long.TryParse(filstorlek, out var varde))
         {
-            fil.Storlek = parsedAlready;
+            fil.Storlek = varde;
         }
         else
         {
@@ -259,9 +259,9 @@ public class ReadSheets
         {
             flatfil.AntalPosterSaknas = true;
         }
-        else if (int.TryParse(antalPoster, out var parsedAlready))
+        else if (int.TryParse(antalPoster, out var varde))
         {
-            flatfil.AntalPoster = parsedAlready;
+            flatfil.AntalPoster = varde;
         }
         else
         {
@@ -532,9 +532,9 @@ public class ReadSheets
         {
             falt.FaltNivaSaknas = true;
         }
-        else if (int.TryParse(faltniva, out var parsedAlready))
+        else if (int.TryParse(faltniva, out var varde))
         {
-            falt.Niva = parsedAlready;
+            falt.Niva = varde;
         }
         else
         {
@@ -550,9 +550,9 @@ public class ReadSheets
         {
             falt.FaltStartSaknas = true;
         }
-        else if (int.TryParse(start, out var parsedAlready))
+        else if (int.TryParse(start, out var varde))
         {
-            falt.Start = parsedAlready;
+            falt.Start = varde;
         }
         else
         {
@@ -568,9 +568,9 @@ public class ReadSheets
         {
             falt.FaltSlutSaknas = true;
         }
-        else if (int.TryParse(slut, out var parsedAlready))
+        else if (int.TryParse(slut, out var varde))
         {
-            falt.Slut = parsedAlready;
+            falt.Slut = varde;
         }
         else
         {
@@ -586,9 +586,9 @@ public class ReadSheets
         {
             falt.FaltLangdSaknas = true;
         }
-        else if (int.TryParse(langd, out var parsedAlready))
+        else if (int.TryParse(langd, out var varde))
         {
-            falt.Langd = parsedAlready;
+            falt.Langd = varde;
         }
         else
         {
