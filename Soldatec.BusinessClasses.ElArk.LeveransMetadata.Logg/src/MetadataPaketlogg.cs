@@ -22,12 +22,12 @@ public class MetadataPaketlogg
 
         if (Paket.Metadatatyp == PaketMetadatatyp.Excel)
         {
-            // IP-JSON
+            // Excel
             ObligatoriskaFaltIFlik1 = Validations.New(null, "Obligatoriska celler är ifyllda i flik 1.");
         }
         else
         {
-            // Only the summary wording differs between IP-JSON and other metadata types; the check
+            // Only the summary wording differs between Excel and other metadata types; the check
             // itself is the same single item.
             ObligatoriskaFaltIFlik1 = Validations.New(null, "Obligatorisk information på paketnivå är angiven.");
         }
@@ -163,7 +163,7 @@ public class MetadataPaketlogg
         {
             Validations.Add(PosttypsDubbletter);
             // The tab 2 and tab 3 record type comparisons only apply when the metadata comes as
-            // IP-JSON.
+            // Excel.
             if (paket.Metadatatyp == PaketMetadatatyp.Excel)
             {
                 Validations.Add(PosttyperIFlik2MenInteIFlik3);
