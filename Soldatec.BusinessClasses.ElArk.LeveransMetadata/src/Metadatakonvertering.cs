@@ -117,9 +117,9 @@ public static class Metadatakonvertering
                 if (posttyp.HarRepeterandeGrupp)
                 {
                     var ackumuleradForskjutning = 0;
-                    foreach (GammaltFalt varde in posttyp.Falts)
+                    foreach (GammaltFalt falt in posttyp.Falts)
                     {
-                        if (varde is RepeterandeGrupp grupp)
+                        if (falt is RepeterandeGrupp grupp)
                         {
                             grupp.Start += ackumuleradForskjutning;
                             grupp.Slut += ackumuleradForskjutning;
@@ -177,8 +177,8 @@ public static class Metadatakonvertering
                         }
                         else
                         {
-                            varde.Start += ackumuleradForskjutning;
-                            varde.Slut += ackumuleradForskjutning;
+                            falt.Start += ackumuleradForskjutning;
+                            falt.Slut += ackumuleradForskjutning;
                         }
                     }
 
@@ -206,10 +206,9 @@ public static class Metadatakonvertering
             nyttFalt.Beskrivning = "Genererad främmande nyckel";
             nyttFalt.Namn = falt.Namn + "_fk";
             nyttFalt.Primarnyckel = false;
-            var postnamn = null as string;
-            postnamn = falt.GammalPosttyp.FilnamnEfterKonverteringar(posttypsuppdelning, false);
+            var filnamn = falt.GammalPosttyp.FilnamnEfterKonverteringar(posttypsuppdelning, false);
             // Reference format is file name, record type and field name, separated by dots.
-            nyttFalt.FrammandeNycklar.Add(postnamn + "." + falt.GammalPosttyp.Namn + "." + falt.Namn);
+            nyttFalt.FrammandeNycklar.Add(filnamn + "." + falt.GammalPosttyp.Namn + "." + falt.Namn);
             nyttFalt.FrammandeNyckelTill.Add(falt);
         }
         else
@@ -286,7 +285,7 @@ public static class Metadatakonvertering
                 if (posttyp.HarRepeterandeGrupp)
                 {
                     var forskjutning = 0;
-                    var nyForskjutning = 0;
+                    var nyPostlangd = 0;
                     var behallnaFalt = new FaltList<GammaltFalt>(posttyp);
                     foreach (GammaltFalt falt in posttyp.Falts)
                     {
@@ -294,8 +293,7 @@ public static class Metadatakonvertering
                         {
                             // Fields after a removed group move left by the group's length.
                             forskjutning += (int)falt.Langd!;
-                            var upLyftFlatfil = new GammalFlatfil();
-                            upLyftFlatfil = flatfil.AnpassadKopiering();
+                            var upLyftFlatfil = flatfil.AnpassadKopiering();
                             upLyftFlatfil.Filnamn =
                                 posttyp.FilnamnRepeterandeGrupp(posttypsuppdelning, false, falt.Namn);
                             upLyftFlatfil.Paket = nyttPaket;
@@ -305,18 +303,18 @@ public static class Metadatakonvertering
                             upLyftFlatfil.GamlaPosttyper.Add(upLyftPosttyp);
                             upLyftPosttyp.GamlaFalt.Clear();
                             nyaFlatfiler.Add(upLyftFlatfil);
-                            var nyPosttypsForskjutning = 0;
+                            var upLyftPostlangd = 0;
                             foreach (var repFalt in (falt as RepeterandeGrupp).IngaendeFalt)
                             {
                                 repFalt.GammalPosttyp = upLyftPosttyp;
                                 repFalt.Niva -= 1;
                                 upLyftPosttyp.GamlaFalt.Add(repFalt);
-                                nyPosttypsForskjutning += (int)repFalt.Langd!;
+                                upLyftPostlangd += (int)repFalt.Langd!;
                                 repFalt.RepeterandeGrupp = null;
                             }
 
                             // The lifted record length is the sum of the group's field lengths.
-                            upLyftPosttyp.Postlangd = nyPosttypsForskjutning;
+                            upLyftPosttyp.Postlangd = upLyftPostlangd;
                             upLyftFlatfil.DeriveMembers();
                         }
                         else
@@ -324,14 +322,14 @@ public static class Metadatakonvertering
                             falt.Start = falt.Start - forskjutning;
                             falt.Slut = falt.Slut - forskjutning;
                             behallnaFalt.Add(falt);
-                            nyForskjutning += (int)falt.Langd!;
+                            nyPostlangd += (int)falt.Langd!;
                         }
                     }
 
                     posttyp.GamlaFalt.Clear();
                     posttyp.GamlaFalt.AddRange(behallnaFalt);
                     // The remaining record length is the sum of the kept field lengths.
-                    posttyp.Postlangd = nyForskjutning;
+                    posttyp.Postlangd = nyPostlangd;
                     posttyp.DeriveMembers();
                 }
             }
