@@ -55,18 +55,18 @@ public abstract class Flatfil : Fil
     {
         ArgumentNullException.ThrowIfNull(paket);
         // Names already set are kept and taken, so a generated name never repeats one of them.
-        var filnamn = new HashSet<string>(paket.AllaFlatfiler.Where(f => f.tabellnamn != null).Select(f => f.tabellnamn));
+        var upptagnaTabellnamn = new HashSet<string>(paket.AllaFlatfiler.Where(f => f.tabellnamn != null).Select(f => f.tabellnamn));
 
         foreach (var flatfil in paket.AllaFlatfiler.Where(f => f.tabellnamn == null))
         {
             // Upprepad filnamn?
-            if (!filnamn.Add(flatfil.Filnamn))
+            if (!upptagnaTabellnamn.Add(flatfil.Filnamn))
             {
                 // Ge filen ett unikt namn
                 var index = 1;
                 // The first free suffix is used; for example three files named a give the table
                 // names a, a_1 and a_2.
-                while (!filnamn.Add(flatfil.Filnamn + "_" + index))
+                while (!upptagnaTabellnamn.Add(flatfil.Filnamn + "_" + index))
                 {
                     index++;
                 }

@@ -134,18 +134,18 @@ public class GammalPosttyp : Posttyp
 
     public override int HamtaSistaFaltetsSlutPos()
     {
-        var nyStart = -1;
+        var sistaSlutPos = -1;
         foreach (var f in GamlaFalt)
         {
             // Fields with no level count as level 1; the last top-level field's end is returned,
             // or -1 if there is none. Throws if that field has no Slut.
             if (f.Niva.GetValueOrDefault(1) == 1)
             {
-                nyStart = f.Slut.Value;
+                sistaSlutPos = f.Slut.Value;
             }
         }
 
-        return nyStart;
+        return sistaSlutPos;
     }
 
     public void TaBortHierarkiskaUppgifter()

@@ -141,24 +141,24 @@ public class GammaltFalt : Falt
     //Returnerar str i tre olika delar (om möjligt), filnamn, postnamn & fältnamn
     public static bool GetFrammandeNyckeldelar(string nyckelStr, out string filnamn, out string postnamn, out string faltnamn)
     {
-        string[] tmpNySplit;
+        string[] nyckeldelar;
         filnamn = postnamn = faltnamn = null;
-        tmpNySplit = nyckelStr?.Split('.');
+        nyckeldelar = nyckelStr?.Split('.');
 
         // At least three dot-separated parts are needed; null gives false, with all three outputs
         // null.
-        if (tmpNySplit == null || tmpNySplit.Length < 3)
+        if (nyckeldelar == null || nyckeldelar.Length < 3)
         {
             return false;
         }
 
         // The last two parts are the post and the field, and everything before them rejoins as the
         // file name, so dots in the name survive: a.b.dat.P.F gives a.b.dat, P and F.
-        faltnamn = tmpNySplit.Last();
-        postnamn = tmpNySplit[tmpNySplit.Length - 2];
+        faltnamn = nyckeldelar.Last();
+        postnamn = nyckeldelar[nyckeldelar.Length - 2];
 
         filnamn = "";
-        foreach (var str in tmpNySplit.Take(tmpNySplit.Length - 2))
+        foreach (var str in nyckeldelar.Take(nyckeldelar.Length - 2))
         {
             filnamn += str + ".";
         }

@@ -64,16 +64,16 @@ public abstract class Posttyp
         }
 
 
-        var fNycklar = new List<Falt>();
+        var frammandeNyckelFalt = new List<Falt>();
         foreach (var falt in Falts)
         {
             if (falt.FrammandeNycklar.Count > 0)
             {
-                fNycklar.Add(falt);
+                frammandeNyckelFalt.Add(falt);
             }
         }
 
-        FrammandeNyckelFalt = fNycklar.AsReadOnly();
+        FrammandeNyckelFalt = frammandeNyckelFalt.AsReadOnly();
 
         // Checks Filformat for null but reads FilFormatInfo, so it can still throw when
         // FilFormatInfo is null.
@@ -141,16 +141,16 @@ public abstract class Posttyp
     /// </summary>
     public string HamtaUniktFaltnamn(string faltnamn)
     {
-        var unktFaltnamn = faltnamn;
+        var uniktFaltnamn = faltnamn;
         var siffraSomLaggsPaSlutet = 0;
 
-        while (FinnsFaltnamnet(unktFaltnamn))
+        while (FinnsFaltnamnet(uniktFaltnamn))
         {
             siffraSomLaggsPaSlutet++;
-            unktFaltnamn += siffraSomLaggsPaSlutet.ToString();
+            uniktFaltnamn += siffraSomLaggsPaSlutet.ToString();
         }
 
-        return unktFaltnamn;
+        return uniktFaltnamn;
     }
 
     protected Posttyp()
