@@ -167,8 +167,8 @@ public class EardMetsParser : XmlParser
             metadataFil.Filformat = "xml";
             // Overwrites the size ReadFileInfo already read from the same mdRef node.
             metadataFil.Storlek = GetLong(amdNod, "m:mdRef/@SIZE");
-            string mdType = GetString(amdNod, "m:mdRef/@MDTYPE", false);
-            string othermdType = GetString(amdNod, "m:mdRef/@OTHERMDTYPE", false);
+            string mdType = GetString(amdNod, "m:mdRef/@MDTYPE", Frivilligt);
+            string othermdType = GetString(amdNod, "m:mdRef/@OTHERMDTYPE", Frivilligt);
 
             // Only an ADDML techMD switches the package's metadata type; a PREMIS digiprovMD only
             // sets the PREMIS file.
@@ -197,17 +197,17 @@ public class EardMetsParser : XmlParser
 
             if (use != null)
             {
-                string[] typeAndFormatAndVersion = null;
+                string[] formatAndVersion = null;
                 if (use != null)
                 {
                     // USE holds type, then version, separated by ';', e.g. "XML;2.0" gives format
                     // "XML" and version "2.0"; further parts are ignored.
-                    typeAndFormatAndVersion = GetString(nod, "@USE").Split(';');
+                    formatAndVersion = GetString(nod, "@USE").Split(';');
                 }
 
-                var fileFormatType = FileFormat.GetType(paket, typeAndFormatAndVersion[0]);
+                var fileFormatType = FileFormat.GetType(paket, formatAndVersion[0]);
 
-                // Flat files get a different class for the old 91 package type than for all other
+                // Flat files get a different class for the AdbProjekt47 package type than for all other
                 // types.
                 if (fileFormatType == FileFormatType.Fixed || fileFormatType == FileFormatType.Separated)
                 {
@@ -224,13 +224,13 @@ public class EardMetsParser : XmlParser
                     fil = new Fil();
 
                 fil.FilId = GetString(nod, "@ID");
-                fil.Filformat = typeAndFormatAndVersion[0];
+                fil.Filformat = formatAndVersion[0];
 
                 if (fil.Filformat == null)
                     AddMissingError(fil.Filnamn, "Filformat");
 
-                if (typeAndFormatAndVersion.Length > 1)
-                    fil.Version = typeAndFormatAndVersion[1];
+                if (formatAndVersion.Length > 1)
+                    fil.Version = formatAndVersion[1];
 
                 ReadFileInfo(fil, nod, filnamnMedSokvag);
                 paket.AddFil(fil);
@@ -316,12 +316,12 @@ public class EardMetsParser : XmlParser
             string grundmapp = fil.Sokvag;
 
             // Ta bort "\" i ev. inledande sökväg
-            int indexAvNästaAnrop = fil.Sokvag.IndexOf('\\');
+            int indexAvForstaBakatstreck = fil.Sokvag.IndexOf('\\');
 
             // A path starting with a backslash has index 0, so the whole path is kept as the
             // folder.
-            if (indexAvNästaAnrop > 0)
-                grundmapp = fil.Sokvag.Substring(0, indexAvNästaAnrop);
+            if (indexAvForstaBakatstreck > 0)
+                grundmapp = fil.Sokvag.Substring(0, indexAvForstaBakatstreck);
 
             if (!paket.Mappar.Any((string x) => x.Equals(grundmapp, StringComparison.OrdinalIgnoreCase)))
                 paket.Mappar.Add(grundmapp);
