@@ -180,7 +180,7 @@ public class EardMetsWriter : IEardMetsWriter
         // For this package kind a blank agreement number is replaced by a fixed text; otherwise
         // the value is written as it is, even if blank.
         if (isMyndighetskram && string.IsNullOrWhiteSpace(paket.DiarienummerLeveransöverenskommelse))
-            MakeAltRecordId(metsHdr, "SUBMISSIONAGREEMENT", "inget värde");
+            MakeAltRecordId(metsHdr, "SUBMISSIONAGREEMENT", Globals.IngetVärde);
         else
             MakeAltRecordId(metsHdr, "SUBMISSIONAGREEMENT", paket.DiarienummerLeveransöverenskommelse);
 
@@ -322,8 +322,8 @@ public class EardMetsWriter : IEardMetsWriter
             var fptr = AddEmptyElement(structMap, "fptr");
             // Relies on MakeFileSec having run over the same AllaFiler list, so every path has an
             // ID.
-            string uuid = filIdDictionary[fil.FilnamnMedSokvag];
-            fptr.AddAttribute("FILEID", uuid);
+            string filId = filIdDictionary[fil.FilnamnMedSokvag];
+            fptr.AddAttribute("FILEID", filId);
         }
     }
 
