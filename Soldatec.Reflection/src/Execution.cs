@@ -6,8 +6,7 @@ namespace Soldatec.Reflection
         {
             // Gives the assembly holding this class, which may not be the started executable.
             string fullPath = System.Reflection.Assembly.GetExecutingAssembly().Location;
-            fileName = Path.Combine(Path.GetDirectoryName(fullPath), fileName);
-            return fileName;
+            return Path.Combine(Path.GetDirectoryName(fullPath), fileName);
         }
     }
 }
