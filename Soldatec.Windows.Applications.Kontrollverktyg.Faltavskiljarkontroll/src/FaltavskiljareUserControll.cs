@@ -90,7 +90,7 @@ namespace Soldatec.Windows.Applications.Kontrollverktyg.Faltavskiljarkontroll
             this.btnStartaAnalysera.TabIndex = 16;
             this.btnStartaAnalysera.Text = "Kontrollera";
             this.btnStartaAnalysera.UseVisualStyleBackColor = true;
-            this.btnStartaAnalysera.Click += new System.EventHandler(this.v_Click_1);
+            this.btnStartaAnalysera.Click += new System.EventHandler(this.btnStartaAnalysera_Click);
             // 
             // groupBox2
             // 
@@ -324,7 +324,7 @@ namespace Soldatec.Windows.Applications.Kontrollverktyg.Faltavskiljarkontroll
             }
         }
 
-        private void v_Click_1(object sender, EventArgs e)
+        private void btnStartaAnalysera_Click(object sender, EventArgs e)
         {
             if (StartaAnalys != null)
                 StartaAnalys(sender, e);
