@@ -448,16 +448,16 @@ namespace Soldatec.Windows.Applications.Kontrollverktyg.Faltavskiljarkontroll
             int avskiljareAntal = 0;
             char? foundFaltavskiljare = null;
             int antalMedFaltavskiljaren = 0;
-            foreach (string t in rad)
+            foreach (string textrad in rad)
             {
-                if (t != null)
+                if (textrad != null)
                 {
-                    foreach (var f in Globals.FastFaltavskiljarLista)
+                    foreach (var avskiljare in Globals.FastFaltavskiljarLista)
                     {
                         antalMedFaltavskiljaren = 0;
-                        foreach (char c in t)
+                        foreach (char c in textrad)
                         {
-                            if (c == f.Key)
+                            if (c == avskiljare.Key)
                             {
                                 antalMedFaltavskiljaren++;
                             }
@@ -487,11 +487,11 @@ namespace Soldatec.Windows.Applications.Kontrollverktyg.Faltavskiljarkontroll
             bool radSlut = false;
             bool nyCell = false;
             this.rbtIngenTextavgransare.Checked = true;
-            foreach (string t in rad)
+            foreach (string textrad in rad)
             {
-                if (t != null)
+                if (textrad != null)
                 {
-                    char[] raden = t.ToCharArray();
+                    char[] raden = textrad.ToCharArray();
                     for (int k = 0; k < raden.Length; k++)
                     {
                         char c = raden[k];
