@@ -33,8 +33,7 @@ namespace Soldatec.Windows.Applications.Kontrollverktyg.Faltavskiljarkontroll
             get
             {
                 // Defaults to 3 when the setting is missing or not a number.
-                int maxAntal = Soldatec.Configuration.Reader.SafeConfigNumber("appSettings", "MaxAntalExempelLoggRader", 3);
-                return maxAntal;
+                return Soldatec.Configuration.Reader.SafeConfigNumber("appSettings", "MaxAntalExempelLoggRader", 3);
             }
         }
         public static string ExternalEditor
