@@ -144,10 +144,10 @@ namespace Soldatec.Windows.Applications.Kontrollverktyg.Presentation
 
 			fileName = filePath.Substring(lastIndex + 1);
 
-			int nrOfCharsLeft = fileName.LastIndexOf(".");
+			int lastDotIndex = fileName.LastIndexOf(".");
 
 			// With no dot, LastIndexOf gives -1 and the whole file name is taken as the extension.
-			string fileExtention = fileName.Substring(nrOfCharsLeft + 1).ToLower();
+			string fileExtention = fileName.Substring(lastDotIndex + 1).ToLower();
 
 			if (fileExtention != "")
 			{
@@ -232,14 +232,14 @@ namespace Soldatec.Windows.Applications.Kontrollverktyg.Presentation
 		/// Kollar så att de har gjort radioknappsval
 		/// </summary>
 		/// <param name="post"></param>
-		/// <param name="nrToShowTextBox"></param>
+		/// <param name="nrToShowCheckBox"></param>
 		/// <param name="field"></param>
 		/// <param name="fieldName"> </param>
 		/// <param name="errorMessage"></param>
         /// <param name="nrToShow"></param>
         /// <param name="linesInFile"></param>
 		/// <returns></returns>
-		public bool CheckMinMaxBoxes(bool post, bool nrToShowTextBox, bool field, string fieldName, ref string errorMessage, string nrToShow, int linesInFile)
+		public bool CheckMinMaxBoxes(bool post, bool nrToShowCheckBox, bool field, string fieldName, ref string errorMessage, string nrToShow, int linesInFile)
 		{
 			// Only a local copy; the converted line count is checked but not returned to the
 			// caller.
@@ -264,7 +264,7 @@ namespace Soldatec.Windows.Applications.Kontrollverktyg.Presentation
 				}
 			}
 
-			if (!CheckNrToShowCheckBox(nrToShowTextBox, nrToShow, ref linesToShow, linesInFile, ref errorMessage))
+			if (!CheckNrToShowCheckBox(nrToShowCheckBox, nrToShow, ref linesToShow, linesInFile, ref errorMessage))
 			{
 				return false;
 			}
