@@ -302,7 +302,7 @@ namespace Soldatec.Windows.Applications.Kontrollverktyg.Presentation
 					public bool FindFieldLengths(DataTable dataTable, String fileName, ref string errorMessage, ref List<int> fieldStartList, int postLength)
 					{
 						bool fileNameFound = false;
-                        bool nvarFileNameFound = false;
+                        bool readingFileFields = false;
 
                         int endValue = 0;
 
@@ -314,12 +314,12 @@ namespace Soldatec.Windows.Applications.Kontrollverktyg.Presentation
 								// padded file name in the sheet still matches.
 								if (fileName.Equals(row["FILNAMN"].ToString().ToUpper().Trim()))
 								{
-									nvarFileNameFound = true;
+									readingFileFields = true;
 									fileNameFound = true;
 								}
 							}
 
-							if (nvarFileNameFound)
+							if (readingFileFields)
 							{
 								if (row["START"].ToString() == "")
 								{
@@ -377,7 +377,7 @@ namespace Soldatec.Windows.Applications.Kontrollverktyg.Presentation
                                     return false;
                                 }
 
-                            }// if (nvarFileNameFound)
+                            }// if (readingFileFields)
 
                         }// foreach (DataRow row in dataTable.Rows)
 
@@ -397,9 +397,9 @@ namespace Soldatec.Windows.Applications.Kontrollverktyg.Presentation
                     /// <summary>
                     /// Strictly greater: an equal start counts as not increasing.
                     /// </summary>
-                    private bool CompareValues(int x, int y)
+                    private bool CompareValues(int previousStart, int start)
                     {
-                        if (y > x)
+                        if (start > previousStart)
                         {
                             return true;
                         }

@@ -53,12 +53,12 @@ namespace Soldatec.Windows.Applications.Kontrollverktyg.Presentation {
 
 			// The file is reopened for every start line because ReadLine counts lines from the top
 			// of the stream; each block in lineToStartList is read independently of the others.
-			for (int lineCount = 0; lineCount < lineToStartList.Count; lineCount++) {
+			for (int blockIndex = 0; blockIndex < lineToStartList.Count; blockIndex++) {
 				FileStream fs = new FileStream(fileName, FileMode.Open, FileAccess.Read);
 
 				StreamReader sr = new StreamReader(fs, System.Text.Encoding.GetEncoding("iso-8859-1"));
 
-				ReadLine(postLength, lineToStartList, lineCount, linesToShow, sr, lineLength.GetCountChars, ref lineList);
+				ReadLine(postLength, lineToStartList, blockIndex, linesToShow, sr, lineLength.GetCountChars, ref lineList);
 
 				string charCounts = lineLength.GetCountChars;
 				// The ruler length decides the layout: above 1000 characters each record is cut
@@ -182,17 +182,17 @@ namespace Soldatec.Windows.Applications.Kontrollverktyg.Presentation {
 		/// </summary>
 		/// <param name="postLength"></param>
 		/// <param name="lineToStartList"></param>
-		/// <param name="lineCount"></param>
+		/// <param name="blockIndex"></param>
 		/// <param name="linesToShow"></param>
 		/// <param name="sr"></param>
 		/// <param name="charCount"></param>
 		/// <param name="lineList"></param>
-		private void ReadLine(int postLength, List<int> lineToStartList, int lineCount, int linesToShow, StreamReader sr, string charCount, ref List<string> lineList) {
+		private void ReadLine(int postLength, List<int> lineToStartList, int blockIndex, int linesToShow, StreamReader sr, string charCount, ref List<string> lineList) {
 
 			// Line numbers are 1-based. Lines before the start are read and thrown away; with
 			// start 5 and linesToShow 3 lines 1–4 are skipped and 5–7 are kept.
-			int currentLine = lineToStartList[lineCount];
-			int stopLine = lineToStartList[lineCount] + linesToShow - 1;
+			int currentLine = lineToStartList[blockIndex];
+			int stopLine = lineToStartList[blockIndex] + linesToShow - 1;
 			
 			for (int i = 1; i <= stopLine; i++) {
 				if (i >= currentLine && i <= stopLine) {
@@ -441,20 +441,20 @@ namespace Soldatec.Windows.Applications.Kontrollverktyg.Presentation {
 
 			//Läser igenom alla poster i listan
 			for (int i = 0; i < lineList.Count; i++){
-				int r = 1000;
+				int pieceLength = 1000;
 				// A shorter record, or a line past the end of the file, is padded with blanks to
 				// totalLength so every piece can be taken.
 				string textLine = lineList[i].PadRight(totalLength);
 				//Delar upp i 1000 tecken långa delar
-				for (int j = 0; j < totalLength; j += r) {
+				for (int j = 0; j < totalLength; j += pieceLength) {
 					// The last piece takes the rest of the record; with totalLength 2500 the
 					// pieces start at 0, 1000 and 2000, and the last is 500 long.
-					if ((j + r) > totalLength) {
+					if ((j + pieceLength) > totalLength) {
 						resultList.Add(charCounts.Substring(j));
 						resultList.Add(textLine.Substring(j));
 					} else {
-						resultList.Add(charCounts.Substring(j, r));
-						resultList.Add(textLine.Substring(j, r));
+						resultList.Add(charCounts.Substring(j, pieceLength));
+						resultList.Add(textLine.Substring(j, pieceLength));
 					}
 					resultList.Add("");
 				}
@@ -669,7 +669,7 @@ namespace Soldatec.Windows.Applications.Kontrollverktyg.Presentation {
 			FileStream fs = null;
 			StreamReader sr = null;
 			string line;
-			bool postLengthBool = false;
+			bool postLengthRead = false;
 
 			try {
 				fs = new FileStream(fileName, FileMode.Open, FileAccess.Read);
@@ -689,7 +689,7 @@ namespace Soldatec.Windows.Applications.Kontrollverktyg.Presentation {
 
 			// Each pass reads and counts one line; the record length is taken from line 1.
 			while ((line = sr.ReadLine()) != null) {
-				if (postLengthBool == false) {
+				if (postLengthRead == false) {
 					try {
 						postLength = line.Length;
 					} catch (NullReferenceException) {
@@ -697,7 +697,7 @@ namespace Soldatec.Windows.Applications.Kontrollverktyg.Presentation {
 						return false;
 					}
 					metaDataList.Add("Postlängd: ", postLength.ToString());
-					postLengthBool = true;
+					postLengthRead = true;
 				}
 				linesInFile++;
 			}
