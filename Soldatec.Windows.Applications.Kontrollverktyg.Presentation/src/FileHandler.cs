@@ -220,7 +220,6 @@ namespace Soldatec.Windows.Applications.Kontrollverktyg.Presentation {
 			ref int nrOfMaxLines, ref int nrOfMinLines, string linesToShow, ref int maxLength, ref int minLength) {
 
 			string lineText = "";
-			string currentLine = "";
 			int lineLength = 0;
 			int lineNumber = 1;
 			int linesMaxLeft = 0;
@@ -240,8 +239,7 @@ namespace Soldatec.Windows.Applications.Kontrollverktyg.Presentation {
 			
 			//Läsa in fil iom lineText
 			while ((lineText = sr.ReadLine()) != null) {
-				currentLine = lineText;
-				lineLength = currentLine.Length;
+				lineLength = lineText.Length;
 
 				string linenr = Convert.ToString(lineNumber);
 

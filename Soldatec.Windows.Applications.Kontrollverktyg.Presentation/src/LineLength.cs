@@ -78,7 +78,6 @@ namespace Soldatec.Windows.Applications.Kontrollverktyg.Presentation {
 		/// </summary>
 		public void SeparateCount() {
 			string charCountNew = charCount;
-			string tmp = "";
 			// Each inserted blank shifts later positions by one, so the offset starts at −1 to
 			// turn the 1-based start into an index and grows by one per insert. Starts 5 and 10
 			// give blanks at indexes 4 and 10. Starts must be ascending, and a start of 1 or less
@@ -87,8 +86,7 @@ namespace Soldatec.Windows.Applications.Kontrollverktyg.Presentation {
 
 			foreach (var item in fieldStartList) {
 				if (item > 1) {
-					tmp = charCountNew.Insert(item + i, " ");
-					charCountNew = tmp;
+					charCountNew = charCountNew.Insert(item + i, " ");
 					i++;
 				}
 			}
@@ -108,7 +106,6 @@ namespace Soldatec.Windows.Applications.Kontrollverktyg.Presentation {
 
 			foreach (string line in lineList) {
 				string textLine = line;
-				string tmp = "";
 				int i = -1;
 
 				foreach (var item in fieldStartList) {
@@ -116,8 +113,7 @@ namespace Soldatec.Windows.Applications.Kontrollverktyg.Presentation {
 						// Same offset rule as SeparateCount; with a separator longer than one
 						// character, later fields shift more than the offset allows for. A field
 						// start past the end of a shorter record puts the separator at its end.
-						tmp = textLine.Insert(Math.Min(item + i, textLine.Length), separator);
-						textLine = tmp;
+						textLine = textLine.Insert(Math.Min(item + i, textLine.Length), separator);
 						i++;
 					}
 				}

@@ -513,7 +513,7 @@ namespace Soldatec.Windows.Applications.Kontrollverktyg.Presentation
         {
             Help help = new Help();
             // Lägger till hjälptexten i utskriftsfönstret
-            resultTextBox.Text = Convert.ToString((object)help.HelpText());
+            resultTextBox.Text = Convert.ToString(help.HelpText());
         }
     }
 }
