@@ -184,7 +184,7 @@ namespace Soldatec.Windows.Applications.Kontrollverktyg.Presentation
 				bool fileNameFound = false;
                 bool fieldNameFound = false;
 
-				bool fileNameCheck = false;
+				bool readingFileFields = false;
 
 				int i = 0;
 				int endValue = 0;
@@ -198,12 +198,12 @@ namespace Soldatec.Windows.Applications.Kontrollverktyg.Presentation
 						// upper-cased before comparing.
 						if (fileName.Equals(row["FILNAMN"].ToString().ToUpper()))
 						{
-							fileNameCheck = true;
+							readingFileFields = true;
 							fileNameFound = true;
 						}
 					}
 
-					if (fileNameCheck)
+					if (readingFileFields)
 					{
 						if (fileNameFound)
 						{
