@@ -90,7 +90,7 @@ namespace Soldatec.Windows.Applications.Kontrollverktyg.Faltavskiljarkontroll
             this.btnStartaAnalysera.TabIndex = 16;
             this.btnStartaAnalysera.Text = "Kontrollera";
             this.btnStartaAnalysera.UseVisualStyleBackColor = true;
-            this.btnStartaAnalysera.Click += new System.EventHandler(this.v_Click_1);
+            this.btnStartaAnalysera.Click += new System.EventHandler(this.btnStartaAnalysera_Click);
             // 
             // groupBox2
             // 
@@ -324,7 +324,7 @@ namespace Soldatec.Windows.Applications.Kontrollverktyg.Faltavskiljarkontroll
             }
         }
 
-        private void v_Click_1(object sender, EventArgs e)
+        private void btnStartaAnalysera_Click(object sender, EventArgs e)
         {
             if (StartaAnalys != null)
                 StartaAnalys(sender, e);
@@ -448,16 +448,16 @@ namespace Soldatec.Windows.Applications.Kontrollverktyg.Faltavskiljarkontroll
             int avskiljareAntal = 0;
             char? foundFaltavskiljare = null;
             int antalMedFaltavskiljaren = 0;
-            foreach (string t in rad)
+            foreach (string textrad in rad)
             {
-                if (t != null)
+                if (textrad != null)
                 {
-                    foreach (var f in Globals.FastFaltavskiljarLista)
+                    foreach (var avskiljare in Globals.FastFaltavskiljarLista)
                     {
                         antalMedFaltavskiljaren = 0;
-                        foreach (char c in t)
+                        foreach (char c in textrad)
                         {
-                            if (c == f.Key)
+                            if (c == avskiljare.Key)
                             {
                                 antalMedFaltavskiljaren++;
                             }
@@ -487,11 +487,11 @@ namespace Soldatec.Windows.Applications.Kontrollverktyg.Faltavskiljarkontroll
             bool radSlut = false;
             bool nyCell = false;
             this.rbtIngenTextavgransare.Checked = true;
-            foreach (string t in rad)
+            foreach (string textrad in rad)
             {
-                if (t != null)
+                if (textrad != null)
                 {
-                    char[] raden = t.ToCharArray();
+                    char[] raden = textrad.ToCharArray();
                     for (int k = 0; k < raden.Length; k++)
                     {
                         char c = raden[k];
