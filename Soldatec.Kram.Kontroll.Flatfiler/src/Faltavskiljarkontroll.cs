@@ -267,7 +267,7 @@ namespace Soldatec.Kram.Kontroll.Flatfiler
             //Kontrollera om alla raderna i Faltavskiljartabellen har samma antal fält
             if (aktuellFillogg.Faltavskiljartabell.Count > 1)
             {
-                aktuellFillogg.addFaltavskiljarKontrollFilfel("Följande rad har");
+                aktuellFillogg.addFaltavskiljarKontrollFilfel(Faltavskiljarfeltyper.AllaRaderHarInteSammaAntalFalt);
             }
 
             if (aktuellFillogg.AntalFel > 0)

@@ -87,7 +87,7 @@ public class Faltkontroll : IFaltkontroll
             // Control characters are replaced with spaces only for the logged text, but the
             // replacement is written back to data.Värde.
             data.Värde = Regex.Replace(data.Värde, "[\0-\u001F]", " "); // Convert \t (0x09) to blanktecken (0x20)
-            data.Logg.AddHalsokontrollRadvarning("Sträng börjar med blanktecken", data.Radnummer, data.Startpos, data.Posttyp.Namn, "Värdet är '" + data.Värde + "'");
+            data.Logg.AddHalsokontrollRadvarning(Feltyper.StrangBorjarMedBlanktecken, data.Radnummer, data.Startpos, data.Posttyp.Namn, "Värdet är '" + data.Värde + "'");
             IngaSträngarBörjarMedBlanktecken = false;
         }
 
@@ -102,7 +102,7 @@ public class Faltkontroll : IFaltkontroll
             // Control characters are replaced with spaces in a local copy so the log stays
             // readable; the value itself is not changed.
             string value = Regex.Replace(data.Värde, "[\0-\u001F]", " "); // Convert \t (0x09) to blanktecken (0x20)
-            data.Logg.AddHalsokontrollRadfel("Felaktig datatyp (integer)", data.Radnummer, data.Startpos, data.Posttyp.Namn, "Värdet är '" + value + "'");
+            data.Logg.AddHalsokontrollRadfel(Feltyper.FelaktigDatatypInteger, data.Radnummer, data.Startpos, data.Posttyp.Namn, "Värdet är '" + value + "'");
             AllaTestadeIntegerFältÄrOk = false;
             return;
         }
@@ -131,7 +131,7 @@ public class Faltkontroll : IFaltkontroll
 
         if (facFloat == null)
         {
-            data.Logg.AddHalsokontrollRadfel("Felaktig datatyp (float)", data.Radnummer, data.Startpos, data.Posttyp.Namn, data.Falt.Namn + " - Värdet är '" + data.Värde + "'");
+            data.Logg.AddHalsokontrollRadfel(Feltyper.FelaktigDatatypFloat, data.Radnummer, data.Startpos, data.Posttyp.Namn, data.Falt.Namn + " - Värdet är '" + data.Värde + "'");
         }
         else
         {

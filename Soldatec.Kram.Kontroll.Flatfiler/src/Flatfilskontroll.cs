@@ -287,7 +287,7 @@ public class Flatfilskontroll : Baskontroll, IFlatfilskontroll
                         }
                         else
                         {
-                            aktuellFillogg.AddHalsokontrollRadfel("Tom rad", aktuelltRadnr, null, "", "");
+                            aktuellFillogg.AddHalsokontrollRadfel(Feltyper.TomRad, aktuelltRadnr, null, "", "");
                         }
                     }
 
@@ -470,7 +470,7 @@ public class Flatfilskontroll : Baskontroll, IFlatfilskontroll
 
         if (ArrayInnehallerEndastBlanktecken(rad))
         {
-            aktuellFillogg.AddHalsokontrollRadfel("Tom rad", aktuelltRadnr, 1, aktuellPosttyp.Namn, "");
+            aktuellFillogg.AddHalsokontrollRadfel(Feltyper.TomRad, aktuelltRadnr, 1, aktuellPosttyp.Namn, "");
             ingaTommaRaderIFilen = false;
             return;
         }
@@ -572,7 +572,7 @@ public class Flatfilskontroll : Baskontroll, IFlatfilskontroll
     {
         // The position reported is the start of the first empty key field; all of the names are
         // listed in the message.
-        aktuellFillogg.AddHalsokontrollRadfel("Tom primärnyckel", aktuelltRadnr, tommaPrimarnycklar.First().Start, aktuellPosttyp.Namn, "Fältnamn: " + string.Join(", ", tommaPrimarnycklar.Select(p => p.Namn)) + ".");
+        aktuellFillogg.AddHalsokontrollRadfel(Feltyper.TomPrimarnyckel, aktuelltRadnr, tommaPrimarnycklar.First().Start, aktuellPosttyp.Namn, "Fältnamn: " + string.Join(", ", tommaPrimarnycklar.Select(p => p.Namn)) + ".");
         ingaTommaPrimarnycklarIFilen = false;
     }
 

@@ -321,32 +321,32 @@ public class Flatfilslogg
 
     public void AddTeckenanalysRadfel(string feltyp, int radnr, int? kolumn, string posttypsnamn, string beskrivning)
     {
-        AddRadFelEllerVarning(1, false, feltyp, radnr, kolumn, posttypsnamn, beskrivning);
+        AddRadFelEllerVarning(Kontrollfeltyper.Teckenanalys, false, feltyp, radnr, kolumn, posttypsnamn, beskrivning);
     }
 
     public void AddTeckenanalysRadvarning(string feltyp, int radnr, int kolumn, string posttypsnamn, string beskrivning)
     {
-        AddRadFelEllerVarning(1, true, feltyp, radnr, kolumn, posttypsnamn, beskrivning);
+        AddRadFelEllerVarning(Kontrollfeltyper.Teckenanalys, true, feltyp, radnr, kolumn, posttypsnamn, beskrivning);
     }
 
     public void AddHalsokontrollRadfel(string feltyp, int radnr, int? kolumn, string posttypsnamn, string beskrivning)
     {
-        AddRadFelEllerVarning(2, false, feltyp, radnr, kolumn, posttypsnamn, beskrivning);
+        AddRadFelEllerVarning(Kontrollfeltyper.Halsokontroll, false, feltyp, radnr, kolumn, posttypsnamn, beskrivning);
     }
 
     public void AddHalsokontrollRadvarning(string feltyp, int radnr, int? kolumn, string posttypsnamn, string beskrivning)
     {
-        AddRadFelEllerVarning(2, true, feltyp, radnr, kolumn, posttypsnamn, beskrivning);
+        AddRadFelEllerVarning(Kontrollfeltyper.Halsokontroll, true, feltyp, radnr, kolumn, posttypsnamn, beskrivning);
     }
 
     public void AddFaltavskiljarkontrollRadfel(string feltyp, int radnr, int kolumn, string posttypsnamn, string beskrivning)
     {
-        AddRadFelEllerVarning(3, false, feltyp, radnr, kolumn, posttypsnamn, beskrivning);
+        AddRadFelEllerVarning(Kontrollfeltyper.Faltavskiljarkontroll, false, feltyp, radnr, kolumn, posttypsnamn, beskrivning);
     }
 
     public void AddFaltavskiljarkontrollRadvarning(string feltyp, int radnr, int kolumn, string posttypsnamn, string beskrivning)
     {
-        AddRadFelEllerVarning(3, true, feltyp, radnr, kolumn, posttypsnamn, beskrivning);
+        AddRadFelEllerVarning(Kontrollfeltyper.Faltavskiljarkontroll, true, feltyp, radnr, kolumn, posttypsnamn, beskrivning);
     }
 
     /// <summary>
@@ -358,12 +358,12 @@ public class Flatfilslogg
         List<Feltyplogg> list;
         if (isVarning)
         {
-            if (kontrolltyp == 1)
+            if (kontrolltyp == Kontrollfeltyper.Teckenanalys)
             {
                 list = TeckenanalysRadvarningar;
                 InkrementeraAntalTeckenanalysvarningar();
             }
-            else if (kontrolltyp == 2)
+            else if (kontrolltyp == Kontrollfeltyper.Halsokontroll)
             {
                 list = HalsokontrollRadvarningar;
                 InkrementeraAntalHalsokontrollvarningar();
@@ -374,12 +374,12 @@ public class Flatfilslogg
                 InkrementeraAntalFaltavskiljarvarningar();
             }
         }
-        else if (kontrolltyp == 1)
+        else if (kontrolltyp == Kontrollfeltyper.Teckenanalys)
         {
             list = TeckenanalysRadfel;
             InkrementeraAntalTeckenanalysfel();
         }
-        else if (kontrolltyp == 2)
+        else if (kontrolltyp == Kontrollfeltyper.Halsokontroll)
         {
             list = HalsokontrollRadfel;
             InkrementeraAntalHalsokontrollfel();
