@@ -26,8 +26,7 @@ namespace Soldatec.Kram.Kontroll.Flatfiler
             {
                 // The configuration reader resolves the file name from the ConversionSettings
                 // section, falling back to eastd0.xlt when the key is absent.
-                String retur = Soldatec.Configuration.Reader.SafeRelativeFileName("ConversionSettings", "TranslationFileName", "eastd0.xlt");
-                return retur;
+                return Soldatec.Configuration.Reader.SafeRelativeFileName("ConversionSettings", "TranslationFileName", "eastd0.xlt");
             }
         }
 

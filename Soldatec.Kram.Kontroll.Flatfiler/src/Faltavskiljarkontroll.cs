@@ -193,7 +193,7 @@ namespace Soldatec.Kram.Kontroll.Flatfiler
             catch (System.IO.IOException ex)
             {
                 //Beror förmodligen på att den aktuella filen är upplåst i Excel
-                aktuellFillogg.addFaltavskiljarKontrollFilfel(Faltavskiljarfeltyper.datafilUpptagen(ex.Message.ToString()));
+                aktuellFillogg.addFaltavskiljarKontrollFilfel(Faltavskiljarfeltyper.datafilUpptagen(ex.Message));
                 return false;
 
             }

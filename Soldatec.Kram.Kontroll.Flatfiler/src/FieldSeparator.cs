@@ -12,7 +12,6 @@ public static class FieldSeparator
 
     public static string[] SeparateValues(byte[] row, char separatorChar, string teckenuppsattning = "ISO-8859-1")
     {
-        byte[] rows = row;
         string rowToRead;
         // Only the exact string "UTF-8" selects UTF-8; every other value, including the ISO-8859-1
         // default, decodes as code page 1252.
@@ -22,7 +21,7 @@ public static class FieldSeparator
         }
         else
         {
-            rowToRead = System.Text.Encoding.GetEncoding(1252).GetString(rows);
+            rowToRead = System.Text.Encoding.GetEncoding(1252).GetString(row);
         }
 
         NoQuoteEngine.Options.Delimiter = separatorChar.ToString();

@@ -633,7 +633,7 @@ public class Flatfilskontroll : Baskontroll, IFlatfilskontroll
                 // group, so subtracting 2 makes their sum a 0-based index. Example: group Start
                 // 11, repetition 0, field Start 1 gives 11 - 2 + 0 + 1 = 10, the eleventh byte.
                 int startpåRepetition = startpåSystemfält + i * grupp.IngaendeFaltLangd;
-                int startpåFältIRadbredd = ((repFalt as Falt).Start).Value;
+                int startpåFältIRadbredd = repFalt.Start.Value;
 
                 int startpos = startpåRepetition + startpåFältIRadbredd;
                 HalsokontrolleraFixedFalt(rad, repFalt, startpos);
@@ -788,15 +788,12 @@ public class Flatfilskontroll : Baskontroll, IFlatfilskontroll
         var posttyparray = new byte[posttypLangd];
         // PosttypStart is 1-based.
         Array.Copy(rad, ((int)fil.PosttypStart) - 1, posttyparray, 0, posttypLangd);
-        if (((Fil)fil).Teckenuppsattning.Equals("EBCDIC", StringComparison.OrdinalIgnoreCase))
+        if (fil.Teckenuppsattning.Equals("EBCDIC", StringComparison.OrdinalIgnoreCase))
         {
             posttyparray = ebcdicToAscii.ConvertEbcdicToAscii(posttyparray);
         }
 
-        var posttyp = posttyparray.GetIso88591String();
-
-
-        return posttyp;
+        return posttyparray.GetIso88591String();
     }
 
     private bool ArrayInnehallerEndastBlanktecken(byte[] rad)

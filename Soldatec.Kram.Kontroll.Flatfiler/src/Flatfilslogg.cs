@@ -92,9 +92,7 @@ public class Flatfilslogg
 
     public override string ToString()
     {
-        // The cast assumes Flatfil is also a Fil. Any other Flatfil throws InvalidCastException
-        // here.
-        return AntalFel + " fel - " + ((Fil)Flatfil).FilnamnMedSokvag;
+        return AntalFel + " fel - " + Flatfil.FilnamnMedSokvag;
     }
 
     public int AntalFel

@@ -154,10 +154,10 @@ public class Teckenanalys : ITeckenanalys
                 // Both Start values are 1-based, hence the two -1; e.g. group start 21, repetition
                 // 2, unit 16, field start 3 gives 20+32+2 = 54.
                 int startPosition = (int)repGrupp.Start - 1 + rep * repGrupp.IngaendeFaltLangd + (int)packatEllerFillerFält.Start - 1;
-                byte[] packatFalt = new byte[(int)packatEllerFillerFält.Langd.Value];
+                byte[] packatFalt = new byte[packatEllerFillerFält.Langd.Value];
                 // Fields are copied from the original row, not radForAnalys, so earlier blanking
                 // never affects the packed check.
-                Array.Copy(data.Rad, startPosition, packatFalt, 0, (int)packatEllerFillerFält.Langd.Value);
+                Array.Copy(data.Rad, startPosition, packatFalt, 0, packatEllerFillerFält.Langd.Value);
                 if (packatEllerFillerFält.IsPackatFalt)
                 {
                   KontrolleraPackatFalt(data, packatEllerFillerFält.Datatyp, packatFalt, startPosition + 1);
@@ -170,8 +170,8 @@ public class Teckenanalys : ITeckenanalys
       }
       else if (ettFält.IsPackatFalt || ettFält.IsFillerFalt)
       {
-        byte[] packatFalt = new byte[(int)ettFält.Langd.Value];
-        Array.Copy(data.Rad, (int)ettFält.Start - 1, packatFalt, 0, (int)ettFält.Langd.Value);
+        byte[] packatFalt = new byte[ettFält.Langd.Value];
+        Array.Copy(data.Rad, (int)ettFält.Start - 1, packatFalt, 0, ettFält.Langd.Value);
         if (ettFält.IsPackatFalt)
         {
           // Here the 1-based Start is passed as offset, as the repeating branch passes its 0-based
