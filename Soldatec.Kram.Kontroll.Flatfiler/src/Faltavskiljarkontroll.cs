@@ -290,12 +290,12 @@ namespace Soldatec.Kram.Kontroll.Flatfiler
                 aktuellFillogg.AddFaltavskiljarkontrollRadfel(Faltavskiljarfeltyper.BlankaRaderForekommer, aktuelltRadnr, 0, "", "");
                 return;
             }
-            int antaltaltfalt = analyseraRad(rad);
+            int antalFalt = analyseraRad(rad);
             // One field means no separator was found, so only rows with two or more fields clear
             // the file-level flag.
-            if (antaltaltfalt != 1 && FaltavskiljareFatts) { FaltavskiljareFatts = false; }
+            if (antalFalt != 1 && FaltavskiljareFatts) { FaltavskiljareFatts = false; }
 
-            if (antaltaltfalt == 1)
+            if (antalFalt == 1)
             {
                 aktuellFillogg.AddFaltavskiljarkontrollRadvarning(Faltavskiljarfeltyper.FaltavskiljareSaknasIRaden, aktuelltRadnr, 0, "", "");
             }
@@ -307,7 +307,7 @@ namespace Soldatec.Kram.Kontroll.Flatfiler
 
             // Every non-empty row is recorded by its field count, and more than one distinct count
             // is flagged after the file has been read.
-            aktuellFillogg.LaggTillRadIfaltavskiljarlistan(antaltaltfalt, aktuelltRadnr);
+            aktuellFillogg.LaggTillRadIfaltavskiljarlistan(antalFalt, aktuelltRadnr);
         }
 
         private int analyseraRad(string rad)

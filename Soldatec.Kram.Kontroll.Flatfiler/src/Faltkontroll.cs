@@ -127,20 +127,20 @@ public class Faltkontroll : IFaltkontroll
     private static void HalsokontrolleraFloat(FaltkontrollData data)
     {
         // A null result means the value could not be read as a float.
-        float? facFloat = NumericHelper.ConvertToFloat(data.Värde);
+        float? floatVarde = NumericHelper.ConvertToFloat(data.Värde);
 
-        if (facFloat == null)
+        if (floatVarde == null)
         {
             data.Logg.AddHalsokontrollRadfel(Feltyper.FelaktigDatatypFloat, data.Radnummer, data.Startpos, data.Posttyp.Namn, data.Falt.Namn + " - Värdet är '" + data.Värde + "'");
         }
         else
         {
-            if (facFloat < NumericHelper.ConvertToFloat(data.Falt.MinvardeFil) || string.IsNullOrWhiteSpace(data.Falt.MinvardeFil))
+            if (floatVarde < NumericHelper.ConvertToFloat(data.Falt.MinvardeFil) || string.IsNullOrWhiteSpace(data.Falt.MinvardeFil))
             {
                 data.Falt.MinvardeFil = data.Värde.Trim();
             }
 
-            if (facFloat > NumericHelper.ConvertToFloat(data.Falt.MaxvardeFil) || string.IsNullOrWhiteSpace(data.Falt.MaxvardeFil))
+            if (floatVarde > NumericHelper.ConvertToFloat(data.Falt.MaxvardeFil) || string.IsNullOrWhiteSpace(data.Falt.MaxvardeFil))
             {
                 data.Falt.MaxvardeFil = data.Värde.Trim();
             }

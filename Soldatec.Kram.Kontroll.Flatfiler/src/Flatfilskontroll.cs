@@ -587,7 +587,7 @@ public class Flatfilskontroll : Baskontroll, IFlatfilskontroll
 
         // The blank test runs on the raw bytes before EBCDIC conversion, because
         // ArrayInnehallerEndastBlanktecken tests the EBCDIC space byte itself.
-        var värdeOmråde = !ArrayInnehallerEndastBlanktecken(värde);
+        var finnsVarde = !ArrayInnehallerEndastBlanktecken(värde);
 
         if (aktuellFil.Teckenuppsattning == "EBCDIC")
         {
@@ -605,7 +605,7 @@ public class Flatfilskontroll : Baskontroll, IFlatfilskontroll
 
         faltkontroll.HalsokontrolleraDatatyper(faltkontrollData);
 
-        return värdeOmråde;
+        return finnsVarde;
     }
 
     private void HalsokontrolleraRepeterandeGrupp(byte[] rad, Falt falt)

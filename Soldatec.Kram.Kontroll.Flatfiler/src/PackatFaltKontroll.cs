@@ -42,9 +42,9 @@ public static class PackatFaltKontroll
 				felCounter++;
 			}
 		}
-		int[] felPos2 = new int[felCounter];
-		Array.Copy(felPos, felPos2, felCounter);
-		felPos = felPos2;
+		int[] trimmedFelPos = new int[felCounter];
+		Array.Copy(felPos, trimmedFelPos, felCounter);
+		felPos = trimmedFelPos;
 		return ret;
 	}
 
@@ -80,8 +80,8 @@ public static class PackatFaltKontroll
 			}
 		}
 		int indexOfLastByte = packatFalt.Length - 1;
-		byte decimalDigit2 = packatFalt[indexOfLastByte];
-		if ((decimalDigit2 < 192 || decimalDigit2 > 201) && (decimalDigit2 < 208 || decimalDigit2 > 217) && (decimalDigit2 < 240 || decimalDigit2 > 249))
+		byte lastDecimalDigit = packatFalt[indexOfLastByte];
+		if ((lastDecimalDigit < 192 || lastDecimalDigit > 201) && (lastDecimalDigit < 208 || lastDecimalDigit > 217) && (lastDecimalDigit < 240 || lastDecimalDigit > 249))
 		{
 			ret = false;
 			felPos = indexOfLastByte;
