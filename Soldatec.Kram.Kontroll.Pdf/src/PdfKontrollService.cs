@@ -149,8 +149,8 @@ namespace Soldatec.Kram.Kontroll.Pdf
         /// </summary>
         private string CreateSafeAndLocalTempPathRelativeToRoot(string rootPath)
         {
-            var tempDataLake = fileSystem.Directory.GetParent(rootPath)!;
-            return System.IO.Path.Combine(tempDataLake.FullName, "tmp-pdf-validation");
+            var rootParent = fileSystem.Directory.GetParent(rootPath)!;
+            return System.IO.Path.Combine(rootParent.FullName, "tmp-pdf-validation");
         }
 
         private void MoveFilesBackFromTempFolder(IEnumerable<Fil> pdfFiles, string tempPath)
