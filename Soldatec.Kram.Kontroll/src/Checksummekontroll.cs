@@ -70,8 +70,7 @@ public class Checksummekontroll : IChecksummekontroll
         byte[] hash = md5.ComputeHash(stream);
         foreach (byte b in hash)
         {
-            var hex = b.ToString("x2");
-            sb.Append(hex);
+            sb.Append(b.ToString("x2"));
         }
         return sb.ToString();
     }

@@ -85,11 +85,11 @@ public class Grundkontroll : Baskontroll, IGrundkontroll
         //// Det gäller alltså de filer som finns med i metadatat men inte i paketet.
         input.FilesToIgnore.AddRange(Paketlogg.FilerIMappEjIMetadata.Concat(Paketlogg.FilerIMetadataEjIMapp));
         //// Alla filinformationer i paketet som inte ska ignoreras sparas i en cache för att inte behöva hämtas igen vilket kan vara ett dyrt med IO-anrop, tex om det är många katalager eller en nätverksenhet.
-        var array = rootfileInfos.Where(fi => !SkallFilenIgnoreras(fi, input.FilesToIgnore)).Select(fi => new CachedFileInfo() { Name = fi.Name, LocalPathAndName = RelativSokvag(fi), LastWriteTime = fi.LastWriteTimeUtc, Length = fi.Length }).OrderBy(cfi => cfi.LocalPathAndNameLowerCase).ToArray();
+        var cachadeFiler = rootfileInfos.Where(fi => !SkallFilenIgnoreras(fi, input.FilesToIgnore)).Select(fi => new CachedFileInfo() { Name = fi.Name, LocalPathAndName = RelativSokvag(fi), LastWriteTime = fi.LastWriteTimeUtc, Length = fi.Length }).OrderBy(cfi => cfi.LocalPathAndNameLowerCase).ToArray();
 
-        for (int i = 0; i < array.Length; i++)
+        for (int i = 0; i < cachadeFiler.Length; i++)
         {
-            var cfi = array[i];
+            var cfi = cachadeFiler[i];
 
             // Case-insensitive match; after the ignore step every cached file is expected to have
             // a metadata entry.
@@ -111,9 +111,9 @@ public class Grundkontroll : Baskontroll, IGrundkontroll
 
     private static void MakeFilesWritable(IFileInfo[] fileInfos)
     {
-        foreach (var fi1 in fileInfos.Where(f => f.IsReadOnly))
+        foreach (var fileInfo in fileInfos.Where(f => f.IsReadOnly))
         {
-            fi1.IsReadOnly = false;
+            fileInfo.IsReadOnly = false;
         }
     }
 
