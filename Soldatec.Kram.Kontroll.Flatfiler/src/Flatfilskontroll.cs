@@ -287,7 +287,7 @@ public class Flatfilskontroll : Baskontroll, IFlatfilskontroll
                         }
                         else
                         {
-                            aktuellFillogg.AddHalsokontrollRadfel("Tom rad", aktuelltRadnr, null, "", "");
+                            aktuellFillogg.AddHalsokontrollRadfel(Feltyper.TomRad, aktuelltRadnr, null, "", "");
                         }
                     }
 
@@ -470,7 +470,7 @@ public class Flatfilskontroll : Baskontroll, IFlatfilskontroll
 
         if (ArrayInnehallerEndastBlanktecken(rad))
         {
-            aktuellFillogg.AddHalsokontrollRadfel("Tom rad", aktuelltRadnr, 1, aktuellPosttyp.Namn, "");
+            aktuellFillogg.AddHalsokontrollRadfel(Feltyper.TomRad, aktuelltRadnr, 1, aktuellPosttyp.Namn, "");
             ingaTommaRaderIFilen = false;
             return;
         }
@@ -572,7 +572,7 @@ public class Flatfilskontroll : Baskontroll, IFlatfilskontroll
     {
         // The position reported is the start of the first empty key field; all of the names are
         // listed in the message.
-        aktuellFillogg.AddHalsokontrollRadfel("Tom primärnyckel", aktuelltRadnr, tommaPrimarnycklar.First().Start, aktuellPosttyp.Namn, "Fältnamn: " + string.Join(", ", tommaPrimarnycklar.Select(p => p.Namn)) + ".");
+        aktuellFillogg.AddHalsokontrollRadfel(Feltyper.TomPrimarnyckel, aktuelltRadnr, tommaPrimarnycklar.First().Start, aktuellPosttyp.Namn, "Fältnamn: " + string.Join(", ", tommaPrimarnycklar.Select(p => p.Namn)) + ".");
         ingaTommaPrimarnycklarIFilen = false;
     }
 
@@ -587,7 +587,7 @@ public class Flatfilskontroll : Baskontroll, IFlatfilskontroll
 
         // The blank test runs on the raw bytes before EBCDIC conversion, because
         // ArrayInnehallerEndastBlanktecken tests the EBCDIC space byte itself.
-        var värdeOmråde = !ArrayInnehallerEndastBlanktecken(värde);
+        var finnsVarde = !ArrayInnehallerEndastBlanktecken(värde);
 
         if (aktuellFil.Teckenuppsattning == "EBCDIC")
         {
@@ -605,7 +605,7 @@ public class Flatfilskontroll : Baskontroll, IFlatfilskontroll
 
         faltkontroll.HalsokontrolleraDatatyper(faltkontrollData);
 
-        return värdeOmråde;
+        return finnsVarde;
     }
 
     private void HalsokontrolleraRepeterandeGrupp(byte[] rad, Falt falt)
@@ -633,7 +633,7 @@ public class Flatfilskontroll : Baskontroll, IFlatfilskontroll
                 // group, so subtracting 2 makes their sum a 0-based index. Example: group Start
                 // 11, repetition 0, field Start 1 gives 11 - 2 + 0 + 1 = 10, the eleventh byte.
                 int startpåRepetition = startpåSystemfält + i * grupp.IngaendeFaltLangd;
-                int startpåFältIRadbredd = ((repFalt as Falt).Start).Value;
+                int startpåFältIRadbredd = repFalt.Start.Value;
 
                 int startpos = startpåRepetition + startpåFältIRadbredd;
                 HalsokontrolleraFixedFalt(rad, repFalt, startpos);
@@ -788,15 +788,12 @@ public class Flatfilskontroll : Baskontroll, IFlatfilskontroll
         var posttyparray = new byte[posttypLangd];
         // PosttypStart is 1-based.
         Array.Copy(rad, ((int)fil.PosttypStart) - 1, posttyparray, 0, posttypLangd);
-        if (((Fil)fil).Teckenuppsattning.Equals("EBCDIC", StringComparison.OrdinalIgnoreCase))
+        if (fil.Teckenuppsattning.Equals("EBCDIC", StringComparison.OrdinalIgnoreCase))
         {
             posttyparray = ebcdicToAscii.ConvertEbcdicToAscii(posttyparray);
         }
 
-        var posttyp = posttyparray.GetIso88591String();
-
-
-        return posttyp;
+        return posttyparray.GetIso88591String();
     }
 
     private bool ArrayInnehallerEndastBlanktecken(byte[] rad)
