@@ -45,7 +45,7 @@ public class Paketlogg
     {
         get
         {
-            // For Process and Aik packages checksum deviations count as warnings instead of
+            // For METS/eARD packages checksum deviations count as warnings instead of
             // errors; for other types they count as errors, warnings included.
             return PaketMetadatatyp switch
             {
