@@ -47,9 +47,8 @@ namespace Soldatec.BusinessClasses.ElArk.LeveransMetadata.Premis
         }
 
         /// <summary>
-        /// Only a P47 batch that is not
-        /// the original gets derived-batch rules, with newBatchId for location and oldBatchId as
-        /// source.
+        /// Only a P47 batch that is not the original gets derived-batch rules, with newBatchId for
+        /// location and oldBatchId as source.
         /// </summary>
         private void ValidateFiler(XmlDocument premisDocument, Paket paket, bool isOriginalBatch, string oldBatchId, string newBatchId, bool isP47)
         {
